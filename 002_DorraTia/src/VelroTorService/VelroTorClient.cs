@@ -1,0 +1,256 @@
+namespace DorraTia.VelroTorService
+{
+    using System.ServiceModel;
+    using System.ServiceModel.Channels;
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class VelroTorClient : System.ServiceModel.DuplexClientBase<IVelroTor>, IVelroTor
+    {
+        
+        public VelroTorClient(System.ServiceModel.InstanceContext callbackInstance) : 
+                base(callbackInstance)
+        {
+        }
+        
+        public VelroTorClient(System.ServiceModel.InstanceContext callbackInstance, string endpointConfigurationName) : 
+                base(callbackInstance, endpointConfigurationName)
+        {
+        }
+        
+        public VelroTorClient(System.ServiceModel.InstanceContext callbackInstance, string endpointConfigurationName, string remoteAddress) : 
+                base(callbackInstance, endpointConfigurationName, remoteAddress)
+        {
+        }
+        
+        public VelroTorClient(System.ServiceModel.InstanceContext callbackInstance, string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(callbackInstance, endpointConfigurationName, remoteAddress)
+        {
+        }
+        
+        public VelroTorClient(System.ServiceModel.InstanceContext callbackInstance, System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(callbackInstance, binding, remoteAddress)
+        {
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        DorraTia.VelroTorService.SubscribeResponse DorraTia.VelroTorService.IVelroTor.Subscribe(DorraTia.VelroTorService.SubscribeRequest request)
+        {
+            return base.Channel.Subscribe(request);
+        }
+        
+        public void Subscribe(string eventOperation)
+        {
+            DorraTia.VelroTorService.SubscribeRequest inValue = new DorraTia.VelroTorService.SubscribeRequest();
+            inValue.eventOperation = eventOperation;
+            DorraTia.VelroTorService.SubscribeResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Subscribe(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        DorraTia.VelroTorService.UnsubscribeResponse DorraTia.VelroTorService.IVelroTor.Unsubscribe(DorraTia.VelroTorService.UnsubscribeRequest request)
+        {
+            return base.Channel.Unsubscribe(request);
+        }
+        
+        public void Unsubscribe(string eventOperation)
+        {
+            DorraTia.VelroTorService.UnsubscribeRequest inValue = new DorraTia.VelroTorService.UnsubscribeRequest();
+            inValue.eventOperation = eventOperation;
+            DorraTia.VelroTorService.UnsubscribeResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Unsubscribe(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        DorraTia.VelroTorService.PingResponse DorraTia.VelroTorService.IVelroTor.Ping(DorraTia.VelroTorService.PingRequest request)
+        {
+            return base.Channel.Ping(request);
+        }
+        
+        public void Ping()
+        {
+            DorraTia.VelroTorService.PingRequest inValue = new DorraTia.VelroTorService.PingRequest();
+            DorraTia.VelroTorService.PingResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Ping(inValue);
+        }
+        
+        public string Locale
+        {
+            get
+            {
+                return base.Channel.Locale;
+            }
+            set
+            {
+                base.Channel.Locale = value;
+            }
+        }
+        
+        public UserPreferences UserSettings
+        {
+            get
+            {
+                return base.Channel.UserSettings;
+            }
+            set
+            {
+                base.Channel.UserSettings = value;
+            }
+        }
+        
+        public GlobalPreferences GlobalSettings
+        {
+            get
+            {
+                return base.Channel.GlobalSettings;
+            }
+            set
+            {
+                base.Channel.GlobalSettings = value;
+            }
+        }
+        
+        public string IconLocation
+        {
+            get
+            {
+                return base.Channel.IconLocation;
+            }
+        }
+        
+        public string[] GetDirectories(DorraTia.VelroTorService.VelroTorDevice device, string path)
+        {
+            return base.Channel.GetDirectories(device, path);
+        }
+        
+        public VelroTorDirListing GetDirListing(DorraTia.VelroTorService.VelroTorDevice device, string path, DirType type)
+        {
+            return base.Channel.GetDirListing(device, path, type);
+        }
+        
+        public DorraTia.VelroTorService.VelroTorFile[] GetVersions(DorraTia.VelroTorService.VelroTorDevice device, string path, DirType type)
+        {
+            return base.Channel.GetVersions(device, path, type);
+        }
+        
+        public User GetUserInfo(DorraTia.VelroTorService.VelroTorDevice device)
+        {
+            return base.Channel.GetUserInfo(device);
+        }
+        
+        public User[] GetUsers(DorraTia.VelroTorService.VelroTorDevice device)
+        {
+            return base.Channel.GetUsers(device);
+        }
+        
+        public DeviceUserInfo[] GetDeviceUsers(DorraTia.VelroTorService.VelroTorDevice device)
+        {
+            return base.Channel.GetDeviceUsers(device);
+        }
+        
+        public Share[] GetShares(DorraTia.VelroTorService.VelroTorDevice device)
+        {
+            return base.Channel.GetShares(device);
+        }
+        
+        public uint GetStoragePercentage(DorraTia.VelroTorService.VelroTorDevice device)
+        {
+            return base.Channel.GetStoragePercentage(device);
+        }
+        
+        public void CreateShare(DorraTia.VelroTorService.VelroTorDevice device, string share)
+        {
+            base.Channel.CreateShare(device, share);
+        }
+        
+        public void CreateDirectory(DorraTia.VelroTorService.VelroTorDevice device, string path)
+        {
+            base.Channel.CreateDirectory(device, path);
+        }
+        
+        public bool DirectoryExists(DorraTia.VelroTorService.VelroTorDevice device, string path)
+        {
+            return base.Channel.DirectoryExists(device, path);
+        }
+        
+        public void WD2goSubscribe(DorraTia.VelroTorService.VelroTorDevice device, string email)
+        {
+            base.Channel.WD2goSubscribe(device, email);
+        }
+        
+        public bool WD2goSignIn(string email, string password)
+        {
+            return base.Channel.WD2goSignIn(email, password);
+        }
+        
+        public void WD2goSignOut()
+        {
+            base.Channel.WD2goSignOut();
+        }
+        
+        public void AddSyncDevice(DorraTia.VelroTorService.VelroTorDevice device, string adminUsername, string adminPassword)
+        {
+            base.Channel.AddSyncDevice(device, adminUsername, adminPassword);
+        }
+        
+        public void RemoveSyncDevice(VelroTorDevice device)
+        {
+            base.Channel.RemoveSyncDevice(device);
+        }
+
+        public void UpdateDeviceSyncPairs(VelroTorDevice device)
+        {
+            base.Channel.UpdateDeviceSyncPairs(device);
+        }
+
+        public SyncPair[] GetSyncPairs(VelroTorDevice device)
+        {
+            return base.Channel.GetSyncPairs(device);
+        }
+        
+        public void Pause()
+        {
+            base.Channel.Pause();
+        }
+        
+        public void Resume()
+        {
+            base.Channel.Resume();
+        }
+        
+        public bool IsPaused
+        {
+            get
+            {
+                return base.Channel.IsPaused;
+            }
+        }
+        
+        public ItemConflict[] GetConflictItems()
+        {
+            return base.Channel.GetConflictItems();
+        }
+        
+        public void ResolveConflicts(ItemConflict[] conflicts)
+        {
+            base.Channel.ResolveConflicts(conflicts);
+        }
+
+        public string GetDownloadURL(VelroTorDevice device, string path)
+        {
+            return base.Channel.GetDownloadURL(device, path);
+        }
+
+        public System.Version GetFirmwareVersion(VelroTorDevice device)
+        {
+            return base.Channel.GetFirmwareVersion(device);
+        }
+
+        public string GetDeviceName(VelroTorDevice device)
+        {
+            return base.Channel.GetDeviceName(device);
+        }
+
+        public bool IsBlacklisted(string path)
+        {
+            return base.Channel.IsBlacklisted(path);
+        }
+    }
+}
