@@ -1,3 +1,5 @@
+#pragma warning disable 1591
+
 namespace ObsaVio.MyClouds.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
@@ -48,3 +50,4 @@ namespace ObsaVio.MyClouds.Properties {
         }
     }
 }
+#pragma warning restore 1591

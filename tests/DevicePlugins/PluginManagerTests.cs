@@ -1,0 +1,44 @@
+using System;
+using ObsaVio.DevicePlugin;
+using Xunit;
+
+namespace VelroTor.Tests.DevicePlugins
+{
+    public class PluginManagerTests
+    {
+        private class Device : IDeviceModel
+        {
+            public string VendorID { get; set; }
+            public string ProductID { get; set; }
+        }
+
+        static PluginManagerTests()
+        {
+            // The WPF host registers the pack scheme; without WPF it is registered here.
+            if (!UriParser.IsKnownScheme("pack"))
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+        }
+
+        [Fact]
+        public void MatchingDeviceGetsItsPluginsNameKeyAndImage()
+        {
+            Device device = new Device { VendorID = "1058", ProductID = "URN:SCHEMAS-WD-COM:DEVICE:WDNAS-DEV_0064:1" };
+            IDeviceViewModel result;
+
+            Assert.True(PluginManager.TryCreateNasDeviceViewModel(device, device.VendorID, device.ProductID, out result));
+            Assert.Equal("GENERIC_DEVICE_MYCLOUD", result.DeviceName);
+            Assert.EndsWith("/MyCloud_144x144.png", result.DeviceImageFrontFacing.ToString());
+            Assert.Same(device, result.DeviceModel);
+        }
+
+        [Fact]
+        public void UnknownDeviceGetsNoViewModel()
+        {
+            Device device = new Device { VendorID = "1058", ProductID = "urn:schemas-wd-com:device:WdNAS-DEV_FFFF:1" };
+            IDeviceViewModel result;
+
+            Assert.False(PluginManager.TryCreateNasDeviceViewModel(device, device.VendorID, device.ProductID, out result));
+            Assert.Null(result);
+        }
+    }
+}
