@@ -20,6 +20,19 @@ namespace WDUtilities
                 return '/';
             return '\\';
         }
+
+        /// <summary>
+        /// Returns the last name of a path, file or folder, e.g. "b" for "C:\a\b\" or "/a/b".
+        /// </summary>
+        /// <param name="path">The path</param>
+        /// <returns>The name, or an empty string for a null path</returns>
+        public static String GetName(String path)
+        {
+            if (String.IsNullOrEmpty(path))
+                return String.Empty;
+            String trimmed = path.TrimEnd('\\', '/');
+            return trimmed.Substring(trimmed.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+        }
         #endregion  // public methods
     }
 }

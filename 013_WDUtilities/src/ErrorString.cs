@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+
+namespace WDUtilities
+{
+    /// <summary>
+    /// Error codes that travel with faults and notifications
+    /// </summary>
+    public static class ErrorString
+    {
+        #region types
+        /// <summary>
+        /// The codes. On the wire each goes by the name its clients know, e.g. ConnectionError.
+        /// </summary>
+        [DataContract]
+        public enum ErrorCode
+        {
+            [EnumMember(Value = "Unknown")]
+            ERROR_LANROREN_CATCHALLERROR = -1,
+            [EnumMember(Value = "ConnectionError")]
+            ERROR_LANROREN_NAS_SYNC_ERROR = 1,
+            [EnumMember(Value = "DiskFull")]
+            ERROR_LANROREN_INSUFFICIENT_DEVICE_SPACE = 8,
+            [EnumMember(Value = "DeviceNotFound")]
+            ERROR_LANROREN_DEVICE_NOT_FOUND = 20,
+            [EnumMember(Value = "LockViolation")]
+            ERROR_LANROREN_FILE_LOCKED = 33,
+        }
+        #endregion
+
+        #region constants
+        private const int HR_SHARING_VIOLATION = unchecked((int)0x80070020);
+        private const int HR_LOCK_VIOLATION = unchecked((int)0x80070021);
+        private const int HR_HANDLE_DISK_FULL = unchecked((int)0x80070027);
+        private const int HR_DISK_FULL = unchecked((int)0x80070070);
+        #endregion
+
+        #region public methods
+        /// <summary>
+        /// Gives the code of the first exception in the chain that has one: a device that can't be
+        /// resolved, a connection that fails, a full disk or a locked file; else the catch-all.
+        /// </summary>
+        /// <param name="ex">The exception</param>
+        /// <returns>The error code</returns>
+        public static ErrorCode GetErrorCode(Exception ex)
+        {
+            for (Exception e = ex; e != null; e = e.InnerException)
+            {
+                WebException webEx = e as WebException;
+                if (webEx != null)
+                {
+                    switch (webEx.Status)
+                    {
+                        case WebExceptionStatus.NameResolutionFailure:
+                            return ErrorCode.ERROR_LANROREN_DEVICE_NOT_FOUND;
+                        case WebExceptionStatus.ConnectFailure:
+                        case WebExceptionStatus.ConnectionClosed:
+                        case WebExceptionStatus.ReceiveFailure:
+                        case WebExceptionStatus.SendFailure:
+                        case WebExceptionStatus.Timeout:
+                            return ErrorCode.ERROR_LANROREN_NAS_SYNC_ERROR;
+                        case WebExceptionStatus.ProtocolError:
+                            HttpWebResponse resp = webEx.Response as HttpWebResponse;
+                            if (resp != null && (int)resp.StatusCode == 507)
+                                return ErrorCode.ERROR_LANROREN_INSUFFICIENT_DEVICE_SPACE;
+                            break;
+                    }
+                }
+                if (e is SocketException)
+                {
+                    return ErrorCode.ERROR_LANROREN_NAS_SYNC_ERROR;
+                }
+                if (e is IOException)
+                {
+                    switch (e.HResult)
+                    {
+                        case HR_DISK_FULL:
+                        case HR_HANDLE_DISK_FULL:
+                            return ErrorCode.ERROR_LANROREN_INSUFFICIENT_DEVICE_SPACE;
+                        case HR_SHARING_VIOLATION:
+                        case HR_LOCK_VIOLATION:
+                            return ErrorCode.ERROR_LANROREN_FILE_LOCKED;
+                    }
+                }
+            }
+            return ErrorCode.ERROR_LANROREN_CATCHALLERROR;
+        }
+        #endregion
+    }
+}
