@@ -139,12 +139,12 @@ namespace WDSyncPlugin
                 SyncDomain = AppDomain.CreateDomain("SyncDomain", es, sds);
                 var bi = System.Security.Principal.WindowsIdentity.GetCurrent();
                 SyncServicesStarting = new ManualResetEvent(false);
-                // Named with the user's SID, so these events are shared by every process of the
+                // Named with the user's id (the SID on Windows), so these events are shared by every process of the
                 // same user, not just this plugin instance.
-                SyncServicesStarted = new EventWaitHandle(false, EventResetMode.ManualReset, String.Format("SyncPlugin-{0}-Started", bi.User.ToString()));
-                SyncServicesStop = new EventWaitHandle(false, EventResetMode.ManualReset, String.Format("SyncPlugin-{0}-Stop", bi.User.ToString()));
+                SyncServicesStarted = new EventWaitHandle(false, EventResetMode.ManualReset, String.Format("SyncPlugin-{0}-Started", VelroTorDataContracts.ServiceEndpoint.UserId));
+                SyncServicesStop = new EventWaitHandle(false, EventResetMode.ManualReset, String.Format("SyncPlugin-{0}-Stop", VelroTorDataContracts.ServiceEndpoint.UserId));
                 // Stopped starts signaled because no service is running yet.
-                SyncServicesStopped = new EventWaitHandle(true, EventResetMode.ManualReset, String.Format("SyncPlugin-{0}-Stopped", bi.User.ToString()));
+                SyncServicesStopped = new EventWaitHandle(true, EventResetMode.ManualReset, String.Format("SyncPlugin-{0}-Stopped", VelroTorDataContracts.ServiceEndpoint.UserId));
             }
             catch (Exception ex)
             {
@@ -224,10 +224,8 @@ namespace WDSyncPlugin
                 try
                 {
                     var SyncPluginAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-                    var cwd = Path.Combine(Path.GetDirectoryName(SyncPluginAssembly.Location), "App\\");
-                    var psi = new ProcessStartInfo("WDSyncService.exe");
-                    // With shell execute on, WorkingDirectory is also where WDSyncService.exe is
-                    // looked up.
+                    var cwd = Path.Combine(Path.GetDirectoryName(SyncPluginAssembly.Location), "App");
+                    var psi = new ProcessStartInfo(Path.Combine(cwd, "WDSyncService.exe"));
                     psi.UseShellExecute = true;
                     psi.WorkingDirectory = cwd;
                     psi.CreateNoWindow = true;
@@ -235,6 +233,19 @@ namespace WDSyncPlugin
                     var process = new Process();
                     process.StartInfo = psi;
                     process.Start();
+                    // Named events are shared between processes on Windows only: elsewhere the
+                    // service cannot see them, so the plug-in marks it started and ends it on Stop.
+                    if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                    {
+                        SyncServicesStarted.Set();
+                        while (!process.WaitForExit(200) && !SyncServicesStop.WaitOne(0))
+                        {
+                        }
+                        if (!process.HasExited)
+                        {
+                            process.Kill();
+                        }
+                    }
                     process.WaitForExit();
                 }
                 catch (Exception ex)

@@ -1,0 +1,54 @@
+// Stand-in for the maker's app manager, menu host and notifier host: how they find their plug-ins.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using WDAppPlugin;
+
+namespace ExampleHost
+{
+    /// <summary>
+    /// Loads the plug-ins of a set of folders.
+    /// </summary>
+    public static class PluginLoader
+    {
+        #region Methods
+        /// <summary>
+        /// Creates the app plug-ins: the MEF exports "AppPlugin" of type IAppPlugin.
+        /// </summary>
+        /// <param name="folders">The plug-ins' folders</param>
+        public static List<IAppPlugin> LoadAppPlugins(IEnumerable<string> folders)
+        {
+            var catalog = new AggregateCatalog(folders.Select(f => new DirectoryCatalog(f)));
+            var container = new CompositionContainer(catalog);
+            return container.GetExportedValues<IAppPlugin>("AppPlugin").ToList();
+        }
+
+        /// <summary>
+        /// Creates one of each public class of the folders' assemblies that implements T.
+        /// </summary>
+        /// <param name="folders">The plug-ins' folders</param>
+        public static List<T> Create<T>(IEnumerable<string> folders)
+        {
+            var plugins = new List<T>();
+            foreach (string file in folders.SelectMany(f => Directory.GetFiles(f, "*.dll")))
+            {
+                try
+                {
+                    foreach (Type type in Assembly.LoadFrom(file).GetExportedTypes().Where(t => typeof(T).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract))
+                    {
+                        plugins.Add((T)Activator.CreateInstance(type));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("{0}: {1}", Path.GetFileName(file), ex.Message);
+                }
+            }
+            return plugins;
+        }
+        #endregion
+    }
+}
