@@ -3,21 +3,20 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 
 namespace WDLocale
 {
     /// <summary>
-    /// Localized strings. A string table is a TMX file (translation units, each a tuid with one
-    /// seg per language) under Locale\&lt;culture&gt;\&lt;application&gt;\ beside the program;
-    /// every .tmx file of that folder belongs to the application's table. A culture without a
-    /// table falls back to en-US, and a missing key gives the key itself.
+    /// Localized strings. A string table is a text file of KEY=text lines named after its
+    /// application, &lt;application&gt;.txt, in a culture's folder (e.g. en-US) anywhere under the
+    /// folder Locale beside WDLocale.dll, e.g. Locale\DALMEVIA Sync\en-US\VelroTor.txt; the tables
+    /// of one application and culture are read together. A culture without the key falls back to
+    /// en-US, and a missing key gives the key itself.
     /// </summary>
     public class LocaleMgr
     {
         #region constants
         public const string DefaultCulture = "en-US";
-        public const string LocaleFolderName = "Locale";
         #endregion
 
         #region private vars
@@ -46,11 +45,11 @@ namespace WDLocale
         public string CultureName { get; set; }
 
         /// <summary>
-        /// The folder holding a folder per culture.
+        /// The folder that holds the string tables.
         /// </summary>
         public static string LocaleFolder
         {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, LocaleFolderName); }
+            get { return Path.Combine(Path.GetDirectoryName(typeof(LocaleMgr).Assembly.Location), "Locale"); }
         }
         #endregion
 
@@ -61,21 +60,24 @@ namespace WDLocale
         }
 
         /// <summary>
-        /// Looks a key up in the application's table of a culture, then in the en-US table.
+        /// Looks a key up in the application's tables of a culture, then of en-US.
         /// </summary>
         public string LookupString(string key, string cultureName, string appName)
         {
-            string value = Lookup(key, cultureName, appName);
-            if (value == null && !string.Equals(cultureName, DefaultCulture, StringComparison.OrdinalIgnoreCase))
+            foreach (string culture in new string[] { cultureName, DefaultCulture })
             {
-                value = Lookup(key, DefaultCulture, appName);
+                string value;
+                if (GetTable(culture, appName).TryGetValue(key, out value))
+                {
+                    return value;
+                }
             }
-            return value ?? key;
+            return key;
         }
 
         /// <summary>
         /// The text of an HRESULT, from the key "ERROR_0x" and its eight hex digits in the VelroTor
-        /// table; empty when there is none.
+        /// tables; empty when there is none.
         /// </summary>
         public static string GetErrorMessage(int hr, string cultureName)
         {
@@ -86,15 +88,8 @@ namespace WDLocale
         #endregion
 
         #region private methods
-        private string Lookup(string key, string cultureName, string appName)
-        {
-            Dictionary<string, string> table = GetTable(cultureName, appName);
-            string value;
-            return table.TryGetValue(key, out value) ? value : null;
-        }
-
         /// <summary>
-        /// Loads a table once; unreadable files are skipped.
+        /// Reads the tables of an application and culture once; none gives an empty table.
         /// </summary>
         private Dictionary<string, string> GetTable(string cultureName, string appName)
         {
@@ -105,46 +100,32 @@ namespace WDLocale
                 if (!_tables.TryGetValue(id, out table))
                 {
                     table = new Dictionary<string, string>();
-                    string folder = Path.Combine(LocaleFolder, cultureName, appName);
-                    if (Directory.Exists(folder))
+                    try
                     {
-                        foreach (string file in Directory.GetFiles(folder, "*.tmx").OrderBy(x => x))
+                        if (Directory.Exists(LocaleFolder))
                         {
-                            try
+                            var files = Directory.GetFiles(LocaleFolder, appName + ".txt", SearchOption.AllDirectories)
+                                .Where(x => string.Equals(Path.GetFileName(Path.GetDirectoryName(x)), cultureName, StringComparison.OrdinalIgnoreCase))
+                                .OrderBy(x => x);
+                            foreach (string file in files)
                             {
-                                LoadTmx(file, cultureName, table);
-                            }
-                            catch (Exception)
-                            {
+                                foreach (string line in File.ReadAllLines(file))
+                                {
+                                    int separator = line.IndexOf('=');
+                                    if (separator > 0)
+                                    {
+                                        table[line.Substring(0, separator).Trim()] = line.Substring(separator + 1);
+                                    }
+                                }
                             }
                         }
+                    }
+                    catch (Exception)
+                    {
                     }
                     _tables[id] = table;
                 }
                 return table;
-            }
-        }
-
-        /// <summary>
-        /// Reads each tu: its seg in the culture's language, else its first seg.
-        /// </summary>
-        private static void LoadTmx(string file, string cultureName, Dictionary<string, string> table)
-        {
-            XNamespace xml = XNamespace.Xml;
-            XDocument doc = XDocument.Load(file);
-            foreach (XElement tu in doc.Descendants("tu"))
-            {
-                string tuid = (string)tu.Attribute("tuid");
-                if (string.IsNullOrEmpty(tuid))
-                {
-                    continue;
-                }
-                XElement tuv = tu.Elements("tuv").FirstOrDefault(x => string.Equals((string)x.Attribute(xml + "lang"), cultureName, StringComparison.OrdinalIgnoreCase))
-                    ?? tu.Elements("tuv").FirstOrDefault();
-                if (tuv != null && tuv.Element("seg") != null)
-                {
-                    table[tuid] = tuv.Element("seg").Value;
-                }
             }
         }
         #endregion
