@@ -1,0 +1,9 @@
+namespace WDMenu.Functions
+{
+    /// <summary>
+    /// A line between groups of menu entries.
+    /// </summary>
+    public class MenuSeparator : MenuItem
+    {
+    }
+}
