@@ -10,7 +10,7 @@ namespace DorraTia
     /// Menu entry holding a most-recent-first list of changed files, capped by RecentlyChangedMax,
     /// plus upload progress values.
     /// </summary>
-    public class SyncMenuStatus : WDMenu.Functions.MenuOption
+    public class SyncMenuStatus : WDMenu.Functions.MenuOption, IMenuStatus
     {
         private short _recentlyChangedMax;
         private List<IRecentlyChanged> _limit;

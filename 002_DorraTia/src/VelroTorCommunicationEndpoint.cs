@@ -5,21 +5,17 @@ namespace DorraTia
     using System.Text.RegularExpressions;
     using DorraTia.VelroTorService;
     using System.Security.Principal;
+    using VelroTorDataContracts;
 
     public class VelroTorCommunicationEndpoint : VelroTorClient, IDisposable
     {
         public static VelroTorCommunicationEndpoint GetInstance(IVelroTorCallback callback)
         {
-            WindowsIdentity id = WindowsIdentity.GetCurrent();
-            // Every non-word character and underscore is stripped from the user's SID, so
-            // "S-1-5-21-1" becomes "S15211", leaving a single path segment for the pipe address.
-            string user = Regex.Replace(id.User.ToString(), @"\W|_", "");
-            string endpointString = string.Format("net.pipe://localhost/www.wdc.velrotor/{0}/velrotorservice/", user);
-            Uri endpoint = new Uri(endpointString);
+            Uri endpoint = ServiceEndpoint.GetAddress("velrotorservice");
             return new VelroTorCommunicationEndpoint(callback, endpoint);
         }
 
-        private VelroTorCommunicationEndpoint(IVelroTorCallback callback, Uri endpoint) : base(new InstanceContext(callback), new NetNamedPipeBinding(), new EndpointAddress(endpoint))
+        private VelroTorCommunicationEndpoint(IVelroTorCallback callback, Uri endpoint) : base(new InstanceContext(callback), ServiceEndpoint.CreateBinding(), new EndpointAddress(endpoint))
         {
 
         }

@@ -11,7 +11,10 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using VelroTorDataContracts;
+using VelroTorDataContracts.DeviceInfo;
 using VelroTorDataContracts.Notification;
+using VelroTorDataContracts.SyncInfo;
 using MVVM;
 using WDAppPlugin;
 using WDMenu.Factories;
@@ -215,15 +218,10 @@ namespace DorraTia
             try
             {
                 this.NotificationTearDown();
-                WindowsIdentity identity = WindowsIdentity.GetCurrent();
-                // The pipe path holds the current user's SID with non-word characters and
-                // underscores removed, so each Windows user reaches only their own service
-                // instance.
-                string identifier = Regex.Replace(identity.User.ToString(), @"\W|_", "");
-
-                Uri baseNotificationServiceAddress =
-                    new Uri(string.Format("net.pipe://localhost/www.norvenor.velrotor/{0}/notificationservice/", identifier));
-                this.NotificationChannel = new DuplexChannelFactory<INotification>(this, new NetNamedPipeBinding(), new EndpointAddress(baseNotificationServiceAddress));
+                // The address holds the current user's id, so each user reaches only their own
+                // service instance.
+                Uri baseNotificationServiceAddress = ServiceEndpoint.GetAddress("notificationservice");
+                this.NotificationChannel = new DuplexChannelFactory<INotification>(this, ServiceEndpoint.CreateBinding(), new EndpointAddress(baseNotificationServiceAddress));
                 this.NotificationChannel.Faulted += Notification_Channel_Faulted;
                 this.NotificationClient = this.NotificationChannel.CreateChannel();
                 // The subscribe call goes out right after the channel is made, and a failure here
@@ -489,12 +487,8 @@ namespace DorraTia
             try
             {
                 this.SyncEventsTearDown();
-                WindowsIdentity identity = WindowsIdentity.GetCurrent();
-                string identifier = Regex.Replace(identity.User.ToString(), @"\W|_", "");
-
-                Uri baseNotificationServiceAddress =
-                    new Uri(string.Format("net.pipe://localhost/www.norvenor.velrotor/{0}/velrotorservice/", identifier));
-                this.SyncEventsChannel = new DuplexChannelFactory<IVelroTor>(this, new NetNamedPipeBinding(), new EndpointAddress(baseNotificationServiceAddress));
+                Uri baseNotificationServiceAddress = ServiceEndpoint.GetAddress("velrotorservice");
+                this.SyncEventsChannel = new DuplexChannelFactory<IVelroTor>(this, ServiceEndpoint.CreateBinding(), new EndpointAddress(baseNotificationServiceAddress));
                 this.SyncEventsChannel.Faulted += SyncEvents_Channel_Faulted;
                 this.SyncEventsClient = this.SyncEventsChannel.CreateChannel();
                 this.SyncEventsClient.Subscribe(new SubscribeRequest());
@@ -1164,7 +1158,7 @@ namespace DorraTia
 		public void Dispose()
 		{
 			WindowsIdentity identity = WindowsIdentity.GetCurrent();
-			string identifier = string.Format("shutdown-{0}", identity.User.ToString());
+			string identifier = string.Format("shutdown-{0}", ServiceEndpoint.UserId);
 			string eventId = Regex.Replace(identifier, @"\W|_", "");
 			// Signals a per-user named event, made from "shutdown-" and the SID with non-word
 			// characters removed, for other processes that wait on it; the local Shutdown event

@@ -2,6 +2,8 @@ namespace DorraTia.VelroTorService
 {
     using System.ServiceModel;
     using System.ServiceModel.Channels;
+    using VelroTorDataContracts.DeviceInfo;
+    using VelroTorDataContracts.SyncInfo;
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -101,10 +103,6 @@ namespace DorraTia.VelroTorService
             {
                 return base.Channel.GlobalSettings;
             }
-            set
-            {
-                base.Channel.GlobalSettings = value;
-            }
         }
         
         public string IconLocation
@@ -115,62 +113,62 @@ namespace DorraTia.VelroTorService
             }
         }
         
-        public string[] GetDirectories(DorraTia.VelroTorService.VelroTorDevice device, string path)
+        public string[] GetDirectories(VelroTorDevice device, string path)
         {
             return base.Channel.GetDirectories(device, path);
         }
         
-        public VelroTorDirListing GetDirListing(DorraTia.VelroTorService.VelroTorDevice device, string path, DirType type)
+        public VelroTorDirListing GetDirListing(VelroTorDevice device, string path, DirType type)
         {
             return base.Channel.GetDirListing(device, path, type);
         }
         
-        public DorraTia.VelroTorService.VelroTorFile[] GetVersions(DorraTia.VelroTorService.VelroTorDevice device, string path, DirType type)
+        public VelroTorFile[] GetVersions(VelroTorDevice device, string path, DirType type)
         {
             return base.Channel.GetVersions(device, path, type);
         }
         
-        public User GetUserInfo(DorraTia.VelroTorService.VelroTorDevice device)
+        public User GetUserInfo(VelroTorDevice device)
         {
             return base.Channel.GetUserInfo(device);
         }
         
-        public User[] GetUsers(DorraTia.VelroTorService.VelroTorDevice device)
+        public User[] GetUsers(VelroTorDevice device)
         {
             return base.Channel.GetUsers(device);
         }
         
-        public DeviceUserInfo[] GetDeviceUsers(DorraTia.VelroTorService.VelroTorDevice device)
+        public DeviceUserInfo[] GetDeviceUsers(VelroTorDevice device)
         {
             return base.Channel.GetDeviceUsers(device);
         }
         
-        public Share[] GetShares(DorraTia.VelroTorService.VelroTorDevice device)
+        public Share[] GetShares(VelroTorDevice device)
         {
             return base.Channel.GetShares(device);
         }
         
-        public uint GetStoragePercentage(DorraTia.VelroTorService.VelroTorDevice device)
+        public uint GetStoragePercentage(VelroTorDevice device)
         {
             return base.Channel.GetStoragePercentage(device);
         }
         
-        public void CreateShare(DorraTia.VelroTorService.VelroTorDevice device, string share)
+        public void CreateShare(VelroTorDevice device, string share)
         {
             base.Channel.CreateShare(device, share);
         }
         
-        public void CreateDirectory(DorraTia.VelroTorService.VelroTorDevice device, string path)
+        public void CreateDirectory(VelroTorDevice device, string path)
         {
             base.Channel.CreateDirectory(device, path);
         }
         
-        public bool DirectoryExists(DorraTia.VelroTorService.VelroTorDevice device, string path)
+        public bool DirectoryExists(VelroTorDevice device, string path)
         {
             return base.Channel.DirectoryExists(device, path);
         }
         
-        public void WD2goSubscribe(DorraTia.VelroTorService.VelroTorDevice device, string email)
+        public void WD2goSubscribe(VelroTorDevice device, string email)
         {
             base.Channel.WD2goSubscribe(device, email);
         }
@@ -185,7 +183,7 @@ namespace DorraTia.VelroTorService
             base.Channel.WD2goSignOut();
         }
         
-        public void AddSyncDevice(DorraTia.VelroTorService.VelroTorDevice device, string adminUsername, string adminPassword)
+        public void AddSyncDevice(VelroTorDevice device, string adminUsername, string adminPassword)
         {
             base.Channel.AddSyncDevice(device, adminUsername, adminPassword);
         }
@@ -223,19 +221,9 @@ namespace DorraTia.VelroTorService
             }
         }
         
-        public ItemConflict[] GetConflictItems()
+        public string GetDownloadURL(VelroTorDevice device, string path, bool thumbnail)
         {
-            return base.Channel.GetConflictItems();
-        }
-        
-        public void ResolveConflicts(ItemConflict[] conflicts)
-        {
-            base.Channel.ResolveConflicts(conflicts);
-        }
-
-        public string GetDownloadURL(VelroTorDevice device, string path)
-        {
-            return base.Channel.GetDownloadURL(device, path);
+            return base.Channel.GetDownloadURL(device, path, thumbnail);
         }
 
         public System.Version GetFirmwareVersion(VelroTorDevice device)
