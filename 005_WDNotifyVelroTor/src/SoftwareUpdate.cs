@@ -69,8 +69,7 @@ namespace WDNotifyVelroTor
             {
                 if (MsiGetProductInfo(relatedProducts.ToString(), "VersionString", valueBuf, ref len) == ERROR_SUCCESS)
                 {
-                    // Throws if the version string cannot be parsed; nothing here catches it, so
-                    // the constructor fails.
+                    // Throws if the version string cannot be parsed; the constructor catches it.
                     r = new Version(valueBuf.ToString());
                 }
             }
@@ -90,12 +89,22 @@ namespace WDNotifyVelroTor
 
             ProductVersion = "1.0.0";
 
-            // Try to get installed MSI version first
-            var upgradeCode = DllAppSettings.GetAppSetting("UpgradeCode");
-            var setupVersion = GetInstalledVersion(upgradeCode);
-            if (null != setupVersion)
+            try
             {
-                ProductVersion = string.Format("{0}.{1}.{2}", setupVersion.Major, setupVersion.Minor, setupVersion.Build);
+                // Try to get installed MSI version first
+                var upgradeCode = DllAppSettings.GetAppSetting("UpgradeCode");
+                var setupVersion = GetInstalledVersion(upgradeCode);
+                if (null != setupVersion)
+                {
+                    ProductVersion = string.Format("{0}.{1}.{2}", setupVersion.Major, setupVersion.Minor, setupVersion.Build);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Without Windows Installer (msi.dll), or with a version it cannot parse, the
+                // product keeps version 1.0.0 and the daily check still starts.
+                string source = this.GetType().Name + ": " + MethodBase.GetCurrentMethod();
+                Logger.LogError(ex.Message, source, ex);
             }
 
             this.updateCheckTimer = new Timer((x) =>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using WDAppPlugin;
 using WDNotify.Functions;
-using WDSyncDataContracts.Utility;
 
 namespace WDNotifyVelroTor
 {

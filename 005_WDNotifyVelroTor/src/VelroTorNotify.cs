@@ -10,7 +10,6 @@ using WDLog;
 using WDNotify.Factories;
 using WDNotify.Data;
 using WDNotifyVelroTor.VelroTorPublishService;
-using WDSyncDataContracts.Utility;
 using WDNotify.Functions;
 
 namespace WDNotifyVelroTor

@@ -88,12 +88,8 @@ namespace WDNotifyVelroTor
             {
                 TearDown();
 
-                var wi = WindowsIdentity.GetCurrent();
-                // Strips every non-word character and underscore from the SID, so "S-1-5-21-..."
-                // becomes "S1521..." and can serve as a URI path segment.
-                var userSid = Regex.Replace(wi.User.ToString(), @"\W|_", "");
-                var serviceUri = new Uri(String.Format("net.pipe://localhost/www.wdc.velrotor/{0}/notificationservice/", userSid));
-                Channel = new DuplexChannelFactory<INotification>(this, new NetNamedPipeBinding(), new EndpointAddress(serviceUri));
+                var serviceUri = VelroTorDataContracts.ServiceEndpoint.GetAddress("notificationservice");
+                Channel = new DuplexChannelFactory<INotification>(this, VelroTorDataContracts.ServiceEndpoint.CreateBinding(), new EndpointAddress(serviceUri));
                 Channel.Faulted += Channel_Faulted;
                 Client = Channel.CreateChannel();
                 // Without subscribing, the service has no callback to call, so OnNotification

@@ -7,7 +7,7 @@ using VelroTorDataContracts.Notification;
 
 namespace WDNotifyVelroTor.VelroTorNotificationService {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.wdc.com/velrotor/notification", ConfigurationName="VelroTorNotificationService.INotification", CallbackContract=typeof(INotificationCallback), SessionMode=System.ServiceModel.SessionMode.Required)]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/velrotor/notification", ConfigurationName="VelroTorNotificationService.INotification", CallbackContract=typeof(INotificationCallback), SessionMode=System.ServiceModel.SessionMode.Required)]
     public interface INotification {
         
         // CODEGEN: Generating message contract since element name request from namespace http://tempuri.org/ISubscriptionService/ Subscribe is not marked nillable
@@ -22,20 +22,20 @@ namespace WDNotifyVelroTor.VelroTorNotificationService {
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Ping", ReplyAction="http://tempuri.org/ISubscriptionService/PingResponse")]
         PingResponse Ping(PingRequest request);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/notification/INotification/get_Locale", ReplyAction="http://www.wdc.com/velrotor/notification/INotification/get_LocaleResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/get_Locale", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/get_LocaleResponse")]
         string get_Locale();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/notification/INotification/set_Locale", ReplyAction="http://www.wdc.com/velrotor/notification/INotification/set_LocaleResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/set_Locale", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/set_LocaleResponse")]
         void set_Locale(string value);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/notification/INotification/get_ShowDesktopNotifications", ReplyAction="http://www.wdc.com/velrotor/notification/INotification/get_ShowDesktopNotificationsResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/get_ShowDesktopNotifications", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/get_ShowDesktopNotificationsResponse")]
         bool get_ShowDesktopNotifications();
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface INotificationCallback {
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.wdc.com/velrotor/notification/INotification/OnNotification")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/notification/INotification/OnNotification")]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(FileConflictsNotificationEvent))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(FileErrorNotificationEvent))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(FileConflictNotificationEvent))]
@@ -161,5 +161,19 @@ namespace WDNotifyVelroTor.VelroTorPublishService
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         NoContent = 204,
+    }
+
+    /// <summary>
+    /// Detail of the service's FaultException&lt;VelroTorFault&gt;.
+    /// </summary>
+    [System.Runtime.Serialization.DataContractAttribute(Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    public class VelroTorFault
+    {
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public ErrorStringErrorCode Error { get; set; }
+
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Message { get; set; }
     }
 }

@@ -2,7 +2,7 @@
 
 namespace WDNotifyVelroTor.VelroTorPublishService {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.devicevendor.example/velrotor", ConfigurationName="ServiceReference1.IVelroTor", CallbackContract=typeof(WDNotifyVelroTor.VelroTorPublishService.IVelroTorCallback))]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/velrotor", ConfigurationName="ServiceReference1.IVelroTor", CallbackContract=typeof(WDNotifyVelroTor.VelroTorPublishService.IVelroTorCallback))]
     public interface IVelroTor {
         
         // CODEGEN: Generating message contract since the wrapper namespace (http://tempuri.org/) of message SubscribeRequest does not match the default value ()
@@ -17,159 +17,163 @@ namespace WDNotifyVelroTor.VelroTorPublishService {
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Ping", ReplyAction="http://tempuri.org/ISubscriptionService/PingResponse")]
         PingResponse Ping(PingRequest request);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/get_Locale", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/get_LocaleResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/get_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_Locale", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_LocaleResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         string get_Locale();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/set_Locale", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/set_LocaleResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/set_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/set_Locale", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/set_LocaleResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/set_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void set_Locale(string value);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/get_UserSettings", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/get_UserSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/get_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.UserPreferences get_UserSettings();
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_UserSettings", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_UserSettingsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.SyncInfo.UserPreferences get_UserSettings();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/set_UserSettings", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/set_UserSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/set_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void set_UserSettings(WDNotifyVelroTor.VelroTorPublishService.UserPreferences value);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/set_UserSettings", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/set_UserSettingsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/set_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void set_UserSettings(VelroTorDataContracts.SyncInfo.UserPreferences value);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/get_GlobalSettings", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/get_GlobalSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/get_GlobalSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.GlobalPreferences get_GlobalSettings();
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_GlobalSettings", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_GlobalSettingsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_GlobalSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.SyncInfo.GlobalPreferences get_GlobalSettings();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/set_GlobalSettings", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/set_GlobalSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/set_GlobalSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void set_GlobalSettings(WDNotifyVelroTor.VelroTorPublishService.GlobalPreferences value);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/get_IconLocation", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/get_IconLocationResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/get_IconLocationVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_IconLocation", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_IconLocationResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_IconLocationVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         string get_IconLocation();
         
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDirectoriesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDirectories", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetDirectoriesResponse")]
-        string[] GetDirectories(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string path);
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDirectoriesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDirectories", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDirectoriesResponse")]
+        string[] GetDirectories(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path);
         
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDirListingVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDirListing", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetDirListingResponse")]
-        WDNotifyVelroTor.VelroTorPublishService.VelroTorDirListing GetDirListing(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string path, WDNotifyVelroTor.VelroTorPublishService.DirType type);
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDirListingVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDirListing", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDirListingResponse")]
+        VelroTorDataContracts.DeviceInfo.VelroTorDirListing GetDirListing(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path, WDNotifyVelroTor.VelroTorPublishService.DirType type);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetVersions", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetVersionsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetVersionsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.VelroTorFile[] GetVersions(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string path, WDNotifyVelroTor.VelroTorPublishService.DirType type);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetVersions", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetVersionsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetVersionsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.DeviceInfo.VelroTorFile[] GetVersions(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path, WDNotifyVelroTor.VelroTorPublishService.DirType type);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetUserInfo", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetUserInfoResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetUserInfoVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.User GetUserInfo(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetUserInfo", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetUserInfoResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetUserInfoVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.DeviceInfo.User GetUserInfo(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetUsers", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetUsersResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.User[] GetUsers(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetUsers", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetUsersResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.DeviceInfo.User[] GetUsers(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDeviceUsers", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetDeviceUsersResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDeviceUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.DeviceUserInfo[] GetDeviceUsers(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceUsers", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDeviceUsersResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.DeviceInfo.DeviceUserInfo[] GetDeviceUsers(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetShares", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetSharesResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetSharesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.Share[] GetShares(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetShares", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetSharesResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetSharesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.DeviceInfo.Share[] GetShares(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetStoragePercentage", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetStoragePercentageResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetStoragePercentageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        uint GetStoragePercentage(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
-        
-
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/CreateShare", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/CreateShareResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/CreateShareVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void CreateShare(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string share);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentage", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentageResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        uint GetStoragePercentage(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/CreateDirectory", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/CreateDirectoryResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/CreateDirectoryVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void CreateDirectory(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string path);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/DirectoryExists", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/DirectoryExistsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/DirectoryExistsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        bool DirectoryExists(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string path);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/CreateShare", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/CreateShareResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/CreateShareVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void CreateShare(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string share);
         
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSubscribe", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSubscribeResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSubscribeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void WD2goSubscribe(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string email);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/CreateDirectory", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/CreateDirectoryResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/CreateDirectoryVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void CreateDirectory(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSignIn", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSignInResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSignInVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/DirectoryExists", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/DirectoryExistsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/DirectoryExistsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        bool DirectoryExists(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path);
+        
+
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSubscribe", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/WD2goSubscribeResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSubscribeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void WD2goSubscribe(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string email);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignIn", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/WD2goSignInResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignInVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         bool WD2goSignIn(string email, string password);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSignOut", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSignOutResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/WD2goSignOutVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignOut", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/WD2goSignOutResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignOutVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void WD2goSignOut();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/AddSyncDevice", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/AddSyncDeviceResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/AddSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void AddSyncDevice(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string adminUsername, string adminPassword);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/AddSyncDevice", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/AddSyncDeviceResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/AddSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void AddSyncDevice(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string adminUsername, string adminPassword);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/RemoveSyncDevice", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/RemoveSyncDeviceResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/RemoveSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void RemoveSyncDevice(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/RemoveSyncDevice", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/RemoveSyncDeviceResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/RemoveSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void RemoveSyncDevice(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairs", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void UpdateDeviceSyncPairs(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairs", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void UpdateDeviceSyncPairs(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetSyncPairs", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetSyncPairsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.SyncPair[] GetSyncPairs(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetSyncPairs", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetSyncPairsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        VelroTorDataContracts.SyncInfo.SyncPair[] GetSyncPairs(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/Pause", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/PauseResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/PauseVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/Pause", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/PauseResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/PauseVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void Pause();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/Resume", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/ResumeResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/ResumeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/Resume", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/ResumeResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/ResumeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void Resume();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/get_IsPaused", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/get_IsPausedResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/get_IsPausedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_IsPaused", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_IsPausedResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_IsPausedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         bool get_IsPaused();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetConflictItems", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetConflictItemsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetConflictItemsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        WDNotifyVelroTor.VelroTorPublishService.ItemConflict[] GetConflictItems();
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDownloadURL", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDownloadURLResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDownloadURLVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        string GetDownloadURL(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path, bool thumbnail);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/ResolveConflicts", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/ResolveConflictsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/ResolveConflictsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void ResolveConflicts(WDNotifyVelroTor.VelroTorPublishService.ItemConflict[] conflicts);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetFirmwareVersion", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetFirmwareVersionResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        System.Version GetFirmwareVersion(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDownloadURL", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetDownloadURLResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDownloadURLVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        string GetDownloadURL(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device, string path);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceName", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDeviceNameResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceNameVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        string GetDeviceName(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetFirmwareVersion", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetFirmwareVersionResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        System.Version GetFirmwareVersion(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDeviceName", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/GetDeviceNameResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/GetDeviceNameVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        string GetDeviceName(WDNotifyVelroTor.VelroTorPublishService.VelroTorDevice device);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.devicevendor.example/velrotor/IVelroTor/IsBlacklisted", ReplyAction="http://www.devicevendor.example/velrotor/IVelroTor/IsBlacklistedResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.devicevendor.example/velrotor/IVelroTor/IsBlacklistedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/IsBlacklisted", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/IsBlacklistedResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/IsBlacklistedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         bool IsBlacklisted(string path);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetMinimumFirmwareVersion", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetMinimumFirmwareVersionResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetMinimumFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        System.Version GetMinimumFirmwareVersion(string deviceKey);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetAutoMigrate", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetAutoMigrateResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetAutoMigrateVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        int GetAutoMigrate(string url, string path, string user, string password);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/SetAutoMigrate", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/SetAutoMigrateResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/SetAutoMigrateVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        void SetAutoMigrate(string url, string path, int flags, string user, string password);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetStorage", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetStorageResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(WDNotifyVelroTor.VelroTorPublishService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetStorageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        ulong GetStorage(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface IVelroTorCallback {
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.devicevendor.example/velrotor/IVelroTor/OnDevicesChanged")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/IVelroTor/OnDevicesChanged")]
         void OnDevicesChanged();
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.devicevendor.example/velrotor/IVelroTor/OnSyncPairsChanged")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/IVelroTor/OnSyncPairsChanged")]
         void OnSyncPairsChanged();
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.devicevendor.example/velrotor/IVelroTor/OnConflicts")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/IVelroTor/OnConflicts")]
         void OnConflicts(uint count);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.devicevendor.example/velrotor/IVelroTor/OnPing")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/IVelroTor/OnPing")]
         void OnPing();
     }
     
