@@ -678,9 +678,9 @@ namespace DorraTia
                         Assembly thisExe = Assembly.GetExecutingAssembly();
                         // WDSyncUI.exe is looked up in the App subfolder next to this assembly,
                         // which is also its working directory.
-                        string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), @"App\");
+                        string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), "App");
                         ProcessStartInfo procStartInfo =
-                            new ProcessStartInfo("WDSyncUI.exe", @"-share """ + param + '\"') { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
+                            new ProcessStartInfo(System.IO.Path.Combine(workingDirectoryPath, "WDSyncUI.exe"), @"-share """ + param + '\"') { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
                         Process.Start(procStartInfo);
                     });            
                 }
@@ -1020,9 +1020,9 @@ namespace DorraTia
 			try
 			{
                 Assembly thisExe = Assembly.GetExecutingAssembly();
-                string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), @"App\");
+                string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), "App");
                 ProcessStartInfo procStartInfo =
-                    new ProcessStartInfo("WDSyncUI.exe", "-conflicts") { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
+                    new ProcessStartInfo(System.IO.Path.Combine(workingDirectoryPath, "WDSyncUI.exe"), "-conflicts") { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
                 Process p = new Process() { StartInfo = procStartInfo };
                 p.Start();
 				
@@ -1047,9 +1047,9 @@ namespace DorraTia
             try
             {
                 Assembly thisExe = Assembly.GetExecutingAssembly();
-                string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), @"App\");
+                string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), "App");
                 ProcessStartInfo procStartInfo =
-                    new ProcessStartInfo("WDSyncUI.exe", "-configure") { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
+                    new ProcessStartInfo(System.IO.Path.Combine(workingDirectoryPath, "WDSyncUI.exe"), "-configure") { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
                 Process p = new Process() { StartInfo = procStartInfo };
                 p.Start();
             }
@@ -1065,9 +1065,9 @@ namespace DorraTia
             try
             {
                 Assembly thisExe = Assembly.GetExecutingAssembly();
-                string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), @"App\");
+                string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), "App");
                 ProcessStartInfo procStartInfo =
-                    new ProcessStartInfo("WDSyncUI.exe", "-preferences") { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
+                    new ProcessStartInfo(System.IO.Path.Combine(workingDirectoryPath, "WDSyncUI.exe"), "-preferences") { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
                 Process p = new Process() { StartInfo = procStartInfo };
                 p.Start();
             }
