@@ -21,7 +21,20 @@ namespace ExampleHost
         /// <param name="folders">The plug-ins' folders</param>
         public static List<IAppPlugin> LoadAppPlugins(IEnumerable<string> folders)
         {
-            var catalog = new AggregateCatalog(folders.Select(f => new DirectoryCatalog(f)));
+            var catalog = new AggregateCatalog();
+            foreach (string file in folders.SelectMany(f => Directory.GetFiles(f, "*.dll")))
+            {
+                try
+                {
+                    var assemblyCatalog = new AssemblyCatalog(Assembly.LoadFrom(file));
+                    assemblyCatalog.Parts.ToList();
+                    catalog.Catalogs.Add(assemblyCatalog);
+                }
+                catch (Exception)
+                {
+                    // An assembly whose types cannot all be loaded here (e.g. WPF under Mono) holds no app plug-in.
+                }
+            }
             var container = new CompositionContainer(catalog);
             return container.GetExportedValues<IAppPlugin>("AppPlugin").ToList();
         }
@@ -37,7 +50,17 @@ namespace ExampleHost
             {
                 try
                 {
-                    foreach (Type type in Assembly.LoadFrom(file).GetExportedTypes().Where(t => typeof(T).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract))
+                    Type[] types;
+                    try
+                    {
+                        types = Assembly.LoadFrom(file).GetExportedTypes();
+                    }
+                    catch (ReflectionTypeLoadException ex)
+                    {
+                        // The types that load here (e.g. all but the WPF ones under Mono).
+                        types = ex.Types.Where(t => t != null).ToArray();
+                    }
+                    foreach (Type type in types.Where(t => typeof(T).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract))
                     {
                         plugins.Add((T)Activator.CreateInstance(type));
                     }

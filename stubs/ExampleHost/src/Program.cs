@@ -1,14 +1,18 @@
 // Stand-in for the maker's app manager, menu host and notifier host (not the maker's program).
 // It loads the plug-ins of the folders given on the command line, or else in the setting
 // PluginFolders, answers the app manager's pipe, starts the app plug-ins, hands each notifier
-// plug-in a handler that prints its notifications, and reads commands from the console.
+// plug-in a handler that prints its notifications, shows the menu plug-ins' entries and reads
+// commands from the console.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Input;
 using WDAppPlugin;
+using WDMenu.Factories;
+using WDMenu.Functions;
 using WDNotify.Functions;
 
 namespace ExampleHost
@@ -17,6 +21,8 @@ namespace ExampleHost
     {
         #region Fields
         private static readonly List<IWDNotification> notifications = new List<IWDNotification>();
+        private static readonly List<Action> menuCommands = new List<Action>();
+        private static List<IWDMenu> menus;
         #endregion
 
         #region Methods
@@ -49,9 +55,10 @@ namespace ExampleHost
                 notifier.Notify(ShowNotification, cancel.Token);
             }
 
-            // Menu plug-ins (IWDMenu) join here.
+            menus = PluginLoader.Create<IWDMenu>(folders);
 
-            Console.WriteLine("Commands: a <n> runs notification n's action, q quits.");
+            Console.WriteLine("Commands: m shows the menus, <n> runs menu entry n, d runs the menus' default actions,");
+            Console.WriteLine("a <n> runs notification n's action, q quits.");
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "q")
             {
@@ -66,9 +73,9 @@ namespace ExampleHost
                 plugin.Stop();
                 (plugin as IDisposable)?.Dispose();
             }
-            foreach (IDisposable notifier in notifiers.OfType<IDisposable>())
+            foreach (IDisposable plugin in notifiers.OfType<IDisposable>().Concat(menus.OfType<IDisposable>()))
             {
-                notifier.Dispose();
+                plugin.Dispose();
             }
             // The app plug-ins' last word comes once their work has ended.
             if (appPlugins.Count > 0)
@@ -91,7 +98,24 @@ namespace ExampleHost
             try
             {
                 int index;
-                if (command.Length == 2 && command[0] == "a" && Int32.TryParse(command[1], out index))
+                if (command[0] == "m")
+                {
+                    menuCommands.Clear();
+                    foreach (IWDMenu menu in menus)
+                    {
+                        Console.WriteLine(menu.AppName);
+                        ShowMenuItems(menu.MenuItems, "  ");
+                    }
+                }
+                else if (command[0] == "d")
+                {
+                    menus.ForEach(menu => menu.DoDefaultAction());
+                }
+                else if (command.Length == 1 && Int32.TryParse(command[0], out index))
+                {
+                    menuCommands[index - 1]();
+                }
+                else if (command.Length == 2 && command[0] == "a" && Int32.TryParse(command[1], out index))
                 {
                     IWDNotification notification;
                     lock (notifications)
@@ -105,6 +129,49 @@ namespace ExampleHost
             {
                 Console.WriteLine(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Prints the visible entries, numbering those that run a command.
+        /// </summary>
+        private static void ShowMenuItems(IEnumerable<IMenuItem> items, string indent)
+        {
+            foreach (IMenuItem item in items.Where(i => i != null && i.IsVisible))
+            {
+                var option = item as IMenuOption;
+                if (option == null)
+                {
+                    Console.WriteLine(indent + "----");
+                    continue;
+                }
+                Console.WriteLine("{0}{1}{2}", indent, option.IsEnabled ? AddMenuCommand(option.Command, option.CommandParameter) : string.Empty, option.Text);
+                var status = item as IMenuStatus;
+                if (status != null && status.RecentlyChanged != null)
+                {
+                    foreach (IRecentlyChanged recent in status.RecentlyChanged)
+                    {
+                        Console.WriteLine("{0}  {1}{2}", indent, AddMenuCommand(recent.CommandOpen, recent.CommandOpenParameter), recent.Text);
+                        if (recent.IsShareVisible)
+                        {
+                            Console.WriteLine("{0}    {1}share", indent, AddMenuCommand(recent.CommandShare, recent.CommandShareParameter));
+                        }
+                    }
+                }
+                if (option.Children != null)
+                {
+                    ShowMenuItems(option.Children, indent + "  ");
+                }
+            }
+        }
+
+        private static string AddMenuCommand(ICommand command, object parameter)
+        {
+            if (command == null)
+            {
+                return string.Empty;
+            }
+            menuCommands.Add(() => command.Execute(parameter));
+            return "[" + menuCommands.Count + "] ";
         }
         #endregion
     }
