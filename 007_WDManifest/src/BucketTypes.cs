@@ -5,10 +5,10 @@ namespace WDManifest
     /// </summary>
     public enum BucketTypes
     {
-        lessThan1MB,
-        lessThan50MB,
-        lessThan100MB,
-        lessThan1GB,
-        greatThan1GB
+        LT1MB,
+        LT50MB,
+        LT100MB,
+        LT1GB,
+        GT1GB
     }
 }

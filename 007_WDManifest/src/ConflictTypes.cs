@@ -1,13 +1,13 @@
 namespace WDManifest
 {
     /// <summary>
-    /// Kinds of sync conflict. none means no conflict.
+    /// Kinds of sync conflict. None means no conflict.
     /// </summary>
     public enum ConflictTypes
     {
-        none,
-        duplicate,
-        changed,
+        None,
+        Copy,
+        Rename,
         deleted
     }
 }

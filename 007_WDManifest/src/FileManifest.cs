@@ -17,7 +17,7 @@ namespace WDManifest
 	/// implementation object, so calls from different threads run one at a time on the single
 	/// SQLite connection and its shared prepared commands.
 	/// </summary>
-	public class FileManifest : Manifest, IFileManifest
+	public class FileManifest : Manifest, IFileManifest, IJournalCache
 	{
 		/// <summary>
 		/// This field is both the worker and the lock object. It is readonly, so every wrapper
@@ -87,10 +87,10 @@ namespace WDManifest
 		}
 
 
-		public bool GetCursor(string path, out string cursor, out string filesHash, out string foldersHash)
+		public bool GetCursor(string path, ref string cursor, ref string filesHash, ref string foldersHash)
 		{
 			lock (FileImplementation) {
-				return FileImplementation.GetCursor(path, out cursor, out filesHash, out foldersHash);
+				return FileImplementation.GetCursor(path, ref cursor, ref filesHash, ref foldersHash);
 			}
 		}
 		#endregion Cursor
@@ -121,10 +121,10 @@ namespace WDManifest
 		}
 
 
-		public bool GetPair(long pairID, out string left, out string right)
+		public bool GetPair(long pairID, ref string left, ref string right)
 		{
 			lock (FileImplementation) {
-				return FileImplementation.GetPair(pairID, out left, out right);
+				return FileImplementation.GetPair(pairID, ref left, ref right);
 			}
 		}
 
@@ -163,10 +163,10 @@ namespace WDManifest
 		}
 
 
-		public bool GetDone(long pairID, long directoryID, string name, out ulong size, out uint modified)
+		public bool GetDone(long pairID, long directoryID, string name, ref ulong size, ref uint modified)
 		{
 			lock (FileImplementation) {
-				return FileImplementation.GetDone(pairID, directoryID, name, out size, out modified);
+				return FileImplementation.GetDone(pairID, directoryID, name, ref size, ref modified);
 			}
 		}
 
@@ -676,13 +676,14 @@ namespace WDManifest
 			{
 				var command = Connection.CreateCommand();
 				command.Transaction = Transaction;
-				// Updates the size and time of an existing snapshot row, matched on directory and
-				// name.
-				command.CommandText = @"UPDATE [JournalDirectoryItems] SET ([Size] =  @Size, [Modified] = @Modified) WHERE [JournalDirectoryID] = @JournalDirectoryID AND [Name] = @Name;";
+				// Updates the size, time and kind of an existing snapshot row, matched on directory
+				// and name.
+				command.CommandText = @"UPDATE [JournalDirectoryItems] SET [Size] = @Size, [Modified] = @Modified, [IsDirectory] = @IsDirectory WHERE [JournalDirectoryID] = @JournalDirectoryID AND [Name] = @Name;";
 				command.AddInt64Param("@JournalDirectoryID");
 				command.AddStringParam("@Name", 255);
 				command.AddInt64Param("@Size");
 				command.AddInt32Param("@Modified");
+				command.AddBoolParam("@IsDirectory");
 				command.Prepare();
 				Add(command);
 				return command;
@@ -846,7 +847,7 @@ namespace WDManifest
 			/// Returns false and three nulls when no cursor is stored for the path. Columns that
 			/// are NULL in the database come back as null.
 			/// </summary>
-			public bool GetCursor(string path, out string cursor, out string filesHash, out string foldersHash)
+			public bool GetCursor(string path, ref string cursor, ref string filesHash, ref string foldersHash)
 			{
 				var result = false;
 				cursor = null;
@@ -936,7 +937,7 @@ namespace WDManifest
 			}
 
 
-			public bool GetPair(long pairID, out string left, out string right)
+			public bool GetPair(long pairID, ref string left, ref string right)
 			{
 				var result = false;
 				left = right = null;
@@ -1040,7 +1041,7 @@ namespace WDManifest
 			SQLiteCommand PrepareGetToDoCommand()
 			{
 				var command = Connection.CreateCommand();
-				command.CommandText = @"SELECT [RecordID], [PairID], [DirectoryID], [Name], [OldName], [Op], [Size], [LastWriteTime], [IsDirectory], [ErrorID], [ConflictType], [ResolutionType], [TempName], [TempOffset], [TempOp], [TempSize], [TempLastWriteTime], [PendingSince] FROM [ToDo] WHERE [RecordID] = @RecordID;";
+				command.CommandText = @"SELECT [RecordID], [PairID], [DirectoryID], [Name], [OldName], [Op], [Size], [LastWriteTime], [IsDirectory], [ErrorID], [ConflictType], [ResolutionType], [TempName], [TempOffset], [TempOp], [TempSize], [TempLastWriteTime], [PendingSince], [ConflictID] FROM [ToDo] WHERE [RecordID] = @RecordID;";
 				command.AddInt64Param("@RecordID");
 				command.Prepare();
 				return command;
@@ -1050,7 +1051,7 @@ namespace WDManifest
 			SQLiteCommand PrepareGetToDo2Command()
 			{
 				var command = Connection.CreateCommand();
-				command.CommandText = @"SELECT [RecordID], [PairID], [DirectoryID], [Name], [OldName], [Op], [Size], [LastWriteTime], [IsDirectory], [ErrorID], [ConflictType], [ResolutionType], [TempName], [TempOffset], [TempOp], [TempSize], [TempLastWriteTime], [PendingSince] FROM [ToDo] WHERE [PairID]=@PairID AND [DirectoryID]=@DirectoryID AND [Name]=@Name;";
+				command.CommandText = @"SELECT [RecordID], [PairID], [DirectoryID], [Name], [OldName], [Op], [Size], [LastWriteTime], [IsDirectory], [ErrorID], [ConflictType], [ResolutionType], [TempName], [TempOffset], [TempOp], [TempSize], [TempLastWriteTime], [PendingSince], [ConflictID] FROM [ToDo] WHERE [PairID]=@PairID AND [DirectoryID]=@DirectoryID AND [Name]=@Name;";
 				command.AddInt64Param("@PairID");
 				command.AddInt64Param("@DirectoryID");
 				command.AddStringParam("@Name", 255);
@@ -1288,7 +1289,7 @@ namespace WDManifest
 			}
 
 
-			public bool GetDone(long pairID, long directoryID, string name, out ulong size, out uint modified)
+			public bool GetDone(long pairID, long directoryID, string name, ref ulong size, ref uint modified)
 			{
 				var result = false;
 				size = 0UL;
@@ -1447,6 +1448,7 @@ namespace WDManifest
 							LastWriteTime = (uint)reader.GetInt32(7),
 							IsDirectory = reader.GetBoolean(8),
 							ErrorID = reader.GetInt64(9),
+							ConflictID = reader.GetInt64(18),
 							ConflictType = (ConflictTypes)reader.GetInt32(10),
 							ResolutionType = (ResolutionTypes)reader.GetInt32(11),
 							TempName = reader.IsDBNull(12) ? null : reader.GetString(12),
@@ -1483,6 +1485,7 @@ namespace WDManifest
 							LastWriteTime = (uint)reader.GetInt32(7),
 							IsDirectory = reader.GetBoolean(8),
 							ErrorID = reader.GetInt64(9),
+							ConflictID = reader.GetInt64(18),
 							ConflictType = (ConflictTypes)reader.GetInt32(10),
 							ResolutionType = (ResolutionTypes)reader.GetInt32(11),
 							TempName = reader.IsDBNull(12) ? null : reader.GetString(12),

@@ -6,8 +6,11 @@ namespace WDManifest
     public enum HostTypes
     {
         Local,
-        PortForwarding,
-        Relay,
-        Other
+        RemotePortForwarding,
+        RemoteRelay,
+        Unknown,
+        LAN,
+        WAN,
+        PublicInternet
     }
 }

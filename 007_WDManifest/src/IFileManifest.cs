@@ -36,7 +36,7 @@ namespace WDManifest
         /// </summary>
         /// <param name="pairID"></param>
         /// <returns></returns>
-        bool GetPair(long pairID, out string left, out string right);
+        bool GetPair(long pairID, ref string left, ref string right);
 
         /// <summary>
         /// Get all the pairs.
@@ -117,7 +117,7 @@ namespace WDManifest
         /// </summary>
         /// <param name="path">Windows specific forward slash delimited path.</param>
         /// <param name="cursor">Remote folder cursor, or null if the pair does not exist.</param>
-        Boolean GetCursor(String path, out String cursor, out String filesHash, out String foldersHash);
+        Boolean GetCursor(String path, ref String cursor, ref String filesHash, ref String foldersHash);
 
         /// <summary>
         /// Get the directory ID that matches the given tokens
@@ -144,7 +144,7 @@ namespace WDManifest
         /// <param name="size">On return if the DONE entry was found, the stored size. Undefined otherwise</param>
         /// <param name="modified">On return if the DONE entry was found, the stored last modified time. Undefined otherwise</param>
         /// <returns>True if a DONE entry was found, otherwise false.</returns>
-        Boolean GetDone(Int64 pairID, Int64 directoryID, String name, out UInt64 size, out UInt32 modified);
+        Boolean GetDone(Int64 pairID, Int64 directoryID, String name, ref UInt64 size, ref UInt32 modified);
         /// <summary>
         /// Records a DONE entry for the item with its size and modified time. Use -1 as the
         /// directory ID for root-level items.

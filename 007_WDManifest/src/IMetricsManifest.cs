@@ -6,8 +6,9 @@ namespace WDManifest
     /// <summary>
     /// Local counters for usage events that wait to be sent. Ec, Ea and El together identify an
     /// event.
+    /// Extends IDisposable, so callers own the instance and should dispose it when done.
     /// </summary>
-    public interface IMetricsManifest : IManifest
+    public interface IMetricsManifest : IManifest, IDisposable
     {
         /// <summary>
         /// Insert a "save" metrics event.   If event already exists, the count is incremented by 1.
@@ -20,6 +21,8 @@ namespace WDManifest
 
         /// <summary>
         /// Set the metrics event with a count match of ec, ea, el
+        /// The count is addressed by the category, action and label triple, the same three values
+        /// SaveMetricsEvent takes.
         /// </summary>
         /// <param name="ec"></param>
         /// <param name="ea"></param>
@@ -68,6 +71,7 @@ namespace WDManifest
 
         /// <summary>
         /// Delete the processed and transmitted MetricsInfo.
+        /// Removes one record by its numeric id rather than by the triple.
         /// </summary>
         /// <param name="id">MetricsInfo ID</param>
         void DeleteMetricsInfo(Int64 id);

@@ -5,27 +5,39 @@ namespace WDManifest
 {
     public enum ResolutionTypes
     {
-        none,
+        NoRename,
         deleteOld,
         useLeft,
         useRight,
-        useNewer,
+        RenameSource,
         keepOlder,
-        renameKeepOld,
-        renameDeleteOld
+        RenameDest,
+        RenameLeftDelete
     }
 
+    /// <summary>
+    /// None (0) is no operation; the queue never picks it. The sync engine names an operation by the
+    /// side whose change it carries (DeleteLeftItem), the conflict resolver by its direction
+    /// (DeleteLeftToRight): both names are one value. CreateInCloud and UpdateInCloud, which the
+    /// analytics count, are the upload from the local left to the remote right.
+    /// </summary>
     public enum ToDoOps
     {
-        noop,
-        copyLeftToRight,
-        copyRightToLeft,
-        deleteLeft,
-        deleteRight,
-        deleteOldLeft,
-        deleteOldRight,
-        renameLeft,
-        renameRight
+        None,
+        CopyLeftToRight,
+        CopyRightToLeft,
+        DeleteLeftItem,
+        DeleteRightItem,
+        WarnLeftToRightOnDestinationDeleted,
+        WarnRightToLeftOnDestinationDeleted,
+        RenameLeftItem,
+        RenameRightItem,
+        DeleteLeftToRight = DeleteLeftItem,
+        DeleteRightToLeft = DeleteRightItem,
+        RenameLeftToRight = RenameLeftItem,
+        RenameRightToLeft = RenameRightItem,
+        CreateInCloud = CopyLeftToRight,
+        UpdateInCloud = CopyLeftToRight
     }
 
     public interface IToDoItem

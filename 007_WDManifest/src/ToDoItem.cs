@@ -135,10 +135,10 @@
         // Interlocked.Increment keeps IDs unique when file system events arrive on several threads
         // at once; a plain ++ could hand two items the same RecordID.
         RecordID = Interlocked.Increment(ref priority0RecordID);
-        // noop marks that no resolution has been chosen yet; HostType and Recorded start from the
+        // None marks that no resolution has been chosen yet; HostType and Recorded start from the
         // same defaults in every constructor.
-        ResolutionOp = ToDoOps.noop;
-        HostType = HostTypes.Other;
+        ResolutionOp = ToDoOps.None;
+        HostType = HostTypes.Unknown;
         Recorded = false;
         // MinValue stands for "not pending".
         PendingSince = System.DateTime.MinValue;
@@ -155,8 +155,8 @@
         this.Op = Op;
         this.IsDirectory = IsDirectory;
         this.Name = Name;
-        ResolutionOp = ToDoOps.noop;
-        HostType = HostTypes.Other;
+        ResolutionOp = ToDoOps.None;
+        HostType = HostTypes.Unknown;
         Recorded = false;
         // (on the client) when the list is built from an initial scan, priority items from the file system scan goes
         // at the end of the list
@@ -164,7 +164,7 @@
         // A delete overrides the scanned/live choice, so deletions always sort after both kinds of
         // change. Directory deletes (priority2, 50 years back) sort ahead of file deletes
         // (priority3, 100 years back).
-        if (this.Op == ToDoOps.deleteLeft || this.Op == ToDoOps.deleteRight) {
+        if (this.Op == ToDoOps.DeleteLeftItem || this.Op == ToDoOps.DeleteRightItem) {
           if (this.IsDirectory) {
             RecordID = Interlocked.Increment(ref priority2RecordID); // it's a directory
           } else {
