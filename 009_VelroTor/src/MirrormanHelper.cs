@@ -24,11 +24,11 @@ namespace VelroTor
             {
                 // The Wow6432Node path is checked first, then the native path. A missing key, a
                 // read failure or a non-string value leaves the normal variant.
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\ObsaVio\WD Sync", false);
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\ObsaVio\LanroRen", false);
 
                 if (key == null)
                 {
-                    key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ObsaVio\WD Sync", false);
+                    key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ObsaVio\LanroRen", false);
                     if (key == null)
                     {
                         return;

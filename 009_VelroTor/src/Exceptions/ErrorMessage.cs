@@ -10,8 +10,6 @@ namespace VelroTor.Exceptions
     
     using WDUtilities;
 
-    using VelroTor.DMA;
-    using VelroTor.Path;
 
 
     /// <summary>

@@ -14,18 +14,21 @@ using System.Security.Cryptography;
 using WDTransport.Factories;
 using WDTransport.Helpers;
 using WDTransport.Functions;
-using WDTransport.MyCloud;
 using WDOrionAPI;
 using WDOrionAPI.Concrete;
 using WDOrionAPI.Serializable;
 using WDUtilities;
-using ExceptionVAL;
 using System.ServiceModel.Description;
 using VelroTorDataContracts.DeviceInfo;
 using VelroTor.SyncOps.Sync;
 using System.Reflection;
 using WDManifest;
 using VelroTorDataContracts.SyncInfo;
+using User = VelroTorDataContracts.DeviceInfo.User;
+using Share = VelroTorDataContracts.DeviceInfo.Share;
+using ShareAccess = VelroTorDataContracts.DeviceInfo.ShareAccess;
+using DeviceUserInfo = VelroTorDataContracts.DeviceInfo.DeviceUserInfo;
+using IItem = WDTransport.Functions.IItem;
 
 namespace VelroTor.SyncService
 {
@@ -114,7 +117,7 @@ namespace VelroTor.SyncService
         {
             try
             {
-                if (null == device)
+                if (null == device.User)
                 {
                     using (Orion orion = Orion.CreateInstanceById(device.Type.LocalDiscoverType, device.Url, null, null, 300 * 1000))
                     {
@@ -403,7 +406,7 @@ namespace VelroTor.SyncService
         {
             // Base paths are already relative to the device, so they are returned without history
             // prefixes or separator rewriting.
-            if (type == DirType.Base)  // relative path 
+            if (type == DirType.Main)  // relative path 
             {
                 return path;
             }
@@ -499,7 +502,7 @@ namespace VelroTor.SyncService
         }
 
         [STAOperationBehavior]
-        public VelroTorDirListing GetDirListing(VelroTorDevice device, string path, DirType type = DirType.Base)
+        public VelroTorDirListing GetDirListing(VelroTorDevice device, string path, DirType type = DirType.Main)
         {
             // Both lists are created up front, so callers receive empty lists rather than null
             // when the session or folder lookup fails.
@@ -1125,6 +1128,7 @@ namespace VelroTor.SyncService
             try
             {
                 SyncDevice syncDevice = GetSyncDevice(device);
+                syncPairs = null == syncDevice ? syncPairs : syncDevice.SyncPairs;
             }
             catch (Exception ex)
             {
@@ -1166,9 +1170,9 @@ namespace VelroTor.SyncService
                 Common.HandleException(source, ex, null);
             }
         }
-        [STAOperationBehavior]
         public bool IsPaused
         {
+            [STAOperationBehavior]
             get
             {
                 bool paused = false;

@@ -7,14 +7,8 @@ using WDManifest;
 using WDOrionAPI;
 using WDOrionAPI.Common;
 using WDTransport.Factories;
-using WDTransport.Storage;
-using WDUtilities.Common;
-using WDTransport.Common;
 using WDTransport.Functions;
-using WDTransport.PathFunctions;
-using WDTransport.Orion.Providers;
 using WDLog;
-using WDTransport.Orion;
 
 
 namespace VelroTor.SyncOps.Sync

@@ -6,15 +6,11 @@ using System.Threading;
 using WDManifest;
 
 using WDOrionAPI.Common;
-using WDOrionAPI.Orion;
 using WDOrionAPI.OrionSDK;
 
 using WDTransport.Factories;
 using WDTransport.Functions;
-using WDTransport.PathFunctions;
-using WDTransport.Storage;
 
-using WDUtilities.Common;
 using WDOrionAPI;
 
 namespace VelroTor.SyncOps.Sync

@@ -11,12 +11,9 @@ using WDLog;
 
 using WDManifest;
 
-using WDTransport.Common;
 using WDTransport.Factories;
 using WDTransport.Functions;
-using WDTransport.PathFunctions;
 
-using WDUtilities.Common;
 
 namespace VelroTor.SyncOps.Sync
 {

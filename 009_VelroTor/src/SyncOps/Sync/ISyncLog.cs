@@ -15,7 +15,7 @@ namespace VelroTor.SyncOps.Sync
         /// <summary>
         /// Debug entries may carry an exception as well as the message.
         /// </summary>
-        void LogDebug(String message, Exception ex, MethodBase method);
+        void LogDebug(String message, Exception ex = null, MethodBase method = null);
     }
 
 }

@@ -19,6 +19,7 @@ using WDTransport;
 using WDTransport.Extensions;
 using WDTransport.Factories;
 using WDTransport.Functions;
+using IStorageInfo = WDTransport.Factories.IStorageInfo;
 
 namespace VelroTor.SyncOps.Sync
 {
