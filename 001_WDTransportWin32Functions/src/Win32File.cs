@@ -119,7 +119,7 @@ namespace WDTransportWin32.Functions
             // HRESULT exception.
             if (!WinApi.DeleteFile(FullName))
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
         }
 
@@ -164,7 +164,7 @@ namespace WDTransportWin32.Functions
             // the call return only after that copy is flushed.
             if (!WinApi.MoveFileEx(this.FullName, destPath, (WinApi.MoveFileFlags.MOVEFILE_COPY_ALLOWED | WinApi.MoveFileFlags.MOVEFILE_REPLACE_EXISTING | WinApi.MoveFileFlags.MOVEFILE_WRITE_THROUGH)))
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
         }
 

@@ -114,7 +114,7 @@ namespace WDTransportWin32.Functions
             // factories holds a valid handle.
             if (stream.FileHandle.IsInvalid)
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
 
             return stream;
@@ -141,7 +141,7 @@ namespace WDTransportWin32.Functions
             // and does not throw.
             if (!WinApi.ReadFile(this.FileHandle, array, count, out bytesRead, IntPtr.Zero))
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
 
             return bytesRead;
@@ -164,7 +164,7 @@ namespace WDTransportWin32.Functions
             int bytesWritten = 0;
             if (!WinApi.WriteFile(this.FileHandle, array, count, out bytesWritten, IntPtr.Zero))
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
 
             // The last write time is set after each write that carries a value, through the owning

@@ -39,7 +39,7 @@ namespace WDTransportWin32.Functions
             // Any file or folder that could not be removed above makes this call throw.
             if (!WinApi.RemoveDirectory(this.FullName))
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
         }
 
@@ -71,7 +71,7 @@ namespace WDTransportWin32.Functions
             // whole folders.
             if (!WinApi.MoveFileEx(this.FullName, this.PathHelper.GetAbsolutePath(path), (WinApi.MoveFileFlags.MOVEFILE_COPY_ALLOWED | WinApi.MoveFileFlags.MOVEFILE_REPLACE_EXISTING | WinApi.MoveFileFlags.MOVEFILE_WRITE_THROUGH)))
             {
-                Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                Marshal.ThrowExceptionForHR(WinApi.GetHRForLastWin32Error());
             }
         }
 

@@ -4,7 +4,6 @@ namespace WDTransportWin32.Functions
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.IO;
-    using System.Reflection;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Threading;
@@ -15,8 +14,8 @@ namespace WDTransportWin32.Functions
     /// <summary>
     /// The kernel32 file functions the transport calls, done in managed code over System.IO so that
     /// they run on any platform. Each keeps the kernel32 contract: it returns false (or an invalid
-    /// handle) on failure and sets the last Win32 error, which the callers read through
-    /// <see cref="Marshal.GetHRForLastWin32Error"/>. A handle from <see cref="CreateFile"/> is the
+    /// handle) on failure and sets the calling thread's last error, which the callers read through
+    /// <see cref="GetHRForLastWin32Error"/>. A handle from <see cref="CreateFile"/> is the
     /// handle of a <see cref="FileStream"/>, with that stream's access: a handle opened for reading
     /// cannot be truncated or written.
     /// </summary>
@@ -73,17 +72,18 @@ namespace WDTransportWin32.Functions
 
         #region Private members
 
-        private static readonly MethodInfo SetLastWin32ErrorMethod = typeof(Marshal).GetMethod("SetLastWin32Error", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+        [ThreadStatic]
+        private static int lastError;
         private static readonly ConditionalWeakTable<SafeFileHandle, FileStream> Files = new ConditionalWeakTable<SafeFileHandle, FileStream>();
         private static readonly ConcurrentDictionary<IntPtr, IEnumerator<FileSystemInfo>> Finds = new ConcurrentDictionary<IntPtr, IEnumerator<FileSystemInfo>>();
         private static long lastFind = 0;
 
         /// <summary>
-        /// Sets the last Win32 error of the calling thread, as kernel32 does.
+        /// Sets the last error of the calling thread, as kernel32 does.
         /// </summary>
         private static void SetLastError(int error)
         {
-            SetLastWin32ErrorMethod.Invoke(null, new object[] { error });
+            lastError = error;
         }
 
         /// <summary>
@@ -130,6 +130,19 @@ namespace WDTransportWin32.Functions
 
         #endregion
 
+        #region Errors
+
+        /// <summary>
+        /// The HRESULT of the calling thread's last error (what Marshal.GetHRForLastWin32Error
+        /// gives after a kernel32 call; Mono does not implement that one).
+        /// </summary>
+        public static int GetHRForLastWin32Error()
+        {
+            return (lastError & unchecked((int)0x80000000)) != 0 ? lastError : (lastError & 0xFFFF) | unchecked((int)0x80070000);
+        }
+
+        #endregion
+
         #region Files
 
         /// <summary>
@@ -143,9 +156,11 @@ namespace WDTransportWin32.Functions
                 FileOptions options = (flagsAndAttributes & FileAttributes.SequentialScan) != 0 ? FileOptions.SequentialScan : FileOptions.None;
                 System.IO.FileAccess fileAccess = access == FileAccess.Read ? System.IO.FileAccess.Read : System.IO.FileAccess.ReadWrite;
                 FileStream stream = new FileStream(fileName, creationDisposition, fileAccess, share, 4096, options);
-                SafeFileHandle handle = stream.SafeFileHandle;
-                // The handle owns the file from here on and closes it once; the stream object is
-                // never finalized.
+                // The returned handle owns the file from here on and closes it once, when the
+                // caller closes it; neither the stream nor its own handle object is finalized.
+                SafeFileHandle inner = stream.SafeFileHandle;
+                SafeFileHandle handle = new SafeFileHandle(inner.DangerousGetHandle(), true);
+                GC.SuppressFinalize(inner);
                 GC.SuppressFinalize(stream);
                 Files.Add(handle, stream);
                 return handle;
