@@ -3,8 +3,6 @@ using System.Linq;
 using WDTransport;
 using WDTransport.Functions;
 using WDManifest;
-using WDTransport.WebDAV;
-using WDTransport.SMB;
 using WDUtilities;
 
 namespace VelroTor.SyncOps.Sync
@@ -215,7 +213,7 @@ namespace VelroTor.SyncOps.Sync
             if (result.ConflictType != ConflictTypes.None)
             {
                 // On conflict the delete becomes the copy op passed in, for example
-                // DeleteLeftToRight becomes CopyLeftToRight. This restores the file instead of
+                // DeleteRightToLeft becomes CopyLeftToRight. This restores the file instead of
                 // deleting it. With no conflict, Op keeps the delete.
                 result.Op = op;
             }
@@ -323,7 +321,7 @@ namespace VelroTor.SyncOps.Sync
                     source.FriendlyPath, dest.FriendlyPath, result.Op.ToString()));
                 switch (result.Op)
                 {
-                    case ToDoOps.RenameLeftToRight:
+                    case ToDoOps.RenameRightToLeft:
                         // The pending rename becomes a copy toward the source side before
                         // CheckCopy runs. ConflictType is cleared so that CheckCopy's own
                         // recorded-history test decides whether the copy really conflicts.
@@ -337,7 +335,7 @@ namespace VelroTor.SyncOps.Sync
                         // the wrong side or copy over the newer file.
                         result = CheckCopy(source, dest, ToDoOps.CopyRightToLeft, ToDoOps.CopyLeftToRight, ToDoOps.RenameLeftToRight, ToDoOps.RenameRightToLeft, result);
                         break;
-                    case ToDoOps.RenameRightToLeft:
+                    case ToDoOps.RenameLeftToRight:
                         result.Op = ToDoOps.CopyLeftToRight;
                         result.ConflictType = ConflictTypes.None;
                         result = CheckCopy(source, dest, ToDoOps.CopyLeftToRight, ToDoOps.CopyRightToLeft, ToDoOps.RenameRightToLeft, ToDoOps.RenameLeftToRight, result);
@@ -365,18 +363,18 @@ namespace VelroTor.SyncOps.Sync
                 case ToDoOps.CopyRightToLeft:
                     resolutionInfo.NewToDoItem = CheckCopy(rightFile, leftFile, ToDoOps.CopyRightToLeft, ToDoOps.CopyLeftToRight, ToDoOps.RenameLeftToRight, ToDoOps.RenameRightToLeft, item);
                     break;
-                case ToDoOps.DeleteLeftToRight:
+                case ToDoOps.DeleteRightToLeft:
                     // The delete check takes the side being deleted from first. The fallback op
                     // copies toward the side that would have lost the file.
                     resolutionInfo.NewToDoItem = CheckDelete(leftFile, rightFile, ToDoOps.CopyLeftToRight, item);
                     break;
-                case ToDoOps.DeleteRightToLeft:
+                case ToDoOps.DeleteLeftToRight:
                     resolutionInfo.NewToDoItem = CheckDelete(rightFile, leftFile, ToDoOps.CopyRightToLeft, item);
                     break;
-                case ToDoOps.RenameLeftToRight:
+                case ToDoOps.RenameRightToLeft:
                     resolutionInfo.NewToDoItem = CheckRename(leftFile, rightFile, item);
                     break;
-                case ToDoOps.RenameRightToLeft:
+                case ToDoOps.RenameLeftToRight:
                     resolutionInfo.NewToDoItem = CheckRename(rightFile, leftFile, item);
                     break;
                 default:

@@ -2,8 +2,6 @@ using System;
 
 using WDTransport.Functions;
 using WDManifest;
-using WDTransport.PathFunctions;
-using WDTransport.Common;
 
 namespace VelroTor.SyncOps.Sync
 {

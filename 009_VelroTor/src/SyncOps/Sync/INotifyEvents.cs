@@ -1,6 +1,5 @@
 using System;
 
-using WDTransport.AccessFunctions;
 
 namespace VelroTor.SyncOps.Sync
 {
@@ -56,5 +55,9 @@ namespace VelroTor.SyncOps.Sync
         /// max is the length limit that the name went over.
         /// </summary>
         void RaiseNameToLongEvent(String mailboxid, String name, Int32 max);
+        /// <summary>
+        /// A file changed on both sides; conflictFile is the name the other version is kept under.
+        /// </summary>
+        void RaiseFileConflictEvent(String mailboxid, String name, String file, String conflictFile);
     }
 }
