@@ -7,6 +7,7 @@ namespace VelroTor.SyncOps
     using System.Linq;
     using System.Reflection;
     using System.Security;
+    using System.Text.RegularExpressions;
     using System.Threading;
 
     using VelroTor.DeviceInfo;
@@ -15,6 +16,8 @@ namespace VelroTor.SyncOps
 
     using VelroTorDataContracts.DeviceInfo;
     using VelroTorDataContracts.SyncInfo;
+
+    using WDManifest;
 
     using WDOrionAPI;
 
@@ -35,9 +38,9 @@ namespace VelroTor.SyncOps
 
         /// <summary>
         /// The name filter of a file's saved versions, between its name and its extension: the
-        /// versions of "report.docx" in .WDSyncHistory are named "report (&lt;stamp&gt;).docx".
+        /// versions of "report.docx" in .WDSyncHistory are named "report-2024-01-31_12-00-00-000.docx".
         /// </summary>
-        public const string VersionPattern = " (*)";
+        public const string VersionPattern = "-????-??-??_??-??-??-???";
         #endregion
 
         #region private vars
@@ -442,7 +445,21 @@ namespace VelroTor.SyncOps
             sync.SyncDevice = device;
             sync.ConfigPath = VelroTorUserConfiguration.ConfigPath;
             sync.TokenSource = new CancellationTokenSource();
-            sync.NotifyEvents = new NotifyEvents();
+            NotifyEvents notifyEvents = new NotifyEvents();
+            sync.NotifyEvents = notifyEvents;
+            FileManifest manifest = new FileManifest(Path.Combine(VelroTorUserConfiguration.ConfigPath, Regex.Replace(device.ID, @"\W|_", "") + ".db"));
+            sync.JournalCache = manifest;
+            Propagate propagate = new Propagate() { Manifest = manifest, FriendlyName = device.Name, NotifyEvents = notifyEvents, SyncLog = sync };
+            sync.Propagate = propagate;
+            sync.TransferAgent = new TransferAgent()
+            {
+                ID = device.ID,
+                FriendlyName = device.Name,
+                NotifyEvents = notifyEvents,
+                Propagate = propagate,
+                SyncLog = sync,
+                ConflictResolver = new ConflictResolver() { ID = device.ID, Manifest = manifest, Propagate = propagate, NotifyEvents = notifyEvents, SyncLog = sync }
+            };
             return sync;
         }
 
