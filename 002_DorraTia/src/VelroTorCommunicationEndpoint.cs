@@ -9,6 +9,12 @@ namespace DorraTia
 
     public class VelroTorCommunicationEndpoint : VelroTorClient, IDisposable
     {
+        /// <summary>
+        /// How long a close waits for the service. Mono's duplex channels wait out the whole time
+        /// (a minute by default) for a message after the session ends, then abort.
+        /// </summary>
+        internal static readonly TimeSpan CloseTimeout = TimeSpan.FromSeconds(1);
+
         public static VelroTorCommunicationEndpoint GetInstance(IVelroTorCallback callback)
         {
             Uri endpoint = ServiceEndpoint.GetAddress("velrotorservice");
@@ -33,7 +39,7 @@ namespace DorraTia
                     // Close can also fail on a channel that faults while closing, which falls to
                     // Abort below.
                     if (State != CommunicationState.Faulted)
-                        Close();
+                        ((ICommunicationObject)this).Close(CloseTimeout);
                     else
                         Abort();
                 }

@@ -193,7 +193,7 @@ namespace DorraTia
                         // that throws falls back to Abort as well.
                         if (this.NotificationChannel.State != System.ServiceModel.CommunicationState.Faulted)
                         {
-                            this.NotificationChannel.Close();
+                            this.NotificationChannel.Close(VelroTorCommunicationEndpoint.CloseTimeout);
                         }
                         else
                         {
@@ -461,7 +461,7 @@ namespace DorraTia
                             {
                                 this.SyncEventsClient.Unsubscribe(new UnsubscribeRequest());
                             }
-                            this.SyncEventsChannel.Close();
+                            this.SyncEventsChannel.Close(VelroTorCommunicationEndpoint.CloseTimeout);
                         }
                         else
                         {
