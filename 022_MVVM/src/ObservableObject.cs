@@ -51,7 +51,7 @@ namespace MVVM
             }
             else
             {
-                dispatcher.BeginInvoke(new Action(() => this.NotifyPropertyChanged(property)));
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => this.NotifyPropertyChanged(property)));
             }
         }
         #endregion
