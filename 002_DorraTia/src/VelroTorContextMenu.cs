@@ -639,7 +639,7 @@ namespace DorraTia
                 if (this.openCommand == null)
                 {
                     this.openCommand = new RelayCommand<string>((param) =>
-                      ObservableObject.Dispatcher.BeginInvoke(new Action(() =>
+                      ObservableObject.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                       {
                           try
                           {
@@ -714,7 +714,7 @@ namespace DorraTia
                 {
                     this.configureDeviceCommand = new RelayCommand<string>((param) =>
                        {
-                           ObservableObject.Dispatcher.BeginInvoke(new Action(() =>
+                           ObservableObject.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                            {
                                this.OnConfigure();
                            }));
@@ -813,7 +813,7 @@ namespace DorraTia
                 {
                     this.settingsCommand = new RelayCommand((param) =>
                        {
-                           ObservableObject.Dispatcher.BeginInvoke(new Action(() => 
+                           ObservableObject.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => 
                            {
                                this.OnChangeSettings();
                            }));
@@ -833,7 +833,7 @@ namespace DorraTia
                 {
                     this.statusViewerCommand = new RelayCommand((param) =>
                         {
-                            ObservableObject.Dispatcher.BeginInvoke(new Action(() =>
+                            ObservableObject.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                             {
                                 this.OnStatusViewer();
                             }));
