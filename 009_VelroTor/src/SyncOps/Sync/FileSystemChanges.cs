@@ -369,7 +369,7 @@ namespace VelroTor.SyncOps.Sync
                 Propagate.ItemDelete(root, rootRef);
                 return;
             }
-            List<string> journalTokens = new List<string>() { string.Format("{0}{1}{2}", watch.PairID, CopyOp, Path.DirectorySeparatorChar) };
+            List<string> journalTokens = new List<string>() { string.Format("{0}-{1}{2}", watch.PairID, (int)CopyOp, Path.DirectorySeparatorChar) };
             ScanFolder(watch, watch.From, journalTokens, journalTokens, new List<string>(), compare, token);
         }
 

@@ -35,7 +35,7 @@ namespace VelroTor.SyncOps.Sync
         public Propagate()
         {
             ItemsAvailable = new AutoResetEvent(false);
-            WantItemsAvailable = new ManualResetEvent(true);
+            WantItemsAvailable = new ManualResetEvent(false);
             DeleteThreshold = TimeSpan.FromMinutes(1);
         }
 

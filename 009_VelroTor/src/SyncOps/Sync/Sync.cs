@@ -134,7 +134,7 @@ namespace VelroTor.SyncOps.Sync
             // The named mutex allows only one sync thread per ID; another caller whose mutex is
             // not new returns without doing anything. The mutex stays held until the token is
             // cancelled and cleanup has run.
-            using (new Mutex(true, mutexName, out createdNew))
+            using (new NamedMutex(mutexName, out createdNew))
             {
                 if (createdNew)
                 {
@@ -631,7 +631,7 @@ namespace VelroTor.SyncOps.Sync
                 // for the same pair, while one is running, is skipped rather than queued.
                 string mutexName = string.Format("PropagateChanges{0}{1}", Regex.Replace(info.SyncPair.Item1, @"\W|_", ""), Regex.Replace(info.SyncPair.Item2, @"\W|_", ""));
                 bool createdNew;
-                using (new Mutex(true, mutexName, out createdNew))
+                using (new NamedMutex(mutexName, out createdNew))
                 {
                     if (createdNew)
                     {
@@ -705,7 +705,7 @@ namespace VelroTor.SyncOps.Sync
                 // overlaps itself.
                 string mutexName = string.Format("OnPropagateChanges{0}", Regex.Replace(info.UUID, @"\W|_", ""));
                 bool createdNew;
-                using (new Mutex(true, mutexName, out createdNew))
+                using (new NamedMutex(mutexName, out createdNew))
                 {
                     if (createdNew)
                     {
@@ -830,7 +830,7 @@ namespace VelroTor.SyncOps.Sync
             bool hasSentBusyMessage = false;
             string mutexName = string.Format("BeginTransfer{0}", Regex.Replace(ID, @"\W|_", ""));
             bool createdNew;
-            using (new Mutex(true, mutexName, out createdNew))
+            using (new NamedMutex(mutexName, out createdNew))
             {
                 if (createdNew)
                 {
