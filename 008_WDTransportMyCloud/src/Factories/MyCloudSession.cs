@@ -867,7 +867,7 @@ namespace WDTransportMyCloud.Factories
 						{
 							setLanUrl(lan);
 							setSecureLanUrl(lanSecure);
-							setWanUrl(wanSecure);
+							setWanUrl(wan);
 							setSecureWanUrl(wanSecure);
 							setConnection(ConnectionType);
 							urlChange();
