@@ -516,13 +516,22 @@ namespace NasStandIn
 
         #region Files and folders
 
-        /// <summary> The local path of a device path "/Share/a/b" that the caller may reach (write: needs RW). </summary>
+        /// <summary> The local path of a device path "/Share/a/b" that the caller may reach (write: needs RW); "/" is the shares folder. </summary>
         private string Resolve(Caller caller, string path, bool write)
         {
             var segments = (path ?? string.Empty).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
-            if (segments.Length == 0 || segments.Any(s => s == "." || s == ".."))
+            if (segments.Any(s => s == "." || s == ".."))
             {
                 throw new HttpError(HttpStatusCode.BadRequest, "Bad path " + path);
+            }
+            if (segments.Length == 0)
+            {
+                // "/": the device root, whose folders are the shares; it cannot be changed.
+                if (write)
+                {
+                    throw new HttpError(HttpStatusCode.Forbidden, "The device root cannot be changed.");
+                }
+                return SharesRoot;
             }
             var share = State.FindShare(segments[0]);
             if (share == null)
