@@ -90,6 +90,10 @@ namespace VelroTor
         private static ServiceHost OpenHost(Type serviceType, Type contract, string serviceName)
         {
             ServiceHost host = new ServiceHost(serviceType);
+            if (!ServiceEndpoint.UseNamedPipes)
+            {
+                host.Description.Behaviors.Add(new FaultReplyBehavior());
+            }
             host.AddServiceEndpoint(contract, ServiceEndpoint.CreateBinding(), ServiceEndpoint.GetAddress(serviceName));
             host.Open();
             return host;
