@@ -39,6 +39,11 @@ namespace VelroTor.SyncOps.Sync
         /// </summary>
         private ISession RightSession;
 
+        /// <summary>
+        /// The local (left) item being transferred, which the file events name.
+        /// </summary>
+        private IItem LeftItem;
+
         #endregion
 
         #region Properties
@@ -93,6 +98,7 @@ namespace VelroTor.SyncOps.Sync
         public void Transfer(IFile leftFile, IFile rightFile, IToDoItem item)
         {
             RightSession = rightFile.Session;
+            LeftItem = leftFile;
             ResolutionInfo resolution = ConflictResolver.CheckForConflict(leftFile, rightFile, item);
             item = resolution.NewToDoItem;
             if (item.ConflictType != ConflictTypes.None)
@@ -128,6 +134,7 @@ namespace VelroTor.SyncOps.Sync
         public void Transfer(IFolder leftFolder, IFolder rightFolder, IToDoItem item)
         {
             RightSession = rightFolder.Session;
+            LeftItem = leftFolder;
             switch (item.Op)
             {
                 case ToDoOps.DeleteLeftItem:
@@ -195,7 +202,7 @@ namespace VelroTor.SyncOps.Sync
             to.LastWriteTimeUTC = from.LastWriteTimeUTC;
             item.Size = from.Size;
             item.LastWriteTime = new PosixDateTime(from.LastWriteTimeUTC);
-            NotifyEvents.RaiseFileCopiedEvent(ID, FriendlyName, to.Name, to.FullName);
+            NotifyEvents.RaiseFileCopiedEvent(ID, FriendlyName, to.Name, LeftItem.FullName);
         }
 
         private void Delete(IItem item, IToDoItem toDo)
@@ -239,7 +246,7 @@ namespace VelroTor.SyncOps.Sync
                 KeepVersion(item, toDo, ChangedFolderName);
             }
             old.Move(item.TransportPath, false);
-            NotifyEvents.RaiseFileRenamedEvent(ID, FriendlyName, toDo.OldName, item.Name, item.FullName);
+            NotifyEvents.RaiseFileRenamedEvent(ID, FriendlyName, toDo.OldName, item.Name, LeftItem.FullName);
         }
 
         /// <summary>
