@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
+using WDLocale;
 
 namespace WDUtilities
 {
@@ -20,6 +21,9 @@ namespace WDUtilities
         {
             [EnumMember(Value = "Unknown")]
             ERROR_LANROREN_CATCHALLERROR = -1,
+            /// <summary> No code given: FromException finds it from the exception. </summary>
+            [EnumMember(Value = "Undefined")]
+            DNTC_UNDEFINED = 0,
             [EnumMember(Value = "ConnectionError")]
             ERROR_LANROREN_NAS_SYNC_ERROR = 1,
             [EnumMember(Value = "DiskFull")]
@@ -87,6 +91,26 @@ namespace WDUtilities
                 }
             }
             return ErrorCode.ERROR_LANROREN_CATCHALLERROR;
+        }
+
+        /// <summary>
+        /// The message to show the user for an error: the text of its code in the VelroTor string
+        /// table of the culture, else the exception's own message. DNTC_UNDEFINED takes the code
+        /// from the exception.
+        /// </summary>
+        /// <param name="ex">The exception</param>
+        /// <param name="errorCode">The error's code, e.g. a VelroTorFault's</param>
+        /// <param name="cultureName">The user's culture, e.g. "en-US"</param>
+        /// <returns>The message</returns>
+        public static string FromException(Exception ex, ErrorCode errorCode, string cultureName)
+        {
+            if (ErrorCode.DNTC_UNDEFINED == errorCode)
+            {
+                errorCode = GetErrorCode(ex);
+            }
+            string key = errorCode.ToString();
+            string message = LocaleMgr.Instance.LookupString(key, cultureName, "VelroTor");
+            return (key == message) ? ex.Message : message;
         }
         #endregion
     }

@@ -10,6 +10,12 @@ namespace VelroTor.Tests.DevicePlugins
         {
             public string VendorID { get; set; }
             public string ProductID { get; set; }
+            public string DeviceUniqueID { get; set; }
+            public string DeviceName { get; set; }
+            public string FriendlyName { get; set; }
+            public string SerialNumber { get; set; }
+            public string ModelNumber { get; set; }
+            public ulong Capacity { get; set; }
         }
 
         static PluginManagerTests()
