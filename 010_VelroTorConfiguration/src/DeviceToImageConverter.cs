@@ -9,7 +9,6 @@ namespace VelroTorConfiguration
     using WDUtilities;
     using ObsaVio.DevicePlugin;
     using DataContracts = VelroTorDataContracts.DeviceInfo;
-    using ViewModels = VelroTorConfiguration.ViewModels;
 
     /// <summary>
     /// Converts a device to the Uri of its image.
@@ -73,8 +72,8 @@ namespace VelroTorConfiguration
                 {
                     // Two IDs share one image pair. In every case Selected and Over use the
                     // highlighted image; Normal uses the plain one.
-                    case "URN:SCHEMAS-DALMEVIA-COM:DEVICE:WDNAS-DEV_0064:1":
-                    case "URN:SCHEMAS-DALMEVIA-COM:DEVICE:WDNAS-DEV_0096:1":
+                    case "URN:SCHEMAS-WD-COM:DEVICE:WDNAS-DEV_0064:1":
+                    case "URN:SCHEMAS-WD-COM:DEVICE:WDNAS-DEV_0096:1":
                         switch (state)
                         {
                             case DeviceImageState.Selected:
@@ -87,7 +86,7 @@ namespace VelroTorConfiguration
                                 break;
                         }
                         break;   
-                    case "URN:SCHEMAS-DALMEVIA-COM:DEVICE:WDNAS-DEV_0094:1":
+                    case "URN:SCHEMAS-WD-COM:DEVICE:WDNAS-DEV_0094:1":
                         switch (state)
                         {
                             case DeviceImageState.Selected:
@@ -101,7 +100,7 @@ namespace VelroTorConfiguration
                         }
                         break;
 
-                    case "URN:SCHEMAS-DALMEVIA-COM:DEVICE:WDNAS-DEV_0092:1":
+                    case "URN:SCHEMAS-WD-COM:DEVICE:WDNAS-DEV_0092:1":
                         switch (state)
                         {
                             case DeviceImageState.Selected:
@@ -115,7 +114,7 @@ namespace VelroTorConfiguration
                         }
                         break;
 
-                    case "URN:SCHEMAS-DALMEVIA-COM:DEVICE:WDNAS-DEV_0083:1":
+                    case "URN:SCHEMAS-WD-COM:DEVICE:WDNAS-DEV_0083:1":
                         switch (state)
                         {
                             case DeviceImageState.Selected:

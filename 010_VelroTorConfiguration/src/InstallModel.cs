@@ -1243,7 +1243,7 @@ namespace VelroTorConfiguration
                         }
                         else if (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full != this.Command.Display)
                         {
-                            this.VelroTorBA.Dispatcher.Invoke(() =>
+                            VelroTorBA.Dispatcher.Invoke(() =>
                             {
                                 this.Plan(this.Command.Action);
                             });
@@ -1272,7 +1272,7 @@ namespace VelroTorConfiguration
                         // An installed bundle without the full UI plans the requested action at
                         // once.
                         this.State = InstallationState.DetectedPresent;
-                        this.VelroTorBA.Dispatcher.Invoke(() =>
+                        VelroTorBA.Dispatcher.Invoke(() =>
                         {
                             this.Plan(this.Command.Action);
                         });
@@ -1299,7 +1299,7 @@ namespace VelroTorConfiguration
 
                 if (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full == this.Command.Display)
                 {
-                    this.VelroTorBA.Dispatcher.Invoke(new Action(() =>
+                    VelroTorBA.Dispatcher.Invoke(new Action(() =>
                     {
                         // Prompt the user to pick a layout directory.
                         Forms::FolderBrowserDialog folderBrowserDlg = new Forms::FolderBrowserDialog()
@@ -1330,7 +1330,7 @@ namespace VelroTorConfiguration
             else
             {
                 this.LayoutDirectory = this.Command.LayoutDirectory;
-                this.VelroTorBA.Dispatcher.Invoke(new Action(() =>
+                VelroTorBA.Dispatcher.Invoke(new Action(() =>
                 {
                     this.Plan(this.Command.Action);
                 }));
@@ -1495,7 +1495,7 @@ namespace VelroTorConfiguration
                                 // The message box must be shown on the UI thread. Invoke blocks
                                 // this engine callback until the user answers, so the result is
                                 // known before the code below runs.
-                                this.VelroTorBA.Dispatcher.Invoke(new Action(() =>
+                                VelroTorBA.Dispatcher.Invoke(new Action(() =>
                                 {
                                     result = MessageBox.Show(this.View, e.ErrorMessage, LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"), msgbox, MessageBoxImage.Stop);
                                 }));
@@ -1565,7 +1565,7 @@ namespace VelroTorConfiguration
             // on it will then not run.
             if (this.Canceled)
             {
-                this.VelroTorBA.Dispatcher.InvokeShutdown();
+                VelroTorBA.Dispatcher.InvokeShutdown();
             }
 
             // Silent or passive runs, reruns when the bundle was already installed, and downgrades
@@ -1582,7 +1582,7 @@ namespace VelroTorConfiguration
                 // here stops the dispatcher.
                 if (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Passive == this.Command.Display)
                 {
-                    this.VelroTorBA.Dispatcher.BeginInvoke(new Action(() =>
+                    VelroTorBA.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         if (null != this.View)
                         {
@@ -1592,7 +1592,7 @@ namespace VelroTorConfiguration
                 }
                 else
                 {
-                    this.VelroTorBA.Dispatcher.InvokeShutdown();
+                    VelroTorBA.Dispatcher.InvokeShutdown();
                 }
             }
             
@@ -1614,7 +1614,7 @@ namespace VelroTorConfiguration
                         
                         this.RebootRequired = true;
 
-                        this.VelroTorBA.Dispatcher.Invoke(new Action(() =>
+                        VelroTorBA.Dispatcher.Invoke(new Action(() =>
                         {
                             this.ShowRebootDialog();
 
@@ -1636,7 +1636,7 @@ namespace VelroTorConfiguration
 
                 if (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full == this.Command.Display)
                 {
-                    this.VelroTorBA.Dispatcher.BeginInvoke(new Action(() =>
+                    VelroTorBA.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // An uninstall, an already-installed rerun or a downgrade has nothing
                         // further to show, so the window closes.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.ServiceModel;
 using WDLog;
 using WDLocale;
@@ -12,13 +13,39 @@ using VelroTorConfiguration.VelroTorService;
 namespace VelroTorConfiguration
 {
     /// <summary>
-    /// Logging bodies are empty here, so these methods only differ in whether and how they show a
+    /// Each writes to the program's log (WDLog); they differ in whether and how they show a
     /// message box.
     /// </summary>
     public static class Log
     {
+        private static WDLog.Logger _logger;
+
+        /// <summary>
+        /// The setup's log, "Setup.log" in the per-user folder AppName\&lt;user&gt;, made on first
+        /// use.
+        /// </summary>
+        public static WDLog.Logger Logger
+        {
+            get
+            {
+                if (null == _logger)
+                {
+                    NameValueCollection nvc = new NameValueCollection()
+                    {
+                        {"AppName", System.IO.Path.Combine(AppName, Environment.UserName)},
+                        {"LogType", "txt"},
+                        {"LogFileName", "Setup.log"},
+                        {"LogFileMaxSize", "16"},
+                    };
+                    _logger = new WDLog.Logger(nvc);
+                }
+                return _logger;
+            }
+        }
+
         public static void    DoLogMessage(string message, string location = "")
         {
+            Logger.Log(message, location);
         }
 
         public static void    LogMessage  (string message, string location = "", bool display = false)
@@ -35,6 +62,7 @@ namespace VelroTorConfiguration
         /// </summary>
         public static void    DoLogError   (string message, string location = "", Exception ex = null)
         {
+            Logger.LogError(message, location, ex);
         }
 
         public static void    LogError   (string message, string location = "", Exception ex = null)

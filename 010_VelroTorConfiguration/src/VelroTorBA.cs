@@ -161,7 +161,7 @@ namespace VelroTorConfiguration
                         location,
                         ((exception != null) ? exception.ToMessage() : String.Empty));
                     Engine.Log(LogLevel.Verbose, logMsg);
-                    WDLog.Log.LogError(message, location, exception);
+                    WDLog.Logger.LogError(message, location, exception);
                 };
 
                 try

@@ -3,6 +3,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Security.Principal;
 using System.Text.RegularExpressions;
+using VelroTorDataContracts;
 
 namespace VelroTorConfiguration
 {
@@ -13,16 +14,13 @@ namespace VelroTorConfiguration
     {
         public static VelroTorCommunicationEndpoint GetInstance()
         {
-            WindowsIdentity user = WindowsIdentity.GetCurrent();
-            // Non-word characters are stripped from the SID, so "S-1-5-21-1004" becomes
-            // "S15211004", giving each Windows user a separate pipe path.
-            string q = Regex.Replace(user.User.ToString(), @"\W|_", "");
-            Uri endpoint = new Uri(String.Format(@"net.pipe://localhost/www.norvenor.velrotor/{0}/velrotorservice/", q));
+            // Each user has a separate service address (ServiceEndpoint).
+            Uri endpoint = ServiceEndpoint.GetAddress("velrotorservice");
             return new VelroTorCommunicationEndpoint(endpoint);
         }
 
         private VelroTorCommunicationEndpoint(Uri endpoint) :
-            base(new NetNamedPipeBinding(),
+            base(ServiceEndpoint.CreateBinding(),
             new EndpointAddress(endpoint))
         {
             // For now, this class does nothing different from the base class - we use default bindings.

@@ -5,7 +5,7 @@ namespace TaskScheduler
     using System.Reflection;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("02820E19-7B98-4ED2-B2E8-FDCCCEFF619B"), TypeIdentifier, DefaultMember("Item")]
+    [ComImport, Guid("02820E19-7B98-4ED2-B2E8-FDCCCEFF619B"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), DefaultMember("Item")]
     public interface IActionCollection : IEnumerable
     {
         /// <summary>

@@ -3,7 +3,7 @@ namespace TaskScheduler
     using System;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("4C3D624D-FD6B-49A3-B9B7-09CB3CD3F047"), TypeIdentifier]
+    [ComImport, Guid("4C3D624D-FD6B-49A3-B9B7-09CB3CD3F047"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IExecAction : IAction
     {
         /// <summary>

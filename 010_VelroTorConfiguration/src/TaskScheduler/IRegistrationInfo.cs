@@ -3,7 +3,7 @@ namespace TaskScheduler
     using System;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("416D8B73-CB41-4EA1-805C-9BE9A5AC4A74"), TypeIdentifier]
+    [ComImport, Guid("416D8B73-CB41-4EA1-805C-9BE9A5AC4A74"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IRegistrationInfo
     {
         /// <summary>

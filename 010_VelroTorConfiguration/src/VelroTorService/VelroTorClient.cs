@@ -51,9 +51,6 @@ namespace VelroTorConfiguration.VelroTorService {
             get {
                 return base.Channel.GlobalSettings;
             }
-            set {
-                base.Channel.GlobalSettings = value;
-            }
         }
 
         public string[] GetDirectories(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path) {

@@ -2,151 +2,152 @@ namespace VelroTorConfiguration.VelroTorService {
     using System;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.wdc.com/velrotor", ConfigurationName="VelroTorService.IVelroTor")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/velrotor", ConfigurationName="VelroTorService.IVelroTor")]
     public interface IVelroTor {
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/get_Locale", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/get_LocaleResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/get_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        string get_Locale();
+        string Locale {
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_Locale", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_LocaleResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        get;
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/set_Locale", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/set_LocaleResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/set_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void set_Locale(string value);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/set_Locale", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/set_LocaleResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/set_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        set; }
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/get_IconLocation", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/get_IconLocationResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/get_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        string get_IconLocation();
+        string IconLocation {
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_IconLocation", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_IconLocationResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_LocaleVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        get; }
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/get_UserSettings", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/get_UserSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/get_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        VelroTorDataContracts.SyncInfo.UserPreferences get_UserSettings();
+        VelroTorDataContracts.SyncInfo.UserPreferences UserSettings {
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_UserSettings", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_UserSettingsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        get;
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/set_UserSettings", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/set_UserSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/set_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void set_UserSettings(VelroTorDataContracts.SyncInfo.UserPreferences value);
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/set_UserSettings", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/set_UserSettingsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/set_UserSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        set; }
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/get_GlobalSettings", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/get_GlobalSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/get_GlobalSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        VelroTorDataContracts.SyncInfo.GlobalPreferences get_GlobalSettings();
+        VelroTorDataContracts.SyncInfo.GlobalPreferences GlobalSettings {
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_GlobalSettings", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_GlobalSettingsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_GlobalSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        get; }
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/set_GlobalSettings", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/set_GlobalSettingsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/set_GlobalSettingsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        void set_GlobalSettings(VelroTorDataContracts.SyncInfo.GlobalPreferences value);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetDirectories", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetDirectoriesResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetDirectoriesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDirectories", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDirectoriesResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDirectoriesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         string[] GetDirectories(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetDirListing", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetDirListingResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetDirListingVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDirListing", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDirListingResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDirListingVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.DeviceInfo.VelroTorDirListing GetDirListing(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path, VelroTorDataContracts.DeviceInfo.DirType type);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetVersions", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetVersionsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetVersionsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetVersions", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetVersionsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetVersionsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.DeviceInfo.VelroTorFile[] GetVersions(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path, VelroTorDataContracts.DeviceInfo.DirType type);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetUserInfo", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetUserInfoResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetUserInfoVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetUserInfo", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetUserInfoResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetUserInfoVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.DeviceInfo.User GetUserInfo(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetUsers", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetUsersResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetUsers", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetUsersResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.DeviceInfo.User[] GetUsers(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetDeviceUsers", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetDeviceUsersResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceUsers", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDeviceUsersResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetUsersVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.DeviceInfo.DeviceUserInfo[] GetDeviceUsers(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetShares", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetSharesResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetSharesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetShares", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetSharesResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetSharesVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.DeviceInfo.Share[] GetShares(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetStoragePercentage", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetStoragePercentageResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetStoragePercentageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentage", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentageResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         uint GetStoragePercentage(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/CreateShare", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/CreateShareResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/CreateShareVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/CreateShare", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/CreateShareResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/CreateShareVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void CreateShare(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string share);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/CreateDirectory", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/CreateDirectoryResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/CreateDirectoryVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/CreateDirectory", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/CreateDirectoryResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/CreateDirectoryVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void CreateDirectory(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/DirectoryExists", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/DirectoryExistsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/DirectoryExistsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/DirectoryExists", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/DirectoryExistsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/DirectoryExistsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         bool DirectoryExists(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/WD2goSubscribe", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/WD2goSubscribeResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/WD2goSubscribeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSubscribe", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/WD2goSubscribeResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSubscribeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void WD2goSubscribe(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string email);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/WD2goSignIn", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/WD2goSignInResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/WD2goSignInVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignIn", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/WD2goSignInResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignInVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         bool WD2goSignIn(string email, string password);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/WD2goSignOut", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/WD2goSignOutResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/WD2goSignOutVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignOut", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/WD2goSignOutResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/WD2goSignOutVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void WD2goSignOut();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/AddSyncDevice", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/AddSyncDeviceResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/AddSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/AddSyncDevice", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/AddSyncDeviceResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/AddSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void AddSyncDevice(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string adminUsername, string adminPassword);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/RemoveSyncDevice", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/RemoveSyncDeviceResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/RemoveSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/RemoveSyncDevice", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/RemoveSyncDeviceResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/RemoveSyncDeviceVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void RemoveSyncDevice(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/UpdateDeviceSyncPairs", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/UpdateDeviceSyncPairsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/UpdateDeviceSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairs", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/UpdateDeviceSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void UpdateDeviceSyncPairs(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetSyncPairs", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetSyncPairsResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetSyncPairs", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetSyncPairsResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetSyncPairsVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         VelroTorDataContracts.SyncInfo.SyncPair[] GetSyncPairs(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/Pause", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/PauseResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/PauseVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/Pause", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/PauseResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/PauseVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void Pause();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/Resume", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/ResumeResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/ResumeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/Resume", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/ResumeResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/ResumeVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void Resume();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/get_IsPaused", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/get_IsPausedResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/get_IsPausedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
-        bool get_IsPaused();
+        bool IsPaused {
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/get_IsPaused", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/get_IsPausedResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/get_IsPausedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        get; }
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetDownloadURL", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetDownloadURLResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetDownloadURLVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDownloadURL", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDownloadURLResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDownloadURLVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         string GetDownloadURL(VelroTorDataContracts.DeviceInfo.VelroTorDevice device, string path, bool thumbnail);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetFirmwareVersion", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetFirmwareVersionResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetFirmwareVersion", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetFirmwareVersionResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         System.Version GetFirmwareVersion(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetMinimumFirmwareVersion", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetMinimumFirmwareVersionResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetMinimumFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetMinimumFirmwareVersion", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetMinimumFirmwareVersionResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetMinimumFirmwareVersionVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         System.Version GetMinimumFirmwareVersion(string deviceKey);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetDeviceName", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetDeviceNameResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetDeviceNameVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceName", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetDeviceNameResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetDeviceNameVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         string GetDeviceName(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/IsBlacklisted", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/IsBlacklistedResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/IsBlacklistedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/IsBlacklisted", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/IsBlacklistedResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/IsBlacklistedVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         bool IsBlacklisted(string path);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetAutoMigrate", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetAutoMigrateResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetAutoMigrateVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetAutoMigrate", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetAutoMigrateResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetAutoMigrateVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         int GetAutoMigrate(string url, string path, string user, string password);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/SetAutoMigrate", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/SetAutoMigrateResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/SetAutoMigrateVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/SetAutoMigrate", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/SetAutoMigrateResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/SetAutoMigrateVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         void SetAutoMigrate(string url, string path, int flags, string user, string password);
 
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/IVelroTor/GetStorage", ReplyAction="http://www.wdc.com/velrotor/IVelroTor/GetStorageResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.wdc.com/velrotor/IVelroTor/GetStoragePercentageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/IVelroTor/GetStorage", ReplyAction="http://www.vendor.example/velrotor/IVelroTor/GetStorageResponse")]
+        [System.ServiceModel.FaultContractAttribute(typeof(VelroTorConfiguration.VelroTorService.VelroTorFault), Action="http://www.vendor.example/velrotor/IVelroTor/GetStoragePercentageVelroTorFaultFault", Name="VelroTorFault", Namespace="http://schemas.datacontract.org/2004/07/VelroTor.Exceptions")]
         ulong GetStorage(VelroTorDataContracts.DeviceInfo.VelroTorDevice device);
     }
 }

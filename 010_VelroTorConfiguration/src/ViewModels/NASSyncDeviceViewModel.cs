@@ -118,7 +118,7 @@ namespace VelroTorConfiguration.ViewModels
                     if(!Device.IsCompatible)
                     {
                         Device.FWVersion = endpoint.GetFirmwareVersion(Device);
-                        if (Device.NoVersion == Device.FWVersion)
+                        if (VelroTorDevice.NoVersion == Device.FWVersion)
                         {
                             Model.LogMessage(String.Concat("Could not get device firmware version for ", Device.Name), null);
                             Model.WarnNoFirmwareVersion();
