@@ -571,7 +571,8 @@ namespace VelroTorConfiguration
         }
 
         /// <summary>
-        /// Signs in to the remote-access account (service: WD2goSignIn); the last page follows.
+        /// Signs in to the remote-access account (service: WD2goSignIn); the last page follows. A
+        /// refusal is shown to the user.
         /// </summary>
         private void WD2goSignIn(string email, string password)
         {
@@ -593,13 +594,13 @@ namespace VelroTorConfiguration
             }
             catch (Exception ex)
             {
-                LogError(ex.Message, GetType().Name + ": " + MethodBase.GetCurrentMethod(), ex);
+                Log.LogError(ex.Message, GetType().Name + ": " + MethodBase.GetCurrentMethod(), ex);
             }
         }
 
         /// <summary>
         /// Creates the remote-access account on the chosen device (service: WD2goSubscribe); the
-        /// last page follows.
+        /// last page follows. An error is shown to the user.
         /// </summary>
         private void CreateWD2go()
         {
@@ -614,7 +615,7 @@ namespace VelroTorConfiguration
             }
             catch (Exception ex)
             {
-                LogError(ex.Message, GetType().Name + ": " + MethodBase.GetCurrentMethod(), ex);
+                Log.LogError(ex.Message, GetType().Name + ": " + MethodBase.GetCurrentMethod(), ex);
             }
         }
         #endregion Pages
