@@ -13,8 +13,5 @@ namespace VelroTorConfiguration.VelroTorService
     {
         [DataMember]
         public ErrorString.ErrorCode Error { get; set; }
-
-        [DataMember]
-        public string Message { get; set; }
     }
 }
