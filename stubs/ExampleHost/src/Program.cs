@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Input;
+using System.Windows.Threading;
 using WDAppPlugin;
 using WDMenu.Factories;
 using WDMenu.Functions;
@@ -23,6 +24,7 @@ namespace ExampleHost
         private static readonly List<IWDNotification> notifications = new List<IWDNotification>();
         private static readonly List<Action> menuCommands = new List<Action>();
         private static List<IWDMenu> menus;
+        private static Dispatcher dispatcher;
         #endregion
 
         #region Methods
@@ -55,14 +57,24 @@ namespace ExampleHost
                 notifier.Notify(ShowNotification, cancel.Token);
             }
 
-            menus = PluginLoader.Create<IWDMenu>(folders);
+            // The menu host's UI thread: the menus are made and their commands run on its dispatcher.
+            var ready = new ManualResetEvent(false);
+            new Thread(() =>
+            {
+                dispatcher = Dispatcher.CurrentDispatcher;
+                ready.Set();
+                Dispatcher.Run();
+            }) { IsBackground = true }.Start();
+            ready.WaitOne();
+            OnUiThread(() => menus = PluginLoader.Create<IWDMenu>(folders));
 
             Console.WriteLine("Commands: m shows the menus, <n> runs menu entry n, d runs the menus' default actions,");
             Console.WriteLine("a <n> runs notification n's action, q quits.");
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "q")
             {
-                RunCommand(line.Trim().Split(' '));
+                string[] command = line.Trim().Split(' ');
+                OnUiThread(() => RunCommand(command));
             }
 
             cancel.Cancel();
@@ -82,6 +94,26 @@ namespace ExampleHost
             {
                 message.WaitOne(30000);
             }
+        }
+
+        /// <summary>
+        /// Runs an action on the UI thread and waits for it (Mono's Dispatcher.Invoke does not return).
+        /// </summary>
+        private static void OnUiThread(Action action)
+        {
+            var done = new ManualResetEvent(false);
+            dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+            {
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            }));
+            done.WaitOne();
         }
 
         private static void ShowNotification(IWDNotification notification)
