@@ -369,8 +369,19 @@ namespace VelroTor.SyncOps.Sync
                 Propagate.ItemDelete(root, rootRef);
                 return;
             }
-            List<string> journalTokens = new List<string>() { string.Format("{0}-{1}{2}", watch.PairID, (int)CopyOp, Path.DirectorySeparatorChar) };
+            List<string> journalTokens = JournalTokens(watch.PairID, CopyOp, string.Empty);
             ScanFolder(watch, watch.From, journalTokens, journalTokens, new List<string>(), compare, token);
+        }
+
+        /// <summary>
+        /// The journal of a folder of one side: a first token for the pair and the side (its copy
+        /// operation), then the folder's path in the pair, "docs/sub/".
+        /// </summary>
+        public static List<string> JournalTokens(long pairID, ToDoOps copyOp, string directory)
+        {
+            List<string> tokens = new List<string>() { string.Format("{0}-{1}{2}", pairID, (int)copyOp, Path.DirectorySeparatorChar) };
+            tokens.AddRange(directory.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries).Select(x => x + Path.DirectorySeparatorChar));
+            return tokens;
         }
 
         /// <summary>

@@ -202,6 +202,7 @@ namespace VelroTor.SyncOps.Sync
             to.LastWriteTimeUTC = from.LastWriteTimeUTC;
             item.Size = from.Size;
             item.LastWriteTime = new PosixDateTime(from.LastWriteTimeUTC);
+            Journal(item, to, to.Name, true);
             NotifyEvents.RaiseFileCopiedEvent(ID, FriendlyName, to.Name, LeftItem.FullName);
         }
 
@@ -216,6 +217,7 @@ namespace VelroTor.SyncOps.Sync
             {
                 item.Delete();
             }
+            Journal(toDo, item, item.Name, false);
             NotifyEvents.RaiseFileDeletedEvent(ID, FriendlyName, item.FullName);
         }
 
@@ -246,7 +248,35 @@ namespace VelroTor.SyncOps.Sync
                 KeepVersion(item, toDo, ChangedFolderName);
             }
             old.Move(item.TransportPath, false);
+            Journal(toDo, item, toDo.OldName, false);
+            Journal(toDo, item, item.Name, true);
             NotifyEvents.RaiseFileRenamedEvent(ID, FriendlyName, toDo.OldName, item.Name, LeftItem.FullName);
+        }
+
+        /// <summary>
+        /// Records what a transfer left on a side in that side's journal, so that the side's next
+        /// scan does not take the transfer's own change for a new one.
+        /// </summary>
+        private void Journal(IToDoItem toDo, IItem item, string name, bool exists)
+        {
+            try
+            {
+                string directory = toDo.DirectoryID < 0 ? string.Empty : Propagate.GetDirectory(toDo.DirectoryID);
+                ToDoOps side = ReferenceEquals(item.Session, RightSession) ? ToDoOps.CopyRightToLeft : ToDoOps.CopyLeftToRight;
+                long journalDirectoryID = Propagate.Manifest.GetJournalDirectoryID(FileSystemChanges.JournalTokens(toDo.PairID, side, directory));
+                if (exists)
+                {
+                    Propagate.Manifest.SetJournalItem(toDo.PairID, name, (long)(toDo.IsDirectory ? 0 : toDo.Size), toDo.LastWriteTime, toDo.IsDirectory, journalDirectoryID);
+                }
+                else
+                {
+                    Propagate.Manifest.DeleteJournalItem(toDo.PairID, name, journalDirectoryID);
+                }
+            }
+            catch (Exception ex)
+            {
+                SyncLog.LogException(name, ex, MethodBase.GetCurrentMethod());
+            }
         }
 
         /// <summary>
