@@ -8,6 +8,7 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using VelroTorConfiguration;
 
 namespace WDSyncUI
 {
@@ -156,7 +157,7 @@ namespace WDSyncUI
             set
             {
                 _serverAddress = value;
-                if (!_serverAddress.StartsWith(@"https://"))
+                if (!_serverAddress.Contains(@"://"))
                 {
                     _serverAddress = @"https://" + _serverAddress;
                 }
@@ -175,7 +176,7 @@ namespace WDSyncUI
             set
             {
                 _webfilesServerAddress = value;
-                if (!_webfilesServerAddress.StartsWith(@"https://"))
+                if (!_webfilesServerAddress.Contains(@"://"))
                 {
                     _webfilesServerAddress = @"https://" + _webfilesServerAddress;
                 }
@@ -288,7 +289,7 @@ namespace WDSyncUI
 
                             Server = user.Device.ServerDomain;
 
-                            string discoverUrlPublic = String.Format(@"https:\\{0}:{1}", user.Device.LocalDnsName, user.Device.LocalHttpsPort);
+                            string discoverUrlPublic = String.Format(@"https://{0}:{1}", user.Device.LocalDnsName, user.Device.LocalHttpsPort);
 
                             var orion = WDOrionAPI.Orion.CreateInstanceById(Device.Type.LocalDiscoverType, discoverUrlPublic, 300000);
 
@@ -303,7 +304,7 @@ namespace WDSyncUI
                             }
                             catch (Exception)
                             {
-                                discoverUrlPublic = String.Format(@"https:\\{0}:{1}", user.Device.DnsName, user.Device.HttpsPort);
+                                discoverUrlPublic = String.Format(@"https://{0}:{1}", user.Device.DnsName, user.Device.HttpsPort);
                                 orion = WDOrionAPI.Orion.CreateInstanceById(Device.Type.LocalDiscoverType, discoverUrlPublic, 300000);
                                 orion.DeviceUserID = Device.VelroTorDeviceUser.User;
                                 orion.DeviceUserAuthCode = Device.VelroTorDeviceUser.Password;
