@@ -108,8 +108,40 @@ namespace NasStandIn
             Secret = Encoding.UTF8.GetBytes(Settings.SerialNumber + Settings.DataFolder);
 
             Listener.Prefixes.Add(Settings.BaseUrl);
+            if (Settings.HttpsPort != 0)
+            {
+                Listener.Prefixes.Add(Settings.SecureBaseUrl);
+            }
+            var certificateFiles = InstallCertificate();
             Listener.Start();
+            Array.ForEach(certificateFiles, File.Delete);
             new Thread(Listen) { IsBackground = true, Name = "NasStandIn" }.Start();
+        }
+
+        /// <summary>
+        /// Mono's HttpListener reads the certificate of an https port, when it starts, from
+        /// ApplicationData/.mono/httplistener/PORT.cer and PORT.pvk: the stand-in's self-signed
+        /// one for 127.0.0.1 (localhost.cer/.pvk, embedded) is put there for the start and removed
+        /// after. On Windows the port needs a certificate bound with netsh instead.
+        /// </summary>
+        private string[] InstallCertificate()
+        {
+            if (Settings.HttpsPort == 0)
+            {
+                return new string[0];
+            }
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "httplistener");
+            Directory.CreateDirectory(folder);
+            return new[] { ".cer", ".pvk" }.Select(extension =>
+            {
+                var target = Path.Combine(folder, Settings.HttpsPort + extension);
+                using (var resource = GetType().Assembly.GetManifestResourceStream("NasStandIn.localhost" + extension))
+                using (var file = File.Create(target))
+                {
+                    resource.CopyTo(file);
+                }
+                return target;
+            }).ToArray();
         }
 
         private void Listen()
@@ -415,7 +447,7 @@ namespace NasStandIn
             return new DeviceUserActivation { DeviceUserId = deviceUser.DeviceUserId, DeviceUserAuth = deviceUser.DeviceUserAuthCode };
         }
 
-        /// <summary> This server's address as the device's local one; no remote address. </summary>
+        /// <summary> This server's addresses (http, and https when it has a port) as the device's local ones; no remote address. </summary>
         private RemoteDevice ThisDevice()
         {
             return new RemoteDevice
@@ -426,6 +458,8 @@ namespace NasStandIn
                 TypeName = Settings.ModelName,
                 LocalIp = Settings.Address,
                 LocalHttpPort = Settings.Port,
+                LocalDnsName = Settings.Address,
+                LocalHttpsPort = Settings.HttpsPort,
                 ServerDomain = "localhost",
                 UserSubDomain = "local",
                 Connection = 0

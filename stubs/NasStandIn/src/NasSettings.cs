@@ -13,6 +13,8 @@ namespace NasStandIn
     {
         public string Address { get; set; }
         public int Port { get; set; }
+        /// <summary> The port of the device's https address (0: none), which the portal tells as its local one. </summary>
+        public int HttpsPort { get; set; }
         public string DataFolder { get; set; }
         public string SerialNumber { get; set; }
         public string Name { get; set; }
@@ -26,6 +28,11 @@ namespace NasStandIn
         public string BaseUrl
         {
             get { return string.Format("http://{0}:{1}/", Address, Port); }
+        }
+
+        public string SecureBaseUrl
+        {
+            get { return string.Format("https://{0}:{1}/", Address, HttpsPort); }
         }
 
         public static NasSettings Load(IEnumerable<string> args)
@@ -44,6 +51,7 @@ namespace NasStandIn
             {
                 Address = get("Address", "127.0.0.1"),
                 Port = int.Parse(get("Port", "8080")),
+                HttpsPort = int.Parse(get("HttpsPort", "0")),
                 DataFolder = Path.GetFullPath(get("DataFolder", "nas-data")),
                 SerialNumber = get("SerialNumber", "STANDIN0001"),
                 Name = get("Name", "MyCloudStandIn"),
