@@ -19,6 +19,8 @@ namespace WDUtilities
         [DataContract]
         public enum ErrorCode
         {
+            /// <summary> A client's code for an error that came with none (not sent). </summary>
+            ERROR_UNKNOWN = -2,
             [EnumMember(Value = "Unknown")]
             ERROR_LANROREN_CATCHALLERROR = -1,
             /// <summary> No code given: FromException finds it from the exception. </summary>

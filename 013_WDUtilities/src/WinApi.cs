@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -22,6 +23,26 @@ namespace WDUtilities
         /// </summary>
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         public static extern bool GetVolumeNameForVolumeMountPoint(string lpszVolumeMountPoint, [Out] StringBuilder lpszVolumeName, int cchBufferLength);
+        #endregion
+
+        #region public methods
+        /// <summary>
+        /// Gives a local path with its drive root swapped for the volume GUID path, so "C:\Sync\"
+        /// becomes "\\?\Volume{...}\Sync\" and no longer depends on the drive letter; the path
+        /// itself when the lookup fails.
+        /// </summary>
+        /// <param name="path">The local path</param>
+        /// <returns>The path on its volume</returns>
+        public static string GetVolumeName(string path)
+        {
+            string root = Path.GetPathRoot(path);
+            StringBuilder volumeId = new StringBuilder(261);
+            if (!String.IsNullOrEmpty(root) && GetVolumeNameForVolumeMountPoint(root, volumeId, volumeId.Capacity))
+            {
+                path = volumeId.ToString() + path.Substring(root.Length);
+            }
+            return path;
+        }
         #endregion
     }
 }

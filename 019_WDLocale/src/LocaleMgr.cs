@@ -51,6 +51,38 @@ namespace WDLocale
         {
             get { return Path.Combine(Path.GetDirectoryName(typeof(LocaleMgr).Assembly.Location), "Locale"); }
         }
+
+        /// <summary>
+        /// The folder that holds the applications' string tables and pages (LocaleFolder).
+        /// </summary>
+        public static string CommonLocaleFolder
+        {
+            get { return LocaleFolder; }
+        }
+
+        /// <summary>
+        /// The name of the user's culture's folders, e.g. "en-US".
+        /// </summary>
+        public string CultureFolder
+        {
+            get { return CultureName; }
+        }
+
+        /// <summary>
+        /// The locale folder itself, where a page kept for every culture lies.
+        /// </summary>
+        public string LocaleDir
+        {
+            get { return LocaleFolder; }
+        }
+
+        /// <summary>
+        /// The ISO 639-2 code of the user's language, e.g. "eng".
+        /// </summary>
+        public string ThreeLetterCode
+        {
+            get { return CultureInfo.GetCultureInfo(CultureName).ThreeLetterISOLanguageName; }
+        }
         #endregion
 
         #region public methods
