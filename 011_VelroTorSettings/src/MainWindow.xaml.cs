@@ -73,6 +73,7 @@ namespace VelroTorSettings
 
                 this.Closed += OnClosed;
                 InitializeComponent();
+                ShowPage();
             }
             catch (Exception ex)
             {
@@ -142,7 +143,43 @@ namespace VelroTorSettings
 
         private void PREF_SYNCPAIRS_Checked(object sender, RoutedEventArgs e)
         {
+            ShowPage();
+        }
 
+        private void OnTabChecked(object sender, RoutedEventArgs e)
+        {
+            ShowPage();
+        }
+
+        /// <summary>
+        /// Shows the page of the selected tab; the pages share the window's model. Tabs checked
+        /// while the window loads wait for the constructor's call.
+        /// </summary>
+        private void ShowPage()
+        {
+            if (null == PART_Content)
+            {
+                return;
+            }
+
+            switch (SelectedTab)
+            {
+                case Tabs.Folders:
+                    PART_Content.Content = new SyncPairsPreferences();
+                    break;
+                case Tabs.VersionHistory:
+                    PART_Content.Content = new VersionHistoryPreferences();
+                    break;
+                case Tabs.DeleteHistory:
+                    PART_Content.Content = new DeleteHistoryPreferences();
+                    break;
+                case Tabs.About:
+                    PART_Content.Content = new AboutVelroTor();
+                    break;
+                default:
+                    PART_Content.Content = new GeneralPreferences();
+                    break;
+            }
         }
     }
 }

@@ -1308,7 +1308,7 @@ namespace VelroTorSettings
                 try
                 {
                     SelectedDevice.Device.SyncPairs.Remove(SelectedSyncPair);
-                    LogMessage(string.Format("Added sync pair for {0} - Local = {1}, Remote = {2}", SelectedDevice.Device.Name, SelectedSyncPair.LocalDisplayPath, SelectedSyncPair.RemotePath), null);
+                    LogMessage(string.Format("Removed sync pair for {0} - Local = {1}, Remote = {2}", SelectedDevice.Device.Name, SelectedSyncPair.LocalDisplayPath, SelectedSyncPair.RemotePath), null);
                     UpdateSyncPairs();
                 }
                 catch (FaultException<VelroTorFault> ex)
@@ -2170,7 +2170,7 @@ namespace VelroTorSettings
                         // ten minutes.
                         comm.InnerChannel.OperationTimeout = new TimeSpan(0, 10, 0);
                         NoService = false;
-                        var listing = comm.GetDirListing(historyInfo.Device, historyInfo.FullPath, DirType.DELETED);
+                        var listing = comm.GetDirListing(historyInfo.Device, historyInfo.FullPath, DirType.Deleted);
                         var historyList = PopulateDeletedVersions(historyInfo.Device, listing);
                         SetHistoryList(DeleteHistoryList, historyList);
                     }
@@ -2536,7 +2536,7 @@ namespace VelroTorSettings
                         NoService = false;
                         // This query uses the channel's default timeout, unlike the deleted
                         // listing.
-                        var versions = comm.GetVersions(historyInfo.Device, historyInfo.FullPath, DirType.HISTORY);
+                        var versions = comm.GetVersions(historyInfo.Device, historyInfo.FullPath, DirType.Changed);
                         var history = PopulatePreviousVersions(historyInfo.Device, versions);
                         SetHistoryList(VersionHistoryList, history);
                     }
@@ -2661,12 +2661,9 @@ namespace VelroTorSettings
 
                     if (null == _restoreService)
                     {
-                        var tcpBinding = new NetNamedPipeBinding();
-                        var user = WindowsIdentity.GetCurrent();
-                        // The pipe name is the user's SID with non-word characters and underscores
-                        // removed, so each Windows user reaches its own restore service.
-                        var pipename = Regex.Replace(user.User.ToString(), "\\W|_", "");
-                        var address = new Uri(string.Format("net.pipe://localhost/www.wdc.velrotor/{0}/restoreservice/", pipename));
+                        var tcpBinding = VelroTorDataContracts.ServiceEndpoint.CreateBinding();
+                        // Each user reaches its own restore service (ServiceEndpoint).
+                        var address = VelroTorDataContracts.ServiceEndpoint.GetAddress("restoreservice");
                         var endPoint = new EndpointAddress(address);
 
                         // Callbacks from the restore service are dispatched to this model through

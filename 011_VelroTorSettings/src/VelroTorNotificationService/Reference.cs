@@ -1,9 +1,10 @@
 namespace VelroTorSettings.VelroTorNotificationService {
     using System;
+    using VelroTorSettings.RestoreService;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.wdc.com/velrotor/notification", ConfigurationName="VelroTorNotificationService.INotification", CallbackContract=typeof(VelroTorSettings.VelroTorNotificationService.INotificationCallback), SessionMode=System.ServiceModel.SessionMode.Required)]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/velrotor/notification", ConfigurationName="VelroTorNotificationService.INotification", CallbackContract=typeof(VelroTorSettings.VelroTorNotificationService.INotificationCallback), SessionMode=System.ServiceModel.SessionMode.Required)]
     public interface INotification {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Subscribe", ReplyAction="http://tempuri.org/ISubscriptionService/SubscribeResponse")]
@@ -15,14 +16,14 @@ namespace VelroTorSettings.VelroTorNotificationService {
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Ping", ReplyAction="http://tempuri.org/ISubscriptionService/PingResponse")]
         PingResponse Ping(PingRequest request);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/notification/INotification/get_Locale", ReplyAction="http://www.wdc.com/velrotor/notification/INotification/get_LocaleResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/get_Locale", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/get_LocaleResponse")]
         string get_Locale();
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/notification/INotification/set_Locale", ReplyAction="http://www.wdc.com/velrotor/notification/INotification/set_LocaleResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/set_Locale", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/set_LocaleResponse")]
         void set_Locale(string value);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/notification/INotification/get_ShowDesktopNotifications" +
-            "", ReplyAction="http://www.wdc.com/velrotor/notification/INotification/get_ShowDesktopNotificationsRes" +
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/get_ShowDesktopNotifications" +
+            "", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/get_ShowDesktopNotificationsRes" +
             "ponse")]
         bool get_ShowDesktopNotifications();
     }
@@ -30,7 +31,7 @@ namespace VelroTorSettings.VelroTorNotificationService {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface INotificationCallback {
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.wdc.com/velrotor/notification/INotification/OnNotification")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/notification/INotification/OnNotification")]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(VelroTorDataContracts.Notification.FileErrorsNotificationEvent))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(VelroTorDataContracts.Notification.FileErrorNotificationEvent))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(VelroTorDataContracts.Notification.FileConflictsNotificationEvent))]
@@ -45,7 +46,7 @@ namespace VelroTorSettings.RestoreService {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.wdc.com/velrotor/restore", ConfigurationName="RestoreService.IRestore", CallbackContract=typeof(VelroTorSettings.RestoreService.IRestoreCallback))]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/velrotor/restore", ConfigurationName="RestoreService.IRestore", CallbackContract=typeof(VelroTorSettings.RestoreService.IRestoreCallback))]
     public interface IRestore {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Subscribe", ReplyAction="http://tempuri.org/ISubscriptionService/SubscribeResponse")]
@@ -64,18 +65,18 @@ namespace VelroTorSettings.RestoreService {
         
         UnsubscribeResponse EndUnsubscribe(System.IAsyncResult result);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/restore/IRestore/RestoreFile", ReplyAction="http://www.wdc.com/velrotor/restore/IRestore/RestoreFileResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/restore/IRestore/RestoreFile", ReplyAction="http://www.vendor.example/velrotor/restore/IRestore/RestoreFileResponse")]
         bool RestoreFile(TupleOfstringstringNullableOfguidxJG7nVzP fileFromTo);
         
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.wdc.com/velrotor/restore/IRestore/RestoreFile", ReplyAction="http://www.wdc.com/velrotor/restore/IRestore/RestoreFileResponse")]
+        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.vendor.example/velrotor/restore/IRestore/RestoreFile", ReplyAction="http://www.vendor.example/velrotor/restore/IRestore/RestoreFileResponse")]
         System.IAsyncResult BeginRestoreFile(TupleOfstringstringNullableOfguidxJG7nVzP fileFromTo, System.AsyncCallback callback, object asyncState);
         
         bool EndRestoreFile(System.IAsyncResult result);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://www.wdc.com/velrotor/restore/IRestore/RestoreFolder", ReplyAction="http://www.wdc.com/velrotor/restore/IRestore/RestoreFolderResponse")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/restore/IRestore/RestoreFolder", ReplyAction="http://www.vendor.example/velrotor/restore/IRestore/RestoreFolderResponse")]
         bool RestoreFolder(TupleOfstringstringNullableOfguidxJG7nVzP folderFromTo);
         
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.wdc.com/velrotor/restore/IRestore/RestoreFolder", ReplyAction="http://www.wdc.com/velrotor/restore/IRestore/RestoreFolderResponse")]
+        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://www.vendor.example/velrotor/restore/IRestore/RestoreFolder", ReplyAction="http://www.vendor.example/velrotor/restore/IRestore/RestoreFolderResponse")]
         System.IAsyncResult BeginRestoreFolder(TupleOfstringstringNullableOfguidxJG7nVzP folderFromTo, System.AsyncCallback callback, object asyncState);
         
         bool EndRestoreFolder(System.IAsyncResult result);
@@ -84,26 +85,26 @@ namespace VelroTorSettings.RestoreService {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface IRestoreCallback {
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.wdc.com/velrotor/restore/IRestore/OnRestore")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/restore/IRestore/OnRestore")]
         void OnRestore(string fullpath, string name, short percent, System.Guid guid);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, AsyncPattern=true, Action="http://www.wdc.com/velrotor/restore/IRestore/OnRestore")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, AsyncPattern=true, Action="http://www.vendor.example/velrotor/restore/IRestore/OnRestore")]
         System.IAsyncResult BeginOnRestore(string fullpath, string name, short percent, System.Guid guid, System.AsyncCallback callback, object asyncState);
         
         void EndOnRestore(System.IAsyncResult result);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.wdc.com/velrotor/restore/IRestore/OnRestoreComplete")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/restore/IRestore/OnRestoreComplete")]
         void OnRestoreComplete(System.Guid guid);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, AsyncPattern=true, Action="http://www.wdc.com/velrotor/restore/IRestore/OnRestoreComplete")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, AsyncPattern=true, Action="http://www.vendor.example/velrotor/restore/IRestore/OnRestoreComplete")]
         System.IAsyncResult BeginOnRestoreComplete(System.Guid guid, System.AsyncCallback callback, object asyncState);
         
         void EndOnRestoreComplete(System.IAsyncResult result);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.wdc.com/velrotor/restore/IRestore/OnRestoreFailed")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://www.vendor.example/velrotor/restore/IRestore/OnRestoreFailed")]
         void OnRestoreFailed(string fullpath, string name, int hresult, System.Guid guid);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, AsyncPattern=true, Action="http://www.wdc.com/velrotor/restore/IRestore/OnRestoreFailed")]
+        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, AsyncPattern=true, Action="http://www.vendor.example/velrotor/restore/IRestore/OnRestoreFailed")]
         System.IAsyncResult BeginOnRestoreFailed(string fullpath, string name, int hresult, System.Guid guid, System.AsyncCallback callback, object asyncState);
         
         void EndOnRestoreFailed(System.IAsyncResult result);
