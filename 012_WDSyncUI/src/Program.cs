@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using VelroTorConfiguration;
+using VelroTorSettings;
 
 namespace WDSyncUI
 {
@@ -29,6 +30,11 @@ namespace WDSyncUI
                         VelroTorBA.View = new AssistantView();
                         VelroTorBA.View.DataContext = new OnBoardModel();
                         app.Run(VelroTorBA.View);
+                        break;
+
+                    case "-preferences":
+                        new ShowSettings().Show();
+                        app.Run();
                         break;
 
                     case "-share":
