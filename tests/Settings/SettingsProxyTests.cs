@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using VelroTor.Tests.Service;
+using VelroTorConfiguration.VelroTorService;
+using VelroTorDataContracts;
+using VelroTorDataContracts.DeviceInfo;
+using VelroTorDataContracts.SyncInfo;
+using VelroTorSettings.RestoreService;
+using Xunit;
+
+namespace VelroTor.Tests.Settings
+{
+    /// <summary>
+    /// G1-G7 end in the service's operations, called here through the settings window's own
+    /// proxies (the setup's VelroTorClient, which its VelroTorCommunicationEndpoint is, and its
+    /// duplex RestoreClient) with the paths its model builds: pairs on "/share/folder/", NAS
+    /// folders made as "/share/name/", history asked for by the pair's remote path. The window
+    /// and its model are WPF and do not run here.
+    /// </summary>
+    public class SettingsProxyTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture fixture;
+
+        public SettingsProxyTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void G1_G2_PreferencesApplyAndTheAccountIsSubscribed()
+        {
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
+            {
+                Device(fixture, client);
+                UserPreferences preferences = client.UserSettings;
+                preferences.IncludeVelroTorInContextMenu = !preferences.IncludeVelroTorInContextMenu;
+                client.UserSettings = preferences;
+                Assert.Equal(preferences.IncludeVelroTorInContextMenu, client.UserSettings.IncludeVelroTorInContextMenu);
+
+                VelroTorDevice device = client.UserSettings.SyncDevices.Single();
+                Assert.NotNull(device.User);
+                client.WD2goSubscribe(device, "carol@example.com");
+                Assert.Contains("carol@example.com", client.GetDeviceUsers(device).Select(x => x.Email));
+            }
+        }
+
+        [Fact]
+        public void G4_G5_NasFolderIsMadeBrowsedAndPaired()
+        {
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
+            {
+                VelroTorDevice device = Device(fixture, client);
+                string local = Path.Combine(fixture.Root, "pair") + Path.DirectorySeparatorChar;
+                Assert.Contains("Public", client.GetShares(device).Select(x => x.ShareName));
+                client.CreateDirectory(device, "/Public/made/");
+                Assert.Contains("made", client.GetDirectories(device, "/Public/"));
+                Assert.False(client.IsBlacklisted(local));
+
+                device.SyncPairs.Add(new SyncPair { LocalDisplayPath = local, LocalPath = local, RemotePath = "/Public/made/", CanDelete = true });
+                client.UpdateDeviceSyncPairs(device);
+                Assert.True(SpinWait.SpinUntil(() => client.GetSyncPairs(device).Any(x => x.RemotePath == "/Public/made/"), 10000));
+                device.SyncPairs.RemoveAll(x => x.RemotePath == "/Public/made/");
+                client.UpdateDeviceSyncPairs(device);
+                Assert.True(SpinWait.SpinUntil(() => client.GetSyncPairs(device).All(x => x.RemotePath != "/Public/made/"), 10000));
+            }
+        }
+
+        [Fact]
+        public async Task G6_G7_DeletedFileAndVersionsAreListedAndRestored()
+        {
+            string share = Path.Combine(fixture.Root, "nas", "shares", "Public");
+            Directory.CreateDirectory(Path.Combine(share, ".WDSyncHistory", "Deleted", "hist"));
+            Directory.CreateDirectory(Path.Combine(share, ".WDSyncHistory", "Changed", "hist"));
+            File.WriteAllText(Path.Combine(share, ".WDSyncHistory", "Deleted", "hist", "gone-2026-01-02_00-00-00-000.txt"), "gone");
+            File.WriteAllText(Path.Combine(share, ".WDSyncHistory", "Changed", "hist", "kept-2026-01-01_00-00-00-000.txt"), "v1");
+            File.WriteAllText(Path.Combine(share, ".WDSyncHistory", "Changed", "hist", "kept-2026-01-03_00-00-00-000.txt"), "v2");
+            RestoreCallbacks callbacks = new RestoreCallbacks();
+            RestoreClient restore = new RestoreClient(new InstanceContext(callbacks), ServiceEndpoint.CreateBinding(), Address(fixture, "restoreservice"));
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
+            {
+                VelroTorDevice device = Device(fixture, client);
+                string local = Path.Combine(fixture.Root, "hist") + Path.DirectorySeparatorChar;
+                device.SyncPairs.Add(new SyncPair { LocalDisplayPath = local, LocalPath = local, RemotePath = "/Public/hist/" });
+                VelroTorFile deleted = client.GetDirListing(device, "/Public/hist/", DirType.Deleted).Files.Single();
+                Assert.Equal(2, client.GetVersions(device, "/Public/hist/kept.txt", DirType.Changed).Length);
+                restore.Subscribe("OnRestore");
+                restore.Subscribe("OnRestoreComplete");
+                restore.Subscribe("OnRestoreFailed");
+                string target = Path.Combine(fixture.Root, "gone.txt");
+                Guid guid = Guid.NewGuid();
+                var tuple = new TupleOfstringstringNullableOfguidxJG7nVzP { m_Item1 = deleted.TransportPath, m_Item2 = target, m_Item3 = guid };
+
+                Assert.True(await Task<bool>.Factory.FromAsync(restore.BeginRestoreFile, restore.EndRestoreFile, tuple, null));
+                Assert.True(callbacks.Restores.TryTake(out string outcome, 10000));
+                Assert.Equal("complete " + guid, outcome);
+                Assert.Equal("gone", File.ReadAllText(target));
+            }
+            // As the settings window leaves it; Mono's duplex channels would wait out the close timeout.
+            restore.Abort();
+        }
+
+        /// <summary>
+        /// A service's address at the fixture's port (it is in the service's config).
+        /// </summary>
+        internal static EndpointAddress Address(ServiceFixture fixture, string serviceName)
+        {
+            string config = File.ReadAllText(Path.Combine(fixture.Root, "App", "WDSyncService.exe.config"));
+            int port = int.Parse(Regex.Match(config, "key=\"VelroTorServicePort\" value=\"(\\d+)\"").Groups[1].Value);
+            Uri address = ServiceEndpoint.GetAddress(serviceName);
+            return new EndpointAddress(new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + port }.Uri);
+        }
+
+        /// <summary>
+        /// The stand-in as a sync device (added once through the service), as the settings'
+        /// proxy reads it from UserSettings.
+        /// </summary>
+        internal static VelroTorDevice Device(ServiceFixture fixture, VelroTorClient client)
+        {
+            fixture.SyncDevice(fixture.Client<VelroTor.SyncService.IVelroTor>(new Callbacks(), "velrotorservice"));
+            return client.UserSettings.SyncDevices.Single();
+        }
+
+        /// <summary>
+        /// The settings model's side of the restore callbacks; it records the outcomes.
+        /// </summary>
+        private class RestoreCallbacks : IRestoreCallback
+        {
+            public readonly BlockingCollection<string> Restores = new BlockingCollection<string>();
+
+            public void OnRestore(string fullpath, string name, short percent, Guid guid) { }
+            public void OnRestoreComplete(Guid guid) { Restores.Add("complete " + guid); }
+            public void OnRestoreFailed(string fullpath, string name, int hresult, Guid guid) { Restores.Add("failed " + guid); }
+            public IAsyncResult BeginOnRestore(string fullpath, string name, short percent, Guid guid, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+            public void EndOnRestore(IAsyncResult result) { }
+            public IAsyncResult BeginOnRestoreComplete(Guid guid, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+            public void EndOnRestoreComplete(IAsyncResult result) { }
+            public IAsyncResult BeginOnRestoreFailed(string fullpath, string name, int hresult, Guid guid, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+            public void EndOnRestoreFailed(IAsyncResult result) { }
+        }
+    }
+
+    /// <summary>
+    /// G3's removal on a service of its own, since it removes the sync device.
+    /// </summary>
+    public class SettingsDeviceRemovalTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture fixture;
+
+        public SettingsDeviceRemovalTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void G3_DeviceIsRemoved()
+        {
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), SettingsProxyTests.Address(fixture, "velrotorservice")))
+            {
+                client.RemoveSyncDevice(SettingsProxyTests.Device(fixture, client));
+                // The service waits up to 30 s for the device's sync to stop before it forgets it.
+                Assert.True(SpinWait.SpinUntil(() => !client.UserSettings.SyncDevices.Any(), 60000));
+            }
+        }
+    }
+}

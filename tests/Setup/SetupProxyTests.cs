@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
+using VelroTor.Tests.Service;
+using VelroTorConfiguration;
+using VelroTorConfiguration.VelroTorService;
+using VelroTorDataContracts;
+using VelroTorDataContracts.DeviceInfo;
+using VelroTorDataContracts.SyncInfo;
+using Xunit;
+
+namespace VelroTor.Tests.Setup
+{
+    /// <summary>
+    /// C3 ends in the service's operations, called through the setup's own proxy (VelroTorClient,
+    /// not duplex) in the order NASSyncDeviceViewModel calls them for a device on the local
+    /// network; the wizard's pages themselves are WPF and do not run here.
+    /// </summary>
+    public class SetupProxyTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture fixture;
+
+        public SetupProxyTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void C3_DeviceIsLoggedInToAndAddedForSyncThroughTheSetupsProxy()
+        {
+            VelroTorDevice device = Device("admin");
+            string remote = "/WDSync/DALMEVIA Sync/";
+            string local = Path.Combine(fixture.Root, "setup") + Path.DirectorySeparatorChar;
+            using (VelroTorClient client = Client())
+            {
+                Assert.Contains(client.GetUsers(device), x => x.UserName == "admin" && x.IsAdmin);
+                device.User = client.GetUserInfo(device);
+                Assert.True(client.GetFirmwareVersion(device) >= client.GetMinimumFirmwareVersion(ServiceFixture.DeviceType));
+                Assert.False(client.DirectoryExists(device, "/WDSync/"));
+                Assert.Equal(ushort.MaxValue, client.GetAutoMigrate(device.Url.AbsoluteUri, remote, "admin", "admin"));
+
+                device.SyncPairs.Add(new SyncPair { CanDelete = false, LocalDisplayPath = local, LocalPath = local, RemotePath = remote });
+                client.AddSyncDevice(device, "admin", "admin");
+                client.SetAutoMigrate(device.Url.AbsoluteUri, remote, 3, "admin", "admin");
+
+                Assert.True(client.DirectoryExists(device, remote));
+                Assert.Equal(3, client.GetAutoMigrate(device.Url.AbsoluteUri, remote, "admin", "admin"));
+                Assert.Contains(client.UserSettings.SyncDevices, x => x.SerialNumber == device.SerialNumber);
+                Assert.NotNull(client.GetDeviceUsers(device));
+            }
+        }
+
+        [Fact]
+        public void RefusedDeviceLoginReachesTheSetupAsItsFault()
+        {
+            using (VelroTorClient client = Client())
+            {
+                var fault = Assert.Throws<FaultException<VelroTorFault>>(() => client.GetUserInfo(Device("wrong")));
+                Assert.Contains("401", fault.ToMessage());
+            }
+        }
+
+        private VelroTorDevice Device(string password)
+        {
+            return new VelroTorDevice
+            {
+                ID = fixture.Nas.Settings.SerialNumber,
+                SerialNumber = fixture.Nas.Settings.SerialNumber,
+                Name = fixture.Nas.Settings.Name,
+                Url = new Uri(fixture.Nas.Settings.BaseUrl),
+                Type = new DeviceType { LocalDiscoverType = ServiceFixture.DeviceType },
+                DeviceUser = new DeviceUser { User = "admin", Password = password },
+                SyncPairs = new List<SyncPair>(),
+            };
+        }
+
+        /// <summary>
+        /// The setup's proxy at the fixture's service (its port is in the service's config).
+        /// </summary>
+        private VelroTorClient Client()
+        {
+            string config = File.ReadAllText(Path.Combine(fixture.Root, "App", "WDSyncService.exe.config"));
+            int port = int.Parse(Regex.Match(config, "key=\"VelroTorServicePort\" value=\"(\\d+)\"").Groups[1].Value);
+            UriBuilder address = new UriBuilder(ServiceEndpoint.GetAddress("velrotorservice")) { Port = port };
+            return new VelroTorClient(ServiceEndpoint.CreateBinding(), new EndpointAddress(address.Uri));
+        }
+    }
+}
