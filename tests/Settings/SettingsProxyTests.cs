@@ -37,13 +37,13 @@ namespace VelroTor.Tests.Settings
         {
             using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
             {
-                Device(fixture, client);
+                VelroTorDevice device = Device(fixture, client);
                 UserPreferences preferences = client.UserSettings;
                 preferences.IncludeVelroTorInContextMenu = !preferences.IncludeVelroTorInContextMenu;
                 client.UserSettings = preferences;
                 Assert.Equal(preferences.IncludeVelroTorInContextMenu, client.UserSettings.IncludeVelroTorInContextMenu);
 
-                VelroTorDevice device = client.UserSettings.SyncDevices.Single();
+                // OnCreateWD2go subscribes only devices that come with their user.
                 Assert.NotNull(device.User);
                 client.WD2goSubscribe(device, "carol@example.com");
                 Assert.Contains("carol@example.com", client.GetDeviceUsers(device).Select(x => x.Email));
