@@ -16,18 +16,23 @@ namespace VelroTor.Tests.Service
     /// <summary>
     /// The service's jobs S1-S13 over its real endpoints, WDSyncService.exe against the NAS
     /// stand-in, and the faults a client gets for a device that is unknown, offline or refuses
-    /// the credentials.
+    /// the credentials. Each test has a service of its own.
     /// </summary>
-    public class ServiceTests : IClassFixture<ServiceFixture>
+    public class ServiceTests : IDisposable
     {
         private readonly ServiceFixture fixture;
         private readonly Callbacks callbacks = new Callbacks();
         private readonly IVelroTor client;
 
-        public ServiceTests(ServiceFixture fixture)
+        public ServiceTests()
         {
-            this.fixture = fixture;
+            fixture = new ServiceFixture();
             client = fixture.Client<IVelroTor>(callbacks, "velrotorservice");
+        }
+
+        public void Dispose()
+        {
+            fixture.Dispose();
         }
 
         [Fact]

@@ -17,6 +17,11 @@ namespace WDTransport.Helpers
         private const string EmptyConfiguration = "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings /></configuration>";
 
         /// <summary>
+        /// Sessions of one device share its file: a read must not see a save half written.
+        /// </summary>
+        private static readonly object FileLock = new object();
+
+        /// <summary>
         /// Open the configuration of <paramref name="session"/> in <paramref name="configPath"/>,
         /// creating an empty one first when there is none.
         /// </summary>
@@ -52,7 +57,10 @@ namespace WDTransport.Helpers
         /// </summary>
         public static XDocument ReadConfiguration(string path)
         {
-            return XDocument.Load(path);
+            lock (FileLock)
+            {
+                return XDocument.Load(path);
+            }
         }
 
         /// <summary>
@@ -89,7 +97,10 @@ namespace WDTransport.Helpers
         /// </summary>
         public static void SaveConfiguration(Configuration configuration, XDocument document)
         {
-            document.Save(configuration.FilePath);
+            lock (FileLock)
+            {
+                document.Save(configuration.FilePath);
+            }
         }
 
         private static XElement Find(XDocument configuration, string key)
