@@ -11,6 +11,12 @@ namespace WDNotifyVelroTor
     /// </summary>
     public class VelroTorCommunicationEndpoint : VelroTorClient, IDisposable
     {
+        /// <summary>
+        /// How long a close waits for the service. Mono's duplex channels wait out the whole time
+        /// (a minute by default) for a message after the session ends, then abort.
+        /// </summary>
+        internal static readonly TimeSpan CloseTimeout = TimeSpan.FromSeconds(1);
+
         public static VelroTorCommunicationEndpoint GetInstance(IVelroTorCallback callback)
         {
             return new VelroTorCommunicationEndpoint(callback, ServiceEndpoint.GetAddress("velrotorservice"));
@@ -30,7 +36,7 @@ namespace WDNotifyVelroTor
                 try
                 {
                     if (State != CommunicationState.Faulted)
-                        Close();
+                        ((ICommunicationObject)this).Close(CloseTimeout);
                     else
                         Abort();
                 }

@@ -129,9 +129,8 @@ namespace WDNotifyVelroTor
                 catch (Exception ex)
                 {
                     Logger.LogError(ex.Message, "VelroTorNotify.SendNotification", ex);
-                    // On failure the pipe client is disposed and its ping timer stopped;
-                    // wdVelroTor is assumed to be set by this point.
-                    wdVelroTor.Dispose();
+                    // The notification is shown; the pipe client keeps its ping, which sets it up
+                    // again once the service is back.
                 }
             }
 

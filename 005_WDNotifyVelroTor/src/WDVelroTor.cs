@@ -58,7 +58,7 @@ namespace WDNotifyVelroTor
                         Channel.Faulted -= Channel_Faulted;
                         if (Channel.State != CommunicationState.Faulted)
                         {
-                            Channel.Close();
+                            Channel.Close(VelroTorCommunicationEndpoint.CloseTimeout);
                         }
                         else
                         {

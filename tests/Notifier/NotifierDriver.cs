@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using VelroTorDataContracts.Notification;
+using System.Threading.Tasks;
 using WDNotify.Functions;
 using WDNotifyVelroTor;
 
@@ -20,20 +19,22 @@ namespace VelroTor.Tests.Notifier
     {
         private readonly VelroTorNotify notify;
         private readonly List<string> shown = new List<string>();
+        private readonly StringWriter output = new StringWriter();
 
         /// <summary>
         /// A driver in a new domain based on the test output, with the given app settings.
         /// </summary>
         public static NotifierDriver Create(string folder, IDictionary<string, string> settings)
         {
-            string config = Path.Combine(folder, "notifier.config");
+            string config = Path.Combine(folder, "notifier-" + Guid.NewGuid().ToString("N") + ".config");
             File.WriteAllText(config, "<configuration><appSettings>" + string.Concat(settings.Select(x => string.Format("<add key=\"{0}\" value=\"{1}\" />", x.Key, x.Value))) + "</appSettings></configuration>");
-            AppDomain domain = AppDomain.CreateDomain("Notifier" + Guid.NewGuid(), null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            AppDomain domain = AppDomain.CreateDomain(Path.GetFileNameWithoutExtension(config), null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
             return (NotifierDriver)domain.CreateInstanceAndUnwrap(typeof(NotifierDriver).Assembly.FullName, typeof(NotifierDriver).FullName);
         }
 
         public NotifierDriver()
         {
+            Console.SetOut(output);
             notify = new VelroTorNotify();
             notify.Notify(Show, CancellationToken.None);
         }
@@ -68,42 +69,39 @@ namespace VelroTor.Tests.Notifier
         public void CheckForUpdate()
         {
             object update = typeof(VelroTorNotify).GetField("softwareUpdate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(notify);
-            update.GetType().GetMethod("OnCheckForUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(update, null);
+            Run(() => update.GetType().GetMethod("OnCheckForUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(update, null));
         }
 
         /// <summary>
-        /// Hands the plug-in's own notification client an event, as the service's callback does.
+        /// Whether the plug-in has made its notification client, and whether that is subscribed
+        /// over an open channel.
         /// </summary>
-        public void Deliver(string category, string title, string description, bool showDesktopNotifications)
-        {
-            NotificationEvent notifyEvent = category == "INFO" ? new InfoNotificationEvent() : category == "CONFLICT" ? (NotificationEvent)new FileConflictsNotificationEvent() : new FileErrorsNotificationEvent();
-            notifyEvent.EventTitle = title;
-            notifyEvent.EventDescription = description;
-            Client().OnNotification(notifyEvent, showDesktopNotifications);
-        }
-
-        /// <summary>
-        /// Whether the plug-in's notification client is subscribed over an open channel.
-        /// </summary>
-        public bool Connected()
+        public bool Started(bool connected)
         {
             WDVelroTor client = Client();
-            return client != null && client.Client != null && ((System.ServiceModel.ICommunicationObject)client.Client).State == System.ServiceModel.CommunicationState.Opened;
+            return client != null && (!connected || client.Client != null && ((System.ServiceModel.ICommunicationObject)client.Client).State == System.ServiceModel.CommunicationState.Opened);
         }
 
         /// <summary>
-        /// Points the domain's clients at another port from now on.
+        /// What the plug-in wrote to its console, e.g. a line for each ping of the service.
         /// </summary>
-        public void SetPort(string port)
+        public string Output()
         {
-            var settings = ConfigurationManager.AppSettings;
-            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
-            settings.Set("VelroTorServicePort", port);
+            return output.ToString();
         }
 
         public void Dispose()
         {
-            notify.Dispose();
+            Run(notify.Dispose);
+        }
+
+        /// <summary>
+        /// Runs the plug-in's code on a thread of its own, as its timers and the service's
+        /// callbacks do: away from the test's synchronization context.
+        /// </summary>
+        private static void Run(Action action)
+        {
+            Task.Run(action).Wait();
         }
 
         private static WDVelroTor Client()

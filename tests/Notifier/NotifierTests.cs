@@ -9,92 +9,175 @@ using VelroTor.Tests.Menu;
 using VelroTor.Tests.Service;
 using VelroTorDataContracts.SyncInfo;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace VelroTor.Tests.Notifier
 {
-    public class NotifierFixture : IDisposable, IVelroTorEvents
+    /// <summary>
+    /// The service with the NAS stand-in and its sync device, and the notifier plug-in at its port.
+    /// </summary>
+    public class NotifierFixture : IDisposable
     {
         public NotifierFixture()
         {
-            Console.WriteLine("XX fixture " + DateTime.Now);
             Service = new ServiceFixture();
-            Console.WriteLine("XX service " + DateTime.Now);
-            Client = Service.Client<IVelroTor>(this, "velrotorservice");
+            Client = Service.Client<IVelroTor>(new Callbacks(), "velrotorservice");
+            // The fixture's client is the service's first: under Mono a first client from the
+            // plug-in's domain waits until another one comes.
+            Service.SyncDevice(Client);
+            Local = Service.LocalFolder;
+            Share = Path.Combine(Service.Root, "nas", "shares", "Public", "sync") + Path.DirectorySeparatorChar;
             Port = Regex.Match(File.ReadAllText(Path.Combine(Service.Root, "App", "WDSyncService.exe.config")), "VelroTorServicePort\" value=\"(\\d+)").Groups[1].Value;
             Notifier = NotifierDriver.Create(Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", Port }, { "UpdateServer.LatestVersion", "9.9.9" } });
-            Console.WriteLine("XX driver " + DateTime.Now);
-            MenuFixture.Until(() => Notifier.Connected(), "the notifier's subscription");
-            Console.WriteLine("XX connected " + DateTime.Now);
+            MenuFixture.Until(() => Notifier.Started(true), "the notifier's subscription");
         }
 
         public ServiceFixture Service { get; private set; }
+
         public IVelroTor Client { get; private set; }
+
+        public string Local { get; private set; }
+
+        public string Share { get; private set; }
+
         public string Port { get; private set; }
+
         public NotifierDriver Notifier { get; private set; }
+
+        /// <summary>
+        /// Makes the service raise a sync error: a local file whose name is too long to sync.
+        /// </summary>
+        public string RaiseError()
+        {
+            string name = Guid.NewGuid().ToString("N") + new string('n', 180) + ".txt";
+            Directory.CreateDirectory(Local);
+            File.WriteAllText(Local + name, "long");
+            return name;
+        }
+
+        /// <summary>
+        /// Waits for a notification that starts with the text, and gives it.
+        /// </summary>
+        public string Shown(string start)
+        {
+            MenuFixture.Until(() => Notifier.Shown().Any(x => x.StartsWith(start)), start);
+            return Notifier.Shown().First(x => x.StartsWith(start));
+        }
 
         public void Dispose()
         {
-            Console.WriteLine("XX dispose " + DateTime.Now);
             Notifier.Dispose();
-            Console.WriteLine("XX disposed notifier " + DateTime.Now);
             Service.Dispose();
-            Console.WriteLine("XX disposed " + DateTime.Now);
         }
-
-        public void OnDevicesChanged() { }
-        public void OnSyncPairsChanged() { }
-        public void OnConflicts(uint count) { }
-        public void OnPing() { }
     }
 
+    /// <summary>
+    /// N1-N4: the notifier plug-in turns the service's notifications and the update check into
+    /// the host's notifications, with their actions, and keeps its locale.
+    /// </summary>
     public class NotifierTests : IClassFixture<NotifierFixture>
     {
         private readonly NotifierFixture fixture;
-        private readonly ITestOutputHelper output;
 
-        public NotifierTests(NotifierFixture fixture, ITestOutputHelper output)
+        public NotifierTests(NotifierFixture fixture)
         {
             this.fixture = fixture;
-            this.output = output;
         }
 
         [Fact]
-        public void Explore2()
+        public void N1_SyncErrorInfoAndConflictReachTheHost()
         {
-            var w = System.Diagnostics.Stopwatch.StartNew();
-            fixture.Notifier.CheckForUpdate();
-            Console.WriteLine("XX update " + w.Elapsed);
-            fixture.Notifier.Deliver("ERROR", "t", "d", false);
-            Console.WriteLine("XX error " + w.Elapsed);
-            fixture.Notifier.Deliver("INFO", "t", "d", true);
-            fixture.Notifier.Deliver("CONFLICT", "t", "d", true);
-            Console.WriteLine("XX delivered " + w.Elapsed);
-            output.WriteLine(fixture.Notifier.Locale + " " + string.Join(",", fixture.Notifier.SupportedLocales()));
-            foreach (var s in fixture.Notifier.Shown()) output.WriteLine(s);
-        }
+            string name = fixture.RaiseError();
+            string text = name + " is not synced: names are limited to 200 characters.";
+            Assert.Equal("ERROR|" + name + "|" + text + "|True|Info|" + name + "\r\n\r\n" + text, fixture.Shown("ERROR|" + name + "|"));
 
-        [Fact]
-        public void Explore()
-        {
-            string root = fixture.Service.Root;
-            var pairs = new[] { Path.Combine(root, "One") + "/", Path.Combine(root, "Two") + "/" };
-            foreach (var p in pairs) Directory.CreateDirectory(p);
-            File.WriteAllText(Path.Combine(pairs[0], "a.txt"), "local");
-            var device = fixture.Service.Device();
-            device.SyncPairs = pairs.Select(x => new SyncPair { LocalDisplayPath = x, LocalPath = x, RemotePath = "Public/" + Path.GetFileName(x.TrimEnd('/')), CanDelete = true }).ToList();
-            fixture.Client.AddSyncDevice(device, "alice", "secret");
-            Thread.Sleep(8000);
+            Write(fixture.Local + "both.txt", "both", -60);
+            MenuFixture.Until(() => File.Exists(fixture.Share + "both.txt"), "both.txt synced");
             fixture.Client.Pause();
+            MenuFixture.Until(() => fixture.Client.IsPaused, "paused");
             Thread.Sleep(2000);
-            File.WriteAllText(Path.Combine(pairs[0], "a.txt"), "local2");
-            var nasfile = Directory.GetFiles(Path.Combine(root, "nas"), "a.txt", SearchOption.AllDirectories);
-            output.WriteLine("nas: " + string.Join(",", nasfile));
-            foreach (var f in nasfile) File.WriteAllText(f, "remote2");
-            Directory.Delete(pairs[1], true);
+            Write(fixture.Local + "both.txt", "local side", 10);
+            Write(fixture.Share + "both.txt", "share side", 20);
             fixture.Client.Resume();
-            Thread.Sleep(15000);
-            foreach (var s in fixture.Notifier.Shown()) output.WriteLine(s);
+            Assert.Matches(@"^CONFLICT\|MyCloudStandIn\|both.txt was changed on both sides; the other version is kept as both \(Conflict-.*\).txt.\|True\|View\|", fixture.Shown("CONFLICT|"));
+
+            Directory.Delete(fixture.Local, true);
+            Assert.StartsWith("INFO|local|The sync folders " + fixture.Local + " and MyCloud:STANDIN0001\\Public\\sync/ were missing and are set up again.|True|Info|", fixture.Shown("INFO|"));
+        }
+
+        [Fact]
+        public void N2_UpdateAvailableGivesSoftwareUpdate()
+        {
+            fixture.Notifier.CheckForUpdate();
+            Assert.Equal("SOFTWAREUPDATE|Software Update|A new version of DALMEVIA Sync (9.9.9) is available.|True|Update|Software Update\r\n\r\nA new version of DALMEVIA Sync (9.9.9) is available.",
+                fixture.Shown("SOFTWAREUPDATE|"));
+        }
+
+        [Fact]
+        public void N3_LocaleSetThenGet()
+        {
+            Assert.Contains("en-US", fixture.Notifier.SupportedLocales());
+            fixture.Notifier.Locale = "fr-FR";
+            try
+            {
+                Assert.Equal("fr-FR", fixture.Notifier.Locale);
+            }
+            finally
+            {
+                fixture.Notifier.Locale = "en-US";
+            }
+        }
+
+        [Fact]
+        public void ShowDesktopNotificationsOffHidesThem()
+        {
+            SetShowDesktopNotifications(false);
+            try
+            {
+                string name = fixture.RaiseError();
+                Assert.Contains("|False|", fixture.Shown("ERROR|" + name + "|"));
+            }
+            finally
+            {
+                SetShowDesktopNotifications(true);
+            }
+        }
+
+        [Fact]
+        public void FailedSettingsReadDoesNotEndNotifications()
+        {
+            // Out of the service's reach the update check cannot read the user's settings: its
+            // notification is still shown, and the plug-in goes on pinging for the service.
+            NotifierDriver offline = NotifierDriver.Create(fixture.Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", "1" }, { "UpdateServer.LatestVersion", "9.9.9" } });
+            try
+            {
+                MenuFixture.Until(() => offline.Started(false), "the notifier's start");
+                offline.CheckForUpdate();
+                Assert.Contains("|True|", offline.Shown().First(x => x.StartsWith("SOFTWAREUPDATE|")));
+                int pings = Pings(offline);
+                MenuFixture.Until(() => Pings(offline) > pings, "a ping after the failed read");
+            }
+            finally
+            {
+                offline.Dispose();
+            }
+        }
+
+        private static int Pings(NotifierDriver notifier)
+        {
+            return Regex.Matches(notifier.Output(), "WDNotifyVelroTor Pinging").Count;
+        }
+
+        private void SetShowDesktopNotifications(bool show)
+        {
+            UserPreferences settings = fixture.Client.UserSettings;
+            settings.ShowDesktopNotifications = show;
+            fixture.Client.UserSettings = settings;
+        }
+
+        private static void Write(string path, string text, int seconds)
+        {
+            File.WriteAllText(path, text);
+            File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddSeconds(seconds));
         }
     }
 }
