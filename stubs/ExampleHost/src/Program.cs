@@ -118,6 +118,11 @@ namespace ExampleHost
 
         private static void ShowNotification(IWDNotification notification)
         {
+            // A hidden notification (e.g. the user's ShowDesktopNotifications is off) is not shown.
+            if (!notification.IsVisible)
+            {
+                return;
+            }
             lock (notifications)
             {
                 notifications.Add(notification);
