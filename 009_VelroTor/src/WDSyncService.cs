@@ -48,7 +48,6 @@ namespace VelroTor
                         OpenHost(typeof(NotificationService), typeof(INotification), "notificationservice"),
                         OpenHost(typeof(RestoreService), typeof(IRestore), "restoreservice"),
                     };
-                    NotifyEvents.Notification += NotificationService.Publish;
                     SyncController.Instance.Start();
                     DeviceChangeMonitor.Init();
                     started.Set();
