@@ -37,6 +37,9 @@ namespace VelroTor
                 try
                 {
                     stopped.Reset();
+                    // Mono parks a pool thread in each registered wait (every sync holds several)
+                    // and adds threads slowly, so queued work (pair updates, removals) waited long.
+                    ThreadPool.SetMinThreads(64, 64);
                     Console.CancelKeyPress += (s, e) =>
                     {
                         e.Cancel = true;

@@ -421,8 +421,8 @@ namespace VelroTor.SyncService
                     {
                         if (path.StartsWith(pair.RemotePath))
                         {
-                            string remote = pair.RemotePath.TrimStart(Path.AltDirectorySeparatorChar);
-                            int index = remote.IndexOf(Path.AltDirectorySeparatorChar);
+                            string remote = pair.RemotePath.TrimStart('/');
+                            int index = remote.IndexOf('/');
                             if (-1 < index)
                             {
                                 // The subpath keeps the first segment of the pair's remote path
