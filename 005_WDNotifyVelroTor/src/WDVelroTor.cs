@@ -5,6 +5,7 @@ using System.ServiceModel.Description;
 using System.Text.RegularExpressions;
 using System.Security.Principal;
 using System.Threading;
+using VelroTorDataContracts;
 using VelroTorDataContracts.Notification;
 using WDLog;
 using WDNotifyVelroTor.VelroTorNotificationService;

@@ -6,13 +6,13 @@ namespace DorraTia.VelroTorNotificationService {
     public interface INotification {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Subscribe", ReplyAction="http://tempuri.org/ISubscriptionService/SubscribeResponse")]
-        DorraTia.VelroTorService.SubscribeResponse Subscribe(DorraTia.VelroTorService.SubscribeRequest request);
+        VelroTorDataContracts.SubscribeResponse Subscribe(VelroTorDataContracts.SubscribeRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Unsubscribe", ReplyAction="http://tempuri.org/ISubscriptionService/UnsubscribeResponse")]
-        DorraTia.VelroTorService.UnsubscribeResponse Unsubscribe(DorraTia.VelroTorService.UnsubscribeRequest request);
+        VelroTorDataContracts.UnsubscribeResponse Unsubscribe(VelroTorDataContracts.UnsubscribeRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ISubscriptionService/Ping", ReplyAction="http://tempuri.org/ISubscriptionService/PingResponse")]
-        DorraTia.VelroTorService.PingResponse Ping(DorraTia.VelroTorService.PingRequest request);
+        VelroTorDataContracts.PingResponse Ping(VelroTorDataContracts.PingRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/velrotor/notification/INotification/get_Locale", ReplyAction="http://www.vendor.example/velrotor/notification/INotification/get_LocaleResponse")]
         string get_Locale();

@@ -36,41 +36,41 @@ namespace DorraTia.VelroTorService
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        DorraTia.VelroTorService.SubscribeResponse DorraTia.VelroTorService.IVelroTor.Subscribe(DorraTia.VelroTorService.SubscribeRequest request)
+        VelroTorDataContracts.SubscribeResponse DorraTia.VelroTorService.IVelroTor.Subscribe(VelroTorDataContracts.SubscribeRequest request)
         {
             return base.Channel.Subscribe(request);
         }
         
         public void Subscribe(string eventOperation)
         {
-            DorraTia.VelroTorService.SubscribeRequest inValue = new DorraTia.VelroTorService.SubscribeRequest();
+            VelroTorDataContracts.SubscribeRequest inValue = new VelroTorDataContracts.SubscribeRequest();
             inValue.eventOperation = eventOperation;
-            DorraTia.VelroTorService.SubscribeResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Subscribe(inValue);
+            VelroTorDataContracts.SubscribeResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Subscribe(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        DorraTia.VelroTorService.UnsubscribeResponse DorraTia.VelroTorService.IVelroTor.Unsubscribe(DorraTia.VelroTorService.UnsubscribeRequest request)
+        VelroTorDataContracts.UnsubscribeResponse DorraTia.VelroTorService.IVelroTor.Unsubscribe(VelroTorDataContracts.UnsubscribeRequest request)
         {
             return base.Channel.Unsubscribe(request);
         }
         
         public void Unsubscribe(string eventOperation)
         {
-            DorraTia.VelroTorService.UnsubscribeRequest inValue = new DorraTia.VelroTorService.UnsubscribeRequest();
+            VelroTorDataContracts.UnsubscribeRequest inValue = new VelroTorDataContracts.UnsubscribeRequest();
             inValue.eventOperation = eventOperation;
-            DorraTia.VelroTorService.UnsubscribeResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Unsubscribe(inValue);
+            VelroTorDataContracts.UnsubscribeResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Unsubscribe(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        DorraTia.VelroTorService.PingResponse DorraTia.VelroTorService.IVelroTor.Ping(DorraTia.VelroTorService.PingRequest request)
+        VelroTorDataContracts.PingResponse DorraTia.VelroTorService.IVelroTor.Ping(VelroTorDataContracts.PingRequest request)
         {
             return base.Channel.Ping(request);
         }
         
         public void Ping()
         {
-            DorraTia.VelroTorService.PingRequest inValue = new DorraTia.VelroTorService.PingRequest();
-            DorraTia.VelroTorService.PingResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Ping(inValue);
+            VelroTorDataContracts.PingRequest inValue = new VelroTorDataContracts.PingRequest();
+            VelroTorDataContracts.PingResponse retVal = ((DorraTia.VelroTorService.IVelroTor)(this)).Ping(inValue);
         }
         
         public string Locale

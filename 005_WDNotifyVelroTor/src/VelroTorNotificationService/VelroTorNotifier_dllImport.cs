@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using VelroTorDataContracts;
 using VelroTorDataContracts.Notification;
 
 [assembly: CLSCompliant(true)]

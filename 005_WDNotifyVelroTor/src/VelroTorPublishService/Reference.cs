@@ -1,6 +1,8 @@
 #pragma warning disable 1591
 
 namespace WDNotifyVelroTor.VelroTorPublishService {
+    using VelroTorDataContracts;
+
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/velrotor", ConfigurationName="ServiceReference1.IVelroTor", CallbackContract=typeof(WDNotifyVelroTor.VelroTorPublishService.IVelroTorCallback))]
     public interface IVelroTor {

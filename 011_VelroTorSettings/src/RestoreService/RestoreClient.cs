@@ -1,5 +1,7 @@
 namespace VelroTorSettings.RestoreService
 {
+    using VelroTorDataContracts;
+
     /// <summary>
     /// Duplex client of the service's restoreservice: Subscribe to its callbacks (OnRestore,
     /// OnRestoreComplete, OnRestoreFailed, handled by the callback instance), then

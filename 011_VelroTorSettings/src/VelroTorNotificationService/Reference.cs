@@ -1,5 +1,6 @@
 namespace VelroTorSettings.VelroTorNotificationService {
     using System;
+    using VelroTorDataContracts;
     using VelroTorSettings.RestoreService;
     
     
@@ -43,6 +44,7 @@ namespace VelroTorSettings.VelroTorNotificationService {
 
 namespace VelroTorSettings.RestoreService {
     using System;
+    using VelroTorDataContracts;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

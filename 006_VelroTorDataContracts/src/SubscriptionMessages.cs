@@ -1,10 +1,11 @@
 #pragma warning disable 1591
 
-namespace WDNotifyVelroTor
+namespace VelroTorDataContracts
 {
     /// <summary>
     /// Messages of the service's ISubscriptionService operations (Subscribe, Unsubscribe, Ping),
-    /// which keep the default namespace; both proxies, INotification and IVelroTor, send them.
+    /// which keep the default namespace; every client proxy of the service (IVelroTor, INotification,
+    /// IRestore) sends them. A null eventOperation subscribes to every callback.
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.MessageContractAttribute(WrapperName="Subscribe", WrapperNamespace="http://tempuri.org/", IsWrapped=true)]
