@@ -1,15 +1,17 @@
 using System.Windows;
+using System.Windows.Threading;
 
 namespace DorraTia
 {
     /// <summary>
     /// The status window that OnStatusViewer shows as a dialog: a WPF window with the product's
-    /// name, made when the viewer is.
+    /// name, made when the viewer is. The window is held as WindowsBase's DispatcherObject, so that
+    /// the class (and the menu that holds it) loads where PresentationFramework is missing (Mono).
     /// </summary>
     public class StatusViewer
     {
         #region Fields
-        private readonly Window window;
+        private readonly DispatcherObject window;
         #endregion
 
         public StatusViewer()
@@ -26,17 +28,17 @@ namespace DorraTia
         #region Methods
         public bool? ShowDialog()
         {
-            return this.window.ShowDialog();
+            return ((Window)this.window).ShowDialog();
         }
 
         public bool Activate()
         {
-            return this.window.Activate();
+            return ((Window)this.window).Activate();
         }
 
         public bool Focus()
         {
-            return this.window.Focus();
+            return ((Window)this.window).Focus();
         }
         #endregion
     }

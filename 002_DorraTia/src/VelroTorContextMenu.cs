@@ -646,13 +646,13 @@ namespace DorraTia
                               // The shell "open" verb comes first; when that fails, "openas" lets
                               // the user pick a program. A failure of both is only written to
                               // stderr.
-                              System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(param) { UseShellExecute = true, Verb = "open" });
+                              StartShell(param, "open");
                           }
                           catch
                           {
                               try
                               {
-                                  System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(param) { UseShellExecute = true, Verb = "openas" });
+                                  StartShell(param, "openas");
                               }
                               catch (Exception e)
                               {
@@ -894,7 +894,7 @@ namespace DorraTia
                                         // Opens only the first sync pair that starts: the inner
                                         // break stops after one success, and the outer break stops
                                         // after the first device in every case.
-                                        Process.Start(pair.LocalDisplayPath);
+                                        StartShell(pair.LocalDisplayPath, "open");
                                         break;
                                     }
                                     catch(Exception e)
@@ -942,7 +942,7 @@ namespace DorraTia
 		{
 			try
 			{
-				Process.Start(folderPath);
+				StartShell(folderPath, "open");
 			}
 			catch (Exception e)
 			{
@@ -1103,6 +1103,22 @@ namespace DorraTia
         }
 
         #region Web Helpers
+        /// <summary>
+        /// Opens a folder, file or URL with the shell verb on Windows; elsewhere with xdg-open,
+        /// since Mono's shell execute hands none of these to the desktop's program.
+        /// </summary>
+        private static void StartShell(string path, string verb)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                Process.Start(new ProcessStartInfo(path) { UseShellExecute = true, Verb = verb });
+            }
+            else
+            {
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + path + "\"") { UseShellExecute = false });
+            }
+        }
+
         private static string GetDefaultBrowser()
         {
             string browser = string.Empty;

@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using DorraTia;
 using Microsoft.Win32;
 using MVVM;
+using WDMenu.Factories;
 using WDMenu.Functions;
 
 namespace VelroTor.Tests.Menu
@@ -41,7 +42,8 @@ namespace VelroTor.Tests.Menu
             new Thread(() => { started = Dispatcher.CurrentDispatcher; ready.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
             ready.WaitOne();
             dispatcher = ObservableObject.Dispatcher = started;
-            menu = new VelroTorContextMenu();
+            // Created as the example host creates menu plug-ins: by scanning its folder's assemblies.
+            menu = (VelroTorContextMenu)ExampleHost.PluginLoader.Create<IWDMenu>(new[] { AppDomain.CurrentDomain.BaseDirectory }).Single();
         }
 
         public override object InitializeLifetimeService()
@@ -91,12 +93,32 @@ namespace VelroTor.Tests.Menu
         }
 
         /// <summary>
-        /// Runs the share command of a recent file.
+        /// Runs the open command of each of an item's children.
         /// </summary>
-        public void Share(string path)
+        public void RunChildren(string text)
+        {
+            foreach (IMenuOption child in Item(text).Children.OfType<IMenuOption>())
+            {
+                child.Command.Execute(child.CommandParameter);
+            }
+        }
+
+        /// <summary>
+        /// Runs the share command of a recent file, then its open command.
+        /// </summary>
+        public void ShareAndOpen(string path)
         {
             IRecentlyChanged item = menu.MenuItems.OfType<IMenuStatus>().SelectMany(x => x.RecentlyChanged).First(x => path.Equals(x.CommandShareParameter));
             item.CommandShare.Execute(item.CommandShareParameter);
+            item.CommandOpen.Execute(item.CommandOpenParameter);
+        }
+
+        /// <summary>
+        /// What the host runs when the menu's icon is chosen.
+        /// </summary>
+        public void DefaultAction()
+        {
+            menu.DoDefaultAction();
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace VelroTor.Tests.Menu
 {
     /// <summary>
     /// The service with the NAS stand-in, and the menu plug-in at its port, in a copy of the test
-    /// output whose App\WDSyncUI.exe and browser record their arguments.
+    /// output whose App\WDSyncUI.exe, browser and xdg-open (first on PATH) record their arguments.
     /// </summary>
     public class MenuFixture : IDisposable, IVelroTorEvents
     {
@@ -34,6 +34,8 @@ namespace VelroTor.Tests.Menu
             }
             Recorder("App/WDSyncUI.exe");
             Recorder("browser");
+            Recorder("bin/xdg-open");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Folder, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
             Pairs = new[] { Path.Combine(Service.Root, "One") + "/", Path.Combine(Service.Root, "Two") + "/" };
             if (withDevice)
             {
@@ -128,9 +130,18 @@ namespace VelroTor.Tests.Menu
         }
 
         [Fact]
-        public void OpenSyncFolderListsBothPairs()
+        public void OpenSyncFolderListsAndOpensBothPairs()
         {
             Assert.Equal(fixture.Pairs, fixture.Menu.Children("Open Sync Folder"));
+            fixture.Menu.RunChildren("Open Sync Folder");
+            MenuFixture.Until(() => fixture.Pairs.All(x => fixture.Recorded.Contains("xdg-open " + x + "\n")), "xdg-open of both pairs");
+        }
+
+        [Fact]
+        public void DefaultActionOpensTheFirstPair()
+        {
+            fixture.Menu.DefaultAction();
+            MenuFixture.Until(() => fixture.Recorded.Contains("xdg-open " + fixture.Pairs[0] + "\n"), "xdg-open of the first pair");
         }
 
         [Fact]
@@ -146,14 +157,15 @@ namespace VelroTor.Tests.Menu
         }
 
         [Fact]
-        public void SyncedFileShowsWithStatusAndShares()
+        public void SyncedFileShowsWithStatusSharesAndOpens()
         {
             string file = Path.Combine(fixture.Pairs[0], "report.txt");
             File.WriteAllText(file, "synced");
             MenuFixture.Until(() => fixture.Menu.Devices()[0].Contains(file), "the synced file among the recent files");
             MenuFixture.Until(() => fixture.Menu.Devices()[0][0] != fixture.Service.Nas.Settings.Name, "the device's status line in place of its name");
-            fixture.Menu.Share(file);
+            fixture.Menu.ShareAndOpen(file);
             MenuFixture.Until(() => fixture.Recorded.Contains("WDSyncUI.exe -share " + file), "WDSyncUI.exe -share");
+            MenuFixture.Until(() => fixture.Recorded.Contains("xdg-open " + file + "\n"), "xdg-open of the file");
         }
 
         [Fact]
