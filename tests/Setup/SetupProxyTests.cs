@@ -31,10 +31,10 @@ namespace VelroTor.Tests.Setup
         [Fact]
         public void C3_DeviceIsLoggedInToAndAddedForSyncThroughTheSetupsProxy()
         {
-            VelroTorDevice device = Device("admin");
+            VelroTorDevice device = Device(fixture, "admin", "admin");
             string remote = "/WDSync/DALMEVIA Sync/";
             string local = Path.Combine(fixture.Root, "setup") + Path.DirectorySeparatorChar;
-            using (VelroTorClient client = Client())
+            using (VelroTorClient client = Client(fixture))
             {
                 Assert.Contains(client.GetUsers(device), x => x.UserName == "admin" && x.IsAdmin);
                 device.User = client.GetUserInfo(device);
@@ -56,14 +56,14 @@ namespace VelroTor.Tests.Setup
         [Fact]
         public void RefusedDeviceLoginReachesTheSetupAsItsFault()
         {
-            using (VelroTorClient client = Client())
+            using (VelroTorClient client = Client(fixture))
             {
-                var fault = Assert.Throws<FaultException<VelroTorFault>>(() => client.GetUserInfo(Device("wrong")));
+                var fault = Assert.Throws<FaultException<VelroTorFault>>(() => client.GetUserInfo(Device(fixture, "admin", "wrong")));
                 Assert.Contains("401", fault.ToMessage());
             }
         }
 
-        private VelroTorDevice Device(string password)
+        internal static VelroTorDevice Device(ServiceFixture fixture, string user, string password)
         {
             return new VelroTorDevice
             {
@@ -72,7 +72,7 @@ namespace VelroTor.Tests.Setup
                 Name = fixture.Nas.Settings.Name,
                 Url = new Uri(fixture.Nas.Settings.BaseUrl),
                 Type = new DeviceType { LocalDiscoverType = ServiceFixture.DeviceType },
-                DeviceUser = new DeviceUser { User = "admin", Password = password },
+                DeviceUser = new DeviceUser { User = user, Password = password },
                 SyncPairs = new List<SyncPair>(),
             };
         }
@@ -80,12 +80,45 @@ namespace VelroTor.Tests.Setup
         /// <summary>
         /// The setup's proxy at the fixture's service (its port is in the service's config).
         /// </summary>
-        private VelroTorClient Client()
+        internal static VelroTorClient Client(ServiceFixture fixture)
         {
             string config = File.ReadAllText(Path.Combine(fixture.Root, "App", "WDSyncService.exe.config"));
             int port = int.Parse(Regex.Match(config, "key=\"VelroTorServicePort\" value=\"(\\d+)\"").Groups[1].Value);
             UriBuilder address = new UriBuilder(ServiceEndpoint.GetAddress("velrotorservice")) { Port = port };
             return new VelroTorClient(ServiceEndpoint.CreateBinding(), new EndpointAddress(address.Uri));
+        }
+    }
+
+    /// <summary>
+    /// C3 for a user who is no admin and picks the public share (NonAdminUserShareSelection): no
+    /// admin is known, so the setup sends AddSyncDevice with an empty admin.
+    /// </summary>
+    public class SetupPublicShareTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture fixture;
+
+        public SetupPublicShareTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void C3_UserWhoIsNoAdminIsAddedOnThePublicShareWithoutAnAdmin()
+        {
+            VelroTorDevice device = SetupProxyTests.Device(fixture, "alice", "secret");
+            string remote = "/Public/DALMEVIA Sync-alice/";
+            string local = Path.Combine(fixture.Root, "public") + Path.DirectorySeparatorChar;
+            using (VelroTorClient client = SetupProxyTests.Client(fixture))
+            {
+                device.User = client.GetUserInfo(device);
+                Assert.False(device.User.IsAdmin);
+                device.SyncPairs.Add(new SyncPair { CanDelete = false, LocalDisplayPath = local, LocalPath = local, RemotePath = remote });
+                DeviceUser admin = new DeviceUser();
+                client.AddSyncDevice(device, admin.User, admin.Password);
+
+                Assert.True(client.DirectoryExists(device, remote));
+                Assert.Contains(client.UserSettings.SyncDevices, x => x.SerialNumber == device.SerialNumber);
+            }
         }
     }
 }

@@ -120,7 +120,9 @@ namespace VelroTor.SyncOps
         {
             string user = null;
             string password = null;
-            if (adminLogin)
+            // An admin login without an admin name (the setup knows no admin when a user who is
+            // no admin picks the public share) is the device user's login.
+            if (adminLogin && !string.IsNullOrEmpty(adminUsername))
             {
                 user = adminUsername;
                 password = adminPassword;
