@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using VelroTor.SyncService;
 using VelroTor.Tests.Service;
@@ -46,8 +45,7 @@ namespace VelroTor.Tests.Menu
                 device.SyncPairs = Pairs.Select(x => new SyncPair { LocalDisplayPath = x, LocalPath = x, RemotePath = "Public/" + Path.GetFileName(x.TrimEnd('/')), CanDelete = true }).ToList();
                 Client.AddSyncDevice(device, "alice", "secret");
             }
-            string port = Regex.Match(File.ReadAllText(Path.Combine(Service.Root, "App", "WDSyncService.exe.config")), "VelroTorServicePort\" value=\"(\\d+)").Groups[1].Value;
-            Menu = MenuDriver.Create(Folder, new Dictionary<string, string> { { "VelroTorServicePort", port }, { "UpdateServer.LatestVersion", "9.9.9" } });
+            Menu = MenuDriver.Create(Folder, new Dictionary<string, string> { { "VelroTorServicePort", Service.ServicePort.ToString() }, { "UpdateServer.LatestVersion", "9.9.9" } });
         }
 
         public ServiceFixture Service { get; private set; }

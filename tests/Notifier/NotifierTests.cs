@@ -26,7 +26,7 @@ namespace VelroTor.Tests.Notifier
             Service.SyncDevice(Client);
             Local = Service.LocalFolder;
             Share = Path.Combine(Service.Root, "nas", "shares", "Public", "sync") + Path.DirectorySeparatorChar;
-            Port = Regex.Match(File.ReadAllText(Path.Combine(Service.Root, "App", "WDSyncService.exe.config")), "VelroTorServicePort\" value=\"(\\d+)").Groups[1].Value;
+            Port = Service.ServicePort.ToString();
             Notifier = NotifierDriver.Create(Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", Port }, { "UpdateServer.LatestVersion", "9.9.9" } });
             MenuFixture.Until(() => Notifier.Started(true), "the notifier's subscription");
         }

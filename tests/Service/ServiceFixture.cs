@@ -25,7 +25,6 @@ namespace VelroTor.Tests.Service
         public const string DeviceType = "urn:schemas-wd-com:device:WdNAS-DEV_0064:1";
 
         private readonly Process service;
-        private readonly int servicePort;
 
         public ServiceFixture()
         {
@@ -41,10 +40,10 @@ namespace VelroTor.Tests.Service
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            servicePort = FreePorts(3);
+            ServicePort = FreePorts(3);
             string config = Path.Combine(app, "WDSyncService.exe.config");
             string text = File.ReadAllText(config);
-            text = Regex.Replace(text, "key=\"VelroTorServicePort\" value=\"\\d+\"", "key=\"VelroTorServicePort\" value=\"" + servicePort + "\"");
+            text = Regex.Replace(text, "key=\"VelroTorServicePort\" value=\"\\d+\"", "key=\"VelroTorServicePort\" value=\"" + ServicePort + "\"");
             text = text.Replace("http://127.0.0.1:8080/", Nas.Settings.BaseUrl);
             File.WriteAllText(config, text);
 
@@ -71,6 +70,11 @@ namespace VelroTor.Tests.Service
         public string Root { get; private set; }
 
         public NasServer Nas { get; private set; }
+
+        /// <summary>
+        /// The velrotorservice port written into the service's config; the next two are the others'.
+        /// </summary>
+        public int ServicePort { get; private set; }
 
         /// <summary>
         /// The service's local application data (SyncInfo.config is in DALMEVIA Sync under it).
@@ -129,7 +133,7 @@ namespace VelroTor.Tests.Service
         public T Client<T>(object callback, string serviceName)
         {
             Uri address = ServiceEndpoint.GetAddress(serviceName);
-            UriBuilder builder = new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + servicePort };
+            UriBuilder builder = new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + ServicePort };
             return new DuplexChannelFactory<T>(new InstanceContext(callback), ServiceEndpoint.CreateBinding(), new EndpointAddress(builder.Uri)).CreateChannel();
         }
 

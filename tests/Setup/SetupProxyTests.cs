@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
-using System.Text.RegularExpressions;
 using VelroTor.Tests.Service;
 using VelroTorConfiguration;
 using VelroTorConfiguration.VelroTorService;
@@ -78,13 +77,11 @@ namespace VelroTor.Tests.Setup
         }
 
         /// <summary>
-        /// The setup's proxy at the fixture's service (its port is in the service's config).
+        /// The setup's proxy at the fixture's service.
         /// </summary>
         internal static VelroTorClient Client(ServiceFixture fixture)
         {
-            string config = File.ReadAllText(Path.Combine(fixture.Root, "App", "WDSyncService.exe.config"));
-            int port = int.Parse(Regex.Match(config, "key=\"VelroTorServicePort\" value=\"(\\d+)\"").Groups[1].Value);
-            UriBuilder address = new UriBuilder(ServiceEndpoint.GetAddress("velrotorservice")) { Port = port };
+            UriBuilder address = new UriBuilder(ServiceEndpoint.GetAddress("velrotorservice")) { Port = fixture.ServicePort };
             return new VelroTorClient(ServiceEndpoint.CreateBinding(), new EndpointAddress(address.Uri));
         }
     }
