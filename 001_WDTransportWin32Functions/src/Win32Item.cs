@@ -101,14 +101,7 @@ namespace WDTransportWin32.Functions
             get { return _creationTimeUTC ?? File.GetCreationTimeUtc(FullName); }
             set
             {
-                if (this is IFolder)
-                {
-                    Directory.SetCreationTimeUtc(FullName, value);
-                }
-                else
-                {
-                    File.SetCreationTimeUtc(FullName, value);
-                }
+                SetTime(File.SetCreationTimeUtc, Directory.SetCreationTimeUtc, value);
                 _creationTimeUTC = value;
             }
         }
@@ -118,14 +111,7 @@ namespace WDTransportWin32.Functions
             get { return _lastAccessTimeUTC ?? File.GetLastAccessTimeUtc(FullName); }
             set
             {
-                if (this is IFolder)
-                {
-                    Directory.SetLastAccessTimeUtc(FullName, value);
-                }
-                else
-                {
-                    File.SetLastAccessTimeUtc(FullName, value);
-                }
+                SetTime(File.SetLastAccessTimeUtc, Directory.SetLastAccessTimeUtc, value);
                 _lastAccessTimeUTC = value;
             }
         }
@@ -135,14 +121,7 @@ namespace WDTransportWin32.Functions
             get { return _lastWriteTimeUTC ?? File.GetLastWriteTimeUtc(FullName); }
             set
             {
-                if (this is IFolder)
-                {
-                    Directory.SetLastWriteTimeUtc(FullName, value);
-                }
-                else
-                {
-                    File.SetLastWriteTimeUtc(FullName, value);
-                }
+                SetTime(File.SetLastWriteTimeUtc, Directory.SetLastWriteTimeUtc, value);
                 _lastWriteTimeUTC = value;
             }
         }
@@ -157,6 +136,14 @@ namespace WDTransportWin32.Functions
         protected void InitFolderTransportName()
         {
             _transportName = Name + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// Sets one of the item's times with the file's or the folder's setter.
+        /// </summary>
+        private void SetTime(Action<string, DateTime> setFileTime, Action<string, DateTime> setFolderTime, DateTime value)
+        {
+            (this is IFolder ? setFolderTime : setFileTime)(FullName, value);
         }
 
         #endregion PROTECTED METHODS
