@@ -42,14 +42,6 @@ namespace WDLog
         #endregion
 
         #region properties
-        /// <summary>
-        /// Full path of the log file.
-        /// </summary>
-        public string LogFilePath
-        {
-            get { return _path; }
-        }
-
         private static Logger Default
         {
             get

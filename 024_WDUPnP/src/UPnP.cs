@@ -14,7 +14,7 @@ namespace WDUPnP
     /// 239.255.255.250:1900 for each type, and each device that answers has its description read
     /// from the LOCATION it gives. DeviceAdded is raised once for each device (by UDN).
     /// </summary>
-    public class UPnP : IDisposable
+    public class UPnP
     {
         public delegate void DeviceAddedDelegate(Device device);
 
@@ -29,25 +29,13 @@ namespace WDUPnP
         public UPnP()
         {
             DiscoverDeviceTypes = new string[0];
-            SearchSeconds = 3;
         }
 
         /// <summary> The device type URNs searched for. </summary>
         public string[] DiscoverDeviceTypes { get; set; }
 
         /// <summary> How long answers are waited for. </summary>
-        public int SearchSeconds { get; set; }
-
-        public IEnumerable<Device> Devices
-        {
-            get
-            {
-                lock (SyncRoot)
-                {
-                    return Found.Values.ToList();
-                }
-            }
-        }
+        private const int SearchSeconds = 3;
 
         /// <summary>
         /// Searches again; clear forgets the devices found before (so they are raised again), and
@@ -77,11 +65,6 @@ namespace WDUPnP
         public void Stop()
         {
             Stopped = true;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         private void Search()
