@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using DorraTia;
 using WDAppPlugin;
 using WDLog;
 using WDNotify.Factories;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using DorraTia;
 using WDAppPlugin;
 using WDNotify.Functions;
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using DorraTia;
 using WDAppPlugin;
 using WDLog;
 using WDNotify.Factories;
