@@ -31,13 +31,16 @@ namespace VelroTor.Tests.Setup
         public void C3_DeviceIsLoggedInToAndAddedForSyncThroughTheSetupsProxy()
         {
             VelroTorDevice device = Device(fixture, "admin", "admin");
+            // Choose NAS: the device as the wizard has it before its user signs in.
+            VelroTorDevice chosen = new VelroTorDevice { Url = device.Url, Type = device.Type, SyncPairs = new List<SyncPair>() };
             string remote = "/WDSync/DALMEVIA Sync/";
             string local = Path.Combine(fixture.Root, "setup") + Path.DirectorySeparatorChar;
             using (VelroTorClient client = Client(fixture))
             {
-                Assert.Contains(client.GetUsers(device), x => x.UserName == "admin" && x.IsAdmin);
+                Version firmware = client.GetFirmwareVersion(chosen);
+                Assert.True(firmware == VelroTorDevice.NoVersion || firmware >= client.GetMinimumFirmwareVersion(ServiceFixture.DeviceType));
+                Assert.Contains(client.GetUsers(chosen), x => x.UserName == "admin" && x.IsAdmin);
                 device.User = client.GetUserInfo(device);
-                Assert.True(client.GetFirmwareVersion(device) >= client.GetMinimumFirmwareVersion(ServiceFixture.DeviceType));
                 Assert.False(client.DirectoryExists(device, "/WDSync/"));
                 Assert.Equal(ushort.MaxValue, client.GetAutoMigrate(device.Url.AbsoluteUri, remote, "admin", "admin"));
 

@@ -152,7 +152,8 @@ namespace VelroTor.SyncOps
         }
 
         /// <summary>
-        /// The device's firmware version, or 0.0.0.0 when it has none.
+        /// The device's firmware version, or 0.0.0.0 when it has none or refuses the login (the
+        /// setup asks before the device user signs in).
         /// </summary>
         public static Version GetFirmwareVersion(VelroTorDevice device)
         {
@@ -167,7 +168,7 @@ namespace VelroTor.SyncOps
             catch (Exception ex)
             {
                 string source = typeof(SyncController).Name + ": " + MethodBase.GetCurrentMethod();
-                Common.HandleException(source, ex, null);
+                Common.HandleException(source, ex, new System.Net.HttpStatusCode[] { System.Net.HttpStatusCode.Unauthorized });
             }
             return version;
         }
