@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
 using ObsaVio.DevicePlugin;
 using Xunit;
 
@@ -34,6 +38,14 @@ namespace VelroTor.Tests.DevicePlugins
             Assert.True(PluginManager.TryCreateNasDeviceViewModel(device, device.VendorID, device.ProductID, out result));
             Assert.Equal("GENERIC_DEVICE_MYCLOUD", result.DeviceName);
             Assert.EndsWith("/MyCloud_144x144.png", result.DeviceImageFrontFacing.ToString());
+            // The image is a WPF resource of the assembly the pack URI names.
+            string[] image = result.DeviceImageFrontFacing.AbsolutePath.Split(new[] { ";component/" }, StringSplitOptions.None);
+            Assembly plugin = result.GetType().Assembly;
+            Assert.Equal("/" + plugin.GetName().Name, image[0]);
+            using (ResourceReader resources = new ResourceReader(plugin.GetManifestResourceStream(plugin.GetName().Name + ".g.resources")))
+            {
+                Assert.Contains(image[1].ToLowerInvariant(), resources.Cast<DictionaryEntry>().Select(x => (string)x.Key));
+            }
             Assert.Same(device, result.DeviceModel);
         }
 
