@@ -564,6 +564,7 @@ namespace VelroTorConfiguration
                 {
                     this.state = value;
                     this.OnPropertyChanged("State");
+                    this.OnPropertyChanged("IsCancelEnabled");
                 }
             }
         }
