@@ -3011,7 +3011,7 @@ namespace VelroTorSettings
         public void OnRestoreFailed(string fullPath, string name, int hResult, Guid id)
         {
             CloseProgressWindow();
-            MessageBox.Show(MainWindow, string.Format(LocaleMgr.Instance.LookupString("HISTORY_RESTORE_FAILED_inf", "VelroTor"), fullPath), LocaleMgr.Instance.LookupString("MAIN_win", null), MessageBoxButton.OK, MessageBoxImage.Warning);
+            MessageBox.Show(MainWindow, string.Format(LocaleMgr.Instance.LookupString("HISTORY_RESTORE_FAILED_inf", "VelroTor"), fullPath), LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"), MessageBoxButton.OK, MessageBoxImage.Warning);
         }
         #endregion
 
