@@ -1318,7 +1318,7 @@ namespace WDManifest
 				SetDoneCommand.Parameters["@Name"].Value = name;
 				SetDoneCommand.Parameters["@Size"].Value = size;
 				SetDoneCommand.Parameters["@LastWriteTime"].Value = modified;
-				return SetDoneCommand.ExecuteNonQuery() != 0;
+				return SetDoneCommand.ExecutePrepared() != 0;
 			}
 			#endregion Done
 
@@ -1357,7 +1357,7 @@ namespace WDManifest
 				SetToDoCommand.Parameters["@ConflictID"].Value = item.ConflictID;
 				SetToDoCommand.Parameters["@ConflictType"].Value = item.ConflictType;
 				SetToDoCommand.Parameters["@ResolutionType"].Value = item.ResolutionType;
-				return SetToDoCommand.ExecuteNonQuery() != 0;
+				return SetToDoCommand.ExecutePrepared() != 0;
 			}
 
 

@@ -71,5 +71,25 @@ namespace WDManifest
             }
             return ret;
         }
+
+        /// <summary>
+        /// Runs a prepared command. A statement that SQLite refuses (a constraint) is left
+        /// unfinished and would refuse every later run as API misuse, so the command's statements
+        /// are then prepared anew before the error goes on.
+        /// </summary>
+        static public Int32 ExecutePrepared(this SQLiteCommand command)
+        {
+            try
+            {
+                return command.ExecuteNonQuery();
+            }
+            catch (SQLiteException)
+            {
+                String text = command.CommandText;
+                command.CommandText = String.Empty;
+                command.CommandText = text;
+                throw;
+            }
+        }
     }
 }

@@ -40,6 +40,9 @@ namespace VelroTor.Tests.Manifest
                 Assert.Null(left);
                 Assert.Throws<SQLiteException>(() => manifest.SetToDo(new ToDoItem("a.txt", ToDoOps.CopyLeftToRight, false) { PairID = 42 }));
                 Assert.Throws<SQLiteException>(() => manifest.SetDone(42, -1, "a.txt", 1, 1));
+                long pairID = manifest.AddPair("left", "right");
+                Assert.True(manifest.SetToDo(new ToDoItem("a.txt", ToDoOps.CopyLeftToRight, false) { PairID = pairID }));
+                Assert.True(manifest.SetDone(pairID, -1, "a.txt", 1, 1));
             }
         }
 
