@@ -610,6 +610,10 @@ namespace WDManifest
                 // This reuses the row setup with the UPDATE command, so every listed hour row gets
                 // 0 for every host instead of a new row being inserted.
                 SetUpBytesTransferTable(BytesTransferUpdateCommand);
+                foreach (var key in BytesTransferCounts.Keys.ToList())
+                {
+                    BytesTransferCounts[key] = 0;
+                }
             }
 
             public void UpdateBytesTransfer(string hour, HostTypes hostType, ulong bytes = 0)

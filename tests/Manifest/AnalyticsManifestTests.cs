@@ -34,6 +34,8 @@ namespace VelroTor.Tests.Manifest
                     manifest.ClearBytesTransfers();
                     Assert.Equal(0UL, manifest.GetFileBuckets().Single(x => x.BucketType == BucketTypes.GT1GB).HostTypeCounts[HostTypes.RemoteRelay]);
                     Assert.All(manifest.GetBytesTransfers(), x => Assert.All(x.HostTypeBytes.Values, v => Assert.Equal(0UL, v)));
+                    manifest.UpdateBytesTransfer("07", HostTypes.LAN, 10);
+                    Assert.Equal(10UL, manifest.GetBytesTransfers().Single(x => x.Hour == "07").HostTypeBytes[HostTypes.LAN]);
                 }
             }
         }
