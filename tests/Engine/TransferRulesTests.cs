@@ -140,6 +140,23 @@ namespace VelroTor.Tests.Engine
         }
 
         /// <summary>
+        /// A copy cut off on its way leaves the destination as it was, and the item queued.
+        /// </summary>
+        [Fact]
+        public void InterruptedCopyLeavesTheDestination()
+        {
+            Write(left + "f.txt", "new", Synced.AddHours(1));
+            Write(right + "f.txt", "old", Synced);
+            manifest.SetDone(pairID, -1, "f.txt", 3, new PosixDateTime(Synced));
+            agent.TokenSource.Cancel();
+
+            Assert.ThrowsAny<OperationCanceledException>(() => Transfer(new ToDoItem() { PairID = pairID, DirectoryID = -1, Name = "f.txt", Op = ToDoOps.CopyLeftToRight }));
+
+            Assert.Equal("old", File.ReadAllText(right + "f.txt"));
+            Assert.Equal(1, propagate.Pending);
+        }
+
+        /// <summary>
         /// The other conflicts end in a copy, or in nothing: a delete of a file changed since the
         /// last sync restores it, a delete of a file that is back at its source is dropped, a
         /// rename whose old name is gone copies the new one, and the same file on both sides is

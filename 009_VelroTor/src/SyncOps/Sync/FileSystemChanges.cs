@@ -572,13 +572,13 @@ namespace VelroTor.SyncOps.Sync
         }
 
         /// <summary>
-        /// The folder's items, without the history folder.
+        /// The folder's items, without the history folder and the temporary files of copies.
         /// </summary>
         private static List<IItem> List(IFolder folder)
         {
             using (IItems<IItem> items = folder.Items(FilterBy.FilesAndFolders, "*"))
             {
-                return items.Where(x => x != null && !string.Equals(x.Name, HistoryFolderName, StringComparison.InvariantCultureIgnoreCase)).ToList();
+                return items.Where(x => x != null && !string.Equals(x.Name, HistoryFolderName, StringComparison.InvariantCultureIgnoreCase) && !x.Name.StartsWith(TransferAgent.TempPrefix)).ToList();
             }
         }
 

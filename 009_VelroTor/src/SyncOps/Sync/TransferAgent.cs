@@ -28,6 +28,12 @@ namespace VelroTor.SyncOps.Sync
         /// </summary>
         public const string VersionFormat = "-yyyy-MM-dd_HH-mm-ss-fff";
 
+        /// <summary>
+        /// Starts the temporary name a copy is written to beside its destination; names that start
+        /// with it are temporary files, which are never synced themselves.
+        /// </summary>
+        public const string TempPrefix = "~";
+
         #endregion
 
         #region Private Members
@@ -176,17 +182,21 @@ namespace VelroTor.SyncOps.Sync
             NotifyEvents.RaiseFileConflictEvent(ID, FriendlyName, item.Name, kept);
         }
 
+        /// <summary>
+        /// The copy is written to a temporary name beside the destination, noted on the to-do item,
+        /// and replaces the destination only when complete: an interrupted copy leaves it as it was.
+        /// </summary>
         private void Copy(IFile from, IFile to, IToDoItem item)
         {
-            if (to.Exists)
-            {
-                KeepVersion(to, item, ChangedFolderName);
-            }
             CreateFolder(to.Parent);
+            IFile temp = to.Parent.File(TempPrefix + to.Name);
+            item.TempName = temp.Name;
+            item.TempSize = from.Size;
+            Propagate.SetToDoTempInfo(item);
             ThrottleInfo throttle = new ThrottleInfo(from.Session is ISessionMyCloud ? from.Session : to.Session, from.Size);
             DateTime start = DateTime.Now;
             int lastPercent = -1;
-            to.Copy(from, TokenSource.Token, true, (x, copied, total) =>
+            temp.Copy(from, TokenSource.Token, true, (x, copied, total) =>
             {
                 int percent = total == 0 ? 100 : (int)(copied * 100 / total);
                 if (percent != lastPercent)
@@ -199,6 +209,11 @@ namespace VelroTor.SyncOps.Sync
                     Thread.Sleep(throttle.WaitTime * 1000);
                 }
             });
+            if (to.Exists)
+            {
+                KeepVersion(to, item, ChangedFolderName);
+            }
+            temp.Move(to.TransportPath, true);
             to.LastWriteTimeUTC = from.LastWriteTimeUTC;
             item.Size = from.Size;
             item.LastWriteTime = new PosixDateTime(from.LastWriteTimeUTC);
