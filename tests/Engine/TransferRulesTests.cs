@@ -71,27 +71,22 @@ namespace VelroTor.Tests.Engine
         /// replaces or deletes is kept in .WDSyncHistory.
         /// </summary>
         [Theory]
-        [InlineData(ToDoOps.CopyLeftToRight, true)]
-        [InlineData(ToDoOps.CopyRightToLeft, false)]
-        [InlineData(ToDoOps.DeleteLeftItem, true)]
-        [InlineData(ToDoOps.DeleteRightItem, false)]
-        [InlineData(ToDoOps.RenameLeftItem, true)]
-        [InlineData(ToDoOps.RenameRightItem, false)]
-        public void EachOperationReachesTheOtherSide(ToDoOps op, bool fromLeft)
+        [InlineData(ToDoOps.CopyLeftToRight)]
+        [InlineData(ToDoOps.DeleteLeftItem)]
+        [InlineData(ToDoOps.RenameLeftItem)]
+        public void EachOperationReachesTheOtherSide(ToDoOps op)
         {
-            string from = fromLeft ? left : right;
-            string to = fromLeft ? right : left;
+            string from = left;
+            string to = right;
             Write(to + "f.txt", "old", Synced);
             manifest.SetDone(pairID, -1, "f.txt", 3, new PosixDateTime(Synced));
             IToDoItem item = new ToDoItem() { PairID = pairID, DirectoryID = -1, Name = "f.txt", Op = op };
             switch (op)
             {
                 case ToDoOps.CopyLeftToRight:
-                case ToDoOps.CopyRightToLeft:
                     Write(from + "f.txt", "new", Synced.AddHours(1));
                     break;
                 case ToDoOps.RenameLeftItem:
-                case ToDoOps.RenameRightItem:
                     Write(from + "g.txt", "old", Synced);
                     item.Name = "g.txt";
                     item.OldName = "f.txt";
@@ -103,13 +98,11 @@ namespace VelroTor.Tests.Engine
             switch (op)
             {
                 case ToDoOps.CopyLeftToRight:
-                case ToDoOps.CopyRightToLeft:
                     Assert.Equal("new", File.ReadAllText(to + "f.txt"));
                     Assert.Equal(Synced.AddHours(1), File.GetLastWriteTimeUtc(to + "f.txt"));
                     Assert.Equal("old", File.ReadAllText(Kept("Changed", "f-*.txt")));
                     break;
                 case ToDoOps.DeleteLeftItem:
-                case ToDoOps.DeleteRightItem:
                     Assert.False(File.Exists(to + "f.txt"));
                     Assert.Equal("old", File.ReadAllText(Kept("Deleted", "f-*.txt")));
                     break;

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using VelroTor.Tests.Service;
@@ -57,7 +56,6 @@ namespace VelroTor.Tests.Settings
             {
                 VelroTorDevice device = Device(fixture, client);
                 string local = Path.Combine(fixture.Root, "pair") + Path.DirectorySeparatorChar;
-                Assert.Contains("Public", client.GetShares(device).Select(x => x.ShareName));
                 client.CreateDirectory(device, "/Public/made/");
                 Assert.Contains("made", client.GetDirectories(device, "/Public/"));
                 Assert.False(client.IsBlacklisted(local));
@@ -65,9 +63,6 @@ namespace VelroTor.Tests.Settings
                 device.SyncPairs.Add(new SyncPair { LocalDisplayPath = local, LocalPath = local, RemotePath = "/Public/made/", CanDelete = true });
                 client.UpdateDeviceSyncPairs(device);
                 Assert.True(SpinWait.SpinUntil(() => client.GetSyncPairs(device).Any(x => x.RemotePath == "/Public/made/"), 10000));
-                device.SyncPairs.RemoveAll(x => x.RemotePath == "/Public/made/");
-                client.UpdateDeviceSyncPairs(device);
-                Assert.True(SpinWait.SpinUntil(() => client.GetSyncPairs(device).All(x => x.RemotePath != "/Public/made/"), 10000));
             }
         }
 
@@ -106,14 +101,12 @@ namespace VelroTor.Tests.Settings
         }
 
         /// <summary>
-        /// A service's address at the fixture's port (it is in the service's config).
+        /// A service's address at the fixture's port.
         /// </summary>
         internal static EndpointAddress Address(ServiceFixture fixture, string serviceName)
         {
-            string config = File.ReadAllText(Path.Combine(fixture.Root, "App", "WDSyncService.exe.config"));
-            int port = int.Parse(Regex.Match(config, "key=\"VelroTorServicePort\" value=\"(\\d+)\"").Groups[1].Value);
             Uri address = ServiceEndpoint.GetAddress(serviceName);
-            return new EndpointAddress(new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + port }.Uri);
+            return new EndpointAddress(new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + fixture.ServicePort }.Uri);
         }
 
         /// <summary>

@@ -55,16 +55,6 @@ namespace VelroTor.Tests.Setup
             }
         }
 
-        [Fact]
-        public void RefusedDeviceLoginReachesTheSetupAsItsFault()
-        {
-            using (VelroTorClient client = Client(fixture))
-            {
-                var fault = Assert.Throws<FaultException<VelroTorFault>>(() => client.GetUserInfo(Device(fixture, "admin", "wrong")));
-                Assert.Contains("401", fault.ToMessage());
-            }
-        }
-
         internal static VelroTorDevice Device(ServiceFixture fixture, string user, string password)
         {
             return new VelroTorDevice

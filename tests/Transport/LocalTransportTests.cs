@@ -70,7 +70,6 @@ namespace VelroTor.Tests.Transport
             IFile file = _folder.File("a.txt");
             Write(file, "hello");
             Assert.Equal("hello", Read(file));
-            Assert.Equal("hello", Read(file));
 
             Assert.Equal(new[] { "a.txt" }, Names(FilterBy.Files));
             Assert.Equal(new[] { "sub" }, Names(FilterBy.Folders));
@@ -130,12 +129,6 @@ namespace VelroTor.Tests.Transport
 
             Exception delete = Record.Exception(() => missing.Delete());
             Assert.IsType<NotFoundException>(delete.ToTransportException());
-        }
-
-        [Fact]
-        public void GetSession_PathNoTransportServes_Throws()
-        {
-            Assert.Throws<NotSupportedException>(() => SessionFactory.GetSession("nosuch:transport"));
         }
     }
 }

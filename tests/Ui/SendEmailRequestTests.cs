@@ -89,8 +89,7 @@ namespace VelroTor.Tests.Ui
 
         private ShareDriver Driver()
         {
-            string config = File.ReadAllText(Path.Combine(fixture.Root, "App", "WDSyncService.exe.config"));
-            string port = Regex.Match(config, "key=\"VelroTorServicePort\" value=\"(\\d+)\"").Groups[1].Value;
+            int port = fixture.ServicePort;
             string file = Path.Combine(fixture.Root, "ui.config");
             File.WriteAllText(file, "<configuration><appSettings><add key=\"VelroTorServicePort\" value=\"" + port + "\" /></appSettings></configuration>");
             AppDomain domain = AppDomain.CreateDomain("WDSyncUI", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = file });
