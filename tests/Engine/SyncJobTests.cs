@@ -44,9 +44,11 @@ namespace VelroTor.Tests.Engine
             Write(local + "local.txt", "local", -60);
             Write(local + "both.txt", "both", -60);
             Write(share + "remote.txt", "v1", -60);
+            Directory.CreateDirectory(share + "one/two");
+            Write(share + "one/two/in.txt", "in", -60);
 
             string id = fixture.SyncDevice(client).ID;
-            Until(() => File.Exists(share + "local.txt") && File.Exists(share + "both.txt") && File.Exists(local + "remote.txt"));
+            Until(() => File.Exists(share + "local.txt") && File.Exists(share + "both.txt") && File.Exists(local + "remote.txt") && File.Exists(local + "one/two/in.txt"));
 
             File.Move(local + "local.txt", local + "renamed.txt");
             Write(local + "new.txt", "new", 0);

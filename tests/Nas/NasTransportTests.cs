@@ -100,9 +100,10 @@ namespace VelroTor.Tests.Nas
                 {
                     Assert.Equal("hello nas", Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, buffer.Length)));
                 }
-                using (var items = folder.Items(FilterBy.FilesAndFolders, "*.txt"))
+                folder.Folder("inner").Create();
+                using (var items = folder.Items(FilterBy.FilesAndFolders))
                 {
-                    Assert.Equal(new[] { "a.txt" }, items.Select(i => i.Name).ToArray());
+                    Assert.Equal(new[] { "a.txt", "inner" }, items.Select(i => i.Name).OrderBy(n => n).ToArray());
                 }
 
                 file.Move(string.Format(@"MyCloud:{0}\Public\Docs\b.txt", Serial), false);

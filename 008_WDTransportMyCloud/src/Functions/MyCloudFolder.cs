@@ -48,7 +48,7 @@ namespace WDTransportMyCloud.Functions
 			}
 			FullName = PathHelper.Combine(session.BasePath, path, '\\');
 			TransportPath = FullName;
-			Name = PathHelper.GetFileName(FullName.TrimEnd(new[] { Path.DirectorySeparatorChar , Path.AltDirectorySeparatorChar }));
+			Name = PathHelper.GetFileName(FullName.TrimEnd(new[] { Path.DirectorySeparatorChar , Path.AltDirectorySeparatorChar, '\\' }));
             // TransportName is the folder name plus a separator, for example docs\ for \a\docs\.
             _transportName = Name + Path.DirectorySeparatorChar;
 
@@ -88,7 +88,7 @@ namespace WDTransportMyCloud.Functions
 
 			FullName = MyCloudPath.ToMyCloudPath(folder.TransportPath);
 			TransportPath = FullName;
-			Name = PathHelper.GetFileName(FullName.TrimEnd(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }));
+			Name = PathHelper.GetFileName(FullName.TrimEnd(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, '\\' }));
 			_transportName = Name + Path.DirectorySeparatorChar;
 
 			if (MyCloudSession.OrionSession != null)
@@ -135,7 +135,7 @@ namespace WDTransportMyCloud.Functions
 			}
 			FullName = PathHelper.Combine(ancestorFolder.FullName, path, '\\');
 			TransportPath = FullName;
-			Name = PathHelper.GetFileName(FullName.TrimEnd(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }));
+			Name = PathHelper.GetFileName(FullName.TrimEnd(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, '\\' }));
             _transportName = Name + Path.DirectorySeparatorChar;
 
 			if (MyCloudSession.OrionSession != null)
