@@ -13,7 +13,8 @@ namespace VelroTor.Tests.Engine
 {
     /// <summary>
     /// S14: WDSyncService.exe keeps a local folder and a folder of the NAS stand-in's share in step
-    /// after AddSyncDevice, both ways, pausing and resuming as a client asks.
+    /// after AddSyncDevice (the device's firmware in its own form), both ways, pausing and resuming
+    /// as a client asks.
     /// </summary>
     public class SyncJobTests : IClassFixture<ServiceFixture>
     {
@@ -39,6 +40,7 @@ namespace VelroTor.Tests.Engine
             IVelroTor client = fixture.Client<IVelroTor>(callbacks, "velrotorservice");
             INotification notifications = fixture.Client<INotification>(callbacks, "notificationservice");
             notifications.Subscribe("OnNotification");
+            fixture.Nas.Settings.FirmwareVersion = "04.02.07-321";
             Directory.CreateDirectory(local);
             Directory.CreateDirectory(share);
             Write(local + "local.txt", "local", -60);

@@ -227,25 +227,19 @@ namespace VelroTor.SyncOps
         }
 
         /// <summary>
-        /// Takes the first four numbers of a version text, so "04.01.02-417" is 4.1.2.417.
+        /// Reads a version text as the device's transport does (SystemInformation.TryParseVersion),
+        /// so "04.01.02-417" is 4.1.2.417; 0.0.0.0 for a text that gives none.
         /// </summary>
         private static Version ParseVersion(string text)
         {
-            try
+            Version version;
+            if (WDOrionAPI.Serializable.SystemInformation.TryParseVersion(text, out version))
             {
-                if (!string.IsNullOrEmpty(text))
-                {
-                    string[] numbers = text.Split(new char[] { '.', '-' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (numbers.Length >= 4)
-                    {
-                        text = string.Format("{0}.{1}.{2}.{3}", numbers[0], numbers[1], numbers[2], numbers[3]);
-                    }
-                    return new Version(text);
-                }
+                return version;
             }
-            catch (Exception ex)
+            if (!string.IsNullOrEmpty(text))
             {
-                SyncLog.LogError(text, ex, MethodBase.GetCurrentMethod(), SyncLog.LogType.Engine);
+                SyncLog.LogError(text, null, MethodBase.GetCurrentMethod(), SyncLog.LogType.Engine);
             }
             return Device.NoVersion;
         }

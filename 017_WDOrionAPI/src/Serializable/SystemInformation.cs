@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace WDOrionAPI.Serializable
@@ -19,5 +20,19 @@ namespace WDOrionAPI.Serializable
 
         [DataMember(Name = "firmware_version")]
         public string FirmwareVersion { get; set; }
+
+        /// <summary>
+        /// Reads a firmware version text by its first four numbers, so "04.01.02-417" is 4.1.2.417;
+        /// false for a text that gives no version.
+        /// </summary>
+        public static bool TryParseVersion(string text, out Version version)
+        {
+            string[] numbers = (text ?? string.Empty).Split(new char[] { '.', '-' }, StringSplitOptions.RemoveEmptyEntries);
+            if (numbers.Length >= 4)
+            {
+                text = string.Format("{0}.{1}.{2}.{3}", numbers[0], numbers[1], numbers[2], numbers[3]);
+            }
+            return Version.TryParse(text, out version);
+        }
     }
 }

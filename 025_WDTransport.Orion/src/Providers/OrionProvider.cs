@@ -3,6 +3,7 @@ namespace WDTransport.Orion.Providers
     using System;
     using WDOrionAPI;
     using WDOrionAPI.Concrete;
+    using WDOrionAPI.Serializable;
     using WDTransport.Extensions;
 
     /// <summary>
@@ -37,7 +38,7 @@ namespace WDTransport.Orion.Providers
             get
             {
                 Version version;
-                return Version.TryParse(Run(() => Connection.GetSystemInformation()).FirmwareVersion, out version) ? version : new Version();
+                return SystemInformation.TryParseVersion(Run(() => Connection.GetSystemInformation()).FirmwareVersion, out version) ? version : new Version();
             }
         }
 
