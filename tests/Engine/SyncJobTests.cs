@@ -78,7 +78,7 @@ namespace VelroTor.Tests.Engine
             Assert.Equal("share side", File.ReadAllText(share + "both.txt"));
 
             NotificationEvent[] heard = callbacks.Notifications.ToArray();
-            Assert.Contains(heard, x => x is SyncStatusNotificationEvent && x.EventID == id);
+            Assert.Contains(heard, x => x is SyncStatusNotificationEvent && x.EventID == id && x.EventTitle == fixture.Nas.Settings.Name && x.EventDescription == "Logged in to " + x.EventTitle);
             Assert.Contains(heard, x => x is FileCopyNotificationEvent && x.EventID == id && x.EventDescription == "remote.txt");
         }
 

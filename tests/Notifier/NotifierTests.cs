@@ -101,7 +101,7 @@ namespace VelroTor.Tests.Notifier
             Assert.Matches(@"^CONFLICT\|MyCloudStandIn\|both.txt was changed on both sides; the other version is kept as both \(Conflict-.*\).txt.\|True\|View\|", fixture.Shown("CONFLICT|"));
 
             Directory.Delete(fixture.Local, true);
-            Assert.StartsWith("INFO|local|The sync folders " + fixture.Local + " and MyCloud:STANDIN0001\\Public\\sync/ were missing and are set up again.|True|Info|", fixture.Shown("INFO|"));
+            Assert.StartsWith("INFO|local|The sync folders " + fixture.Local + " and MyCloudStandIn/Public/sync were missing and are set up again.|True|Info|", fixture.Shown("INFO|"));
         }
 
         [Fact]

@@ -194,8 +194,8 @@ namespace VelroTor.SyncOps
         }
 
         /// <summary>
-        /// Writes the device's session configuration (address and sync device user)
-        /// in ConfigPath, so that the NAS transport reaches it as MyCloud:&lt;serial number&gt;\.
+        /// Writes the device's session configuration (address, the portal's address WD2goUrl and
+        /// sync device user) in ConfigPath, so that the NAS transport reaches it as MyCloud:&lt;serial number&gt;\.
         /// </summary>
         public static VelroTorDevice SetUpMyCloud(VelroTorDevice device)
         {
@@ -203,6 +203,7 @@ namespace VelroTor.SyncOps
             {
                 ISessionMyCloud myCloud = (ISessionMyCloud)session;
                 myCloud.Url = device.Url;
+                ((WDTransportMyCloud.Factories.MyCloudSession)session).CentralServerUrl = UserSettings.WD2goUrl;
                 ((ISessionAuthentication)session).Authorize((s, setUser, setAuthCode) =>
                 {
                     SecureString authCode = new SecureString();
