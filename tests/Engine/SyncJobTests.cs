@@ -14,7 +14,7 @@ namespace VelroTor.Tests.Engine
     /// <summary>
     /// S14: WDSyncService.exe keeps a local folder and a folder of the NAS stand-in's share in step
     /// after AddSyncDevice (the device's firmware in its own form), both ways, pausing and resuming
-    /// as a client asks.
+    /// as a client asks, and again once the local folder was deleted.
     /// </summary>
     public class SyncJobTests : IClassFixture<ServiceFixture>
     {
@@ -80,6 +80,11 @@ namespace VelroTor.Tests.Engine
             NotificationEvent[] heard = callbacks.Notifications.ToArray();
             Assert.Contains(heard, x => x is SyncStatusNotificationEvent && x.EventID == id && x.EventTitle == fixture.Nas.Settings.Name && x.EventDescription == "Logged in to " + x.EventTitle);
             Assert.Contains(heard, x => x is FileCopyNotificationEvent && x.EventID == id && x.EventDescription == "remote.txt");
+
+            Directory.Delete(local, true);
+            Until(() => File.Exists(local + "remote.txt"));
+            Write(local + "again.txt", "again", 0);
+            Until(() => File.Exists(share + "again.txt"));
         }
 
         private static void Write(string path, string text, int seconds)

@@ -390,6 +390,7 @@ namespace VelroTor.SyncOps
 
         /// <summary>
         /// Makes sure a local sync folder exists; folders on a device are left to the transport.
+        /// The device's pairs of that folder are set up again in its running sync.
         /// </summary>
         public void InitFolder(VelroTorDevice device, string path)
         {
@@ -398,6 +399,14 @@ namespace VelroTor.SyncOps
                 if (!string.IsNullOrEmpty(path) && !path.StartsWith("MyCloud:", StringComparison.OrdinalIgnoreCase) && !Directory.Exists(path))
                 {
                     Directory.CreateDirectory(path);
+                }
+                ISync sync = string.IsNullOrEmpty(path) ? null : GetSync(device.ID);
+                if (null != sync)
+                {
+                    foreach (Tuple<string, string> pair in GetSyncPairs(device).Where(x => x.Item1.TrimEnd('/', '\\') == path.TrimEnd('/', '\\')))
+                    {
+                        sync.AddSyncPair(pair);
+                    }
                 }
             }
             catch (Exception ex)
