@@ -54,7 +54,7 @@ namespace VelroTor.Tests.Engine
 
             File.Move(local + "local.txt", local + "renamed.txt");
             Write(local + "new.txt", "new", 0);
-            Until(() => File.Exists(share + "renamed.txt") && !File.Exists(share + "local.txt") && File.Exists(share + "new.txt"));
+            Until(() => File.Exists(share + "renamed.txt") && !File.Exists(share + "local.txt") && callbacks.Notifications.Any(x => x is FileCopyNotificationEvent && x.EventDescription == "new.txt"));
             File.Delete(local + "new.txt");
             Until(() => !File.Exists(share + "new.txt"));
             Assert.Equal("new", File.ReadAllText(Directory.GetFiles(Path.Combine(history, "Deleted", "sync"), "new-*.txt").Single()));
