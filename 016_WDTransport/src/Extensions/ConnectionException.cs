@@ -12,11 +12,6 @@ namespace WDTransport.Extensions
         {
         }
 
-        public ConnectionException(string message)
-            : this(message, null)
-        {
-        }
-
         public ConnectionException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {

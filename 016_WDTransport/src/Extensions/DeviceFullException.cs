@@ -7,16 +7,6 @@ namespace WDTransport.Extensions
     /// </summary>
     public class DeviceFullException : Exception
     {
-        public DeviceFullException()
-            : this(null, null)
-        {
-        }
-
-        public DeviceFullException(string message)
-            : this(message, null)
-        {
-        }
-
         public DeviceFullException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {

@@ -7,16 +7,6 @@ namespace WDTransport.Extensions
     /// </summary>
     public class DeviceNotFoundException : Exception
     {
-        public DeviceNotFoundException()
-            : this(null, null)
-        {
-        }
-
-        public DeviceNotFoundException(string message)
-            : this(message, null)
-        {
-        }
-
         public DeviceNotFoundException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {

@@ -7,16 +7,6 @@ namespace WDTransport.Extensions
     /// </summary>
     public class InternalServerErrorException : Exception
     {
-        public InternalServerErrorException()
-            : this(null, null)
-        {
-        }
-
-        public InternalServerErrorException(string message)
-            : this(message, null)
-        {
-        }
-
         public InternalServerErrorException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {

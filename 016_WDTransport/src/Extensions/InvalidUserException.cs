@@ -12,11 +12,6 @@ namespace WDTransport.Extensions
         {
         }
 
-        public InvalidUserException(string message)
-            : this(message, null)
-        {
-        }
-
         public InvalidUserException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {

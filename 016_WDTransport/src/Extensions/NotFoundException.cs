@@ -12,11 +12,6 @@ namespace WDTransport.Extensions
         {
         }
 
-        public NotFoundException(string message)
-            : this(message, null)
-        {
-        }
-
         public NotFoundException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {

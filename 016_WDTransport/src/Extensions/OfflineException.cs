@@ -12,16 +12,6 @@ namespace WDTransport.Extensions
         {
         }
 
-        public OfflineException(string message)
-            : this(message, null)
-        {
-        }
-
-        public OfflineException(Exception innerException)
-            : this(innerException != null ? innerException.Message : null, innerException)
-        {
-        }
-
         public OfflineException(string message, Exception innerException)
             : base(message ?? "The network is offline.", innerException)
         {

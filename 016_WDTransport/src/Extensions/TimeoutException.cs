@@ -12,11 +12,6 @@ namespace WDTransport.Extensions
         {
         }
 
-        public TimeoutException(string message)
-            : this(message, null)
-        {
-        }
-
         public TimeoutException(Exception innerException)
             : this(innerException != null ? innerException.Message : null, innerException)
         {
