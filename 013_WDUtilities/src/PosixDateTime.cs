@@ -6,7 +6,7 @@ namespace WDUtilities
     /// A UTC time as whole seconds since 1970-01-01 (POSIX time), so times from file systems of
     /// different precision compare equal when they fall in the same second.
     /// </summary>
-    public struct PosixDateTime : IComparable<PosixDateTime>, IEquatable<PosixDateTime>
+    public struct PosixDateTime : IEquatable<PosixDateTime>
     {
         #region private vars
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -81,11 +81,6 @@ namespace WDUtilities
         #endregion
 
         #region public methods
-        public int CompareTo(PosixDateTime other)
-        {
-            return _posixTime.CompareTo(other._posixTime);
-        }
-
         public bool Equals(PosixDateTime other)
         {
             return _posixTime == other._posixTime;

@@ -52,7 +52,7 @@ namespace WDOrionAPI
         /// </summary>
         public static Orion CreateInstanceById(string id, Uri url, string deviceUserId, string deviceUserAuthCode, int waitTimeout)
         {
-            var orion = OrionFactory.Current.Create(id, url.AbsoluteUri, waitTimeout);
+            var orion = OrionFactory.Current.Create(url.AbsoluteUri, waitTimeout);
             orion.DeviceUserID = deviceUserId;
             orion.DeviceUserAuthCode = deviceUserAuthCode;
             return orion;
@@ -61,24 +61,20 @@ namespace WDOrionAPI
         /// <summary> As above, without credentials yet; url may use '\' for '/'. </summary>
         public static Orion CreateInstanceById(string id, string url, int waitTimeout)
         {
-            return OrionFactory.Current.Create(id, url, waitTimeout);
+            return OrionFactory.Current.Create(url, waitTimeout);
         }
 
         #endregion
 
         #region Construction
 
-        internal Orion(string id, string url, int timeout) : base(url, timeout)
+        internal Orion(string url, int timeout) : base(url, timeout)
         {
-            DeviceTypeId = id;
         }
 
         #endregion
 
         #region Properties
-
-        /// <summary> The device type this client was created for. </summary>
-        public string DeviceTypeId { get; private set; }
 
         public string DeviceUserID { get; set; }
         public string DeviceUserAuthCode { get; set; }

@@ -3,8 +3,8 @@ using System;
 namespace WDOrionAPI
 {
     /// <summary>
-    /// Makes the device clients. Every device type speaks the same protocol, so the type id only
-    /// travels with the client. Creating a factory makes it the one Orion.CreateInstanceById uses.
+    /// Makes the device clients. Every device type speaks the same protocol, so the type id is not
+    /// used. Creating a factory makes it the one Orion.CreateInstanceById uses.
     /// </summary>
     public class OrionFactory
     {
@@ -21,13 +21,13 @@ namespace WDOrionAPI
             get { return _current ?? new OrionFactory(); }
         }
 
-        internal Orion Create(string id, string url, int timeout)
+        internal Orion Create(string url, int timeout)
         {
             if (string.IsNullOrEmpty(url))
             {
                 throw new ArgumentNullException("url");
             }
-            return new Orion(id ?? string.Empty, url, timeout);
+            return new Orion(url, timeout);
         }
     }
 }

@@ -9,6 +9,6 @@ namespace WDTransport.Factories
         public static bool UseLanSecure { get; set; }
 
         /// <summary>Whether the second form of the journal is preferred</summary>
-        public static bool PreferIJournal2 { get; set; }
+        public static bool PreferIJournal2 { set { } }
     }
 }
