@@ -29,10 +29,23 @@ namespace VelroTor.Tests.Service
             string second = Path.Combine(fixture.Root, "second") + Path.DirectorySeparatorChar;
             device.SyncPairs.Add(new SyncPair { LocalDisplayPath = second, LocalPath = second, RemotePath = "Public/second" });
             client.Subscribe("OnDevicesChanged");
+            client.CreateDirectory(device, "/Public/second");
 
             client.UpdateDeviceSyncPairs(device);
             Assert.True(System.Threading.SpinWait.SpinUntil(() => client.GetSyncPairs(new VelroTorDevice { ID = device.ID }).Count == 2, 10000));
             Assert.True(Directory.Exists(second));
+            string share = Path.Combine(fixture.Root, "nas", "shares", "Public");
+            File.WriteAllText(Path.Combine(second, "synced.txt"), "synced");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(Path.Combine(share, "second", "synced.txt")), 60000));
+
+            // A pair removed with UpdateDeviceSyncPairs stops syncing; the other goes on.
+            device.SyncPairs.RemoveAt(1);
+            client.UpdateDeviceSyncPairs(device);
+            System.Threading.Thread.Sleep(3000);
+            File.WriteAllText(Path.Combine(second, "dropped.txt"), "dropped");
+            File.WriteAllText(Path.Combine(fixture.LocalFolder, "kept.txt"), "kept");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(Path.Combine(share, "sync", "kept.txt")), 60000));
+            Assert.False(File.Exists(Path.Combine(share, "second", "dropped.txt")));
 
             client.RemoveSyncDevice(device);
             Assert.True(callbacks.DevicesChanged.WaitOne(10000));

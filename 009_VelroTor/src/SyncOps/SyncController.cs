@@ -423,13 +423,14 @@ namespace VelroTor.SyncOps
 
         #region private methods
         /// <summary>
-        /// The (local folder, device folder) paths of a device's pairs, as the engine takes them.
+        /// The (local folder, device folder) paths of a device's pairs, as the engine takes them and its
+        /// manifest names them: the device folder ends in the separator the transport gives a folder.
         /// </summary>
         private static List<Tuple<string, string>> GetSyncPairs(VelroTorDevice device)
         {
             return (device.SyncPairs ?? new List<SyncPair>()).Select(x => new Tuple<string, string>(
                 x.LocalPath,
-                GetDevicePath(device) + x.RemotePath.Replace('/', '\\').Trim('\\'))).ToList();
+                GetDevicePath(device) + x.RemotePath.Replace('/', '\\').Trim('\\') + Path.DirectorySeparatorChar)).ToList();
         }
 
         private ISync GetSync(string deviceID)
