@@ -15,11 +15,12 @@ namespace VelroTor.Tests.Service
     {
         public readonly ManualResetEvent DevicesChanged = new ManualResetEvent(false);
         public readonly ManualResetEvent Pinged = new ManualResetEvent(false);
+        public int SyncPairsChanged;
         public readonly BlockingCollection<NotificationEvent> Notifications = new BlockingCollection<NotificationEvent>();
         public readonly BlockingCollection<string> Restores = new BlockingCollection<string>();
 
         public void OnDevicesChanged() { DevicesChanged.Set(); }
-        public void OnSyncPairsChanged() { }
+        public void OnSyncPairsChanged() { Interlocked.Increment(ref SyncPairsChanged); }
         public void OnConflicts(uint count) { }
         public void OnPing() { Pinged.Set(); }
         public void OnNotification(NotificationEvent notifyEvent, bool showDesktopNotifications) { Notifications.Add(notifyEvent); }

@@ -143,11 +143,18 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S11_PingCallsBack()
+        public void S11_SubscriptionsAndPingCallBack()
         {
             client.Subscribe(null);
+            client.Subscribe("OnSyncPairsChanged");
+            client.Unsubscribe("OnDevicesChanged");
+            client.UpdateDeviceSyncPairs(fixture.SyncDevice(client));
             client.Ping();
+
+            // The ping's callback comes after the events raised before it.
             Assert.True(callbacks.Pinged.WaitOne(10000));
+            Assert.Equal(1, callbacks.SyncPairsChanged);
+            Assert.False(callbacks.DevicesChanged.WaitOne(0));
         }
 
         [Fact]

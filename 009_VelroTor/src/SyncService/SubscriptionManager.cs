@@ -12,7 +12,8 @@ namespace VelroTor.SyncService
     /// Publish and subscribe for a callback contract T. Clients subscribe per event operation
     /// (the callback method's name, or null/empty for all of them); the service fires an
     /// operation to each of its subscribers, and a subscriber whose channel has failed is
-    /// dropped. The subscribers are kept per T for the whole process.
+    /// dropped. A subscriber is known by its channel's session (Mono gives a new callback
+    /// object on each call). The subscribers are kept per T for the whole process.
     /// </summary>
     public abstract class SubscriptionManager<T> : ISubscriptionService where T : class
     {
@@ -29,7 +30,7 @@ namespace VelroTor.SyncService
             {
                 foreach (String operation in GetOperations(eventOperation))
                 {
-                    if (!Subscribers[operation].Contains(callback))
+                    if (!Subscribers[operation].Any(x => ((IContextChannel)x).SessionId == ((IContextChannel)callback).SessionId))
                     {
                         Subscribers[operation].Add(callback);
                     }
@@ -44,7 +45,7 @@ namespace VelroTor.SyncService
             {
                 foreach (String operation in GetOperations(eventOperation))
                 {
-                    Subscribers[operation].Remove(callback);
+                    Subscribers[operation].RemoveAll(x => ((IContextChannel)x).SessionId == ((IContextChannel)callback).SessionId);
                 }
             }
         }
