@@ -47,7 +47,7 @@ namespace VelroTor.Tests.Service
             Assert.False(client.UserSettings.ShowDesktopNotifications);
             Assert.Equal(fixture.Nas.Settings.BaseUrl, client.UserSettings.WD2goUrl);
             Assert.NotNull(client.GlobalSettings);
-            Assert.Contains("WDSyncService.exe", client.IconLocation);
+            Assert.True(File.Exists(client.IconLocation));
         }
 
         [Fact]

@@ -72,14 +72,9 @@ namespace VelroTor.SyncService
                 try
                 {
                     Assembly assm = Assembly.GetAssembly(typeof(VelroTorService));
-                    string path = assm.CodeBase.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    // CodeBase is a URI. Once its slashes are flipped, the "file:" scheme prefix
-                    // and leading separators are removed to leave a plain local path. If anything
-                    // fails, an empty string is returned.
-                    if (path.StartsWith("file:\\"))
-                    {
-                        path = path.Substring(6).TrimStart(Path.DirectorySeparatorChar);
-                    }
+                    // CodeBase is a URI; its local path is the plain local path. If anything fails,
+                    // an empty string is returned.
+                    string path = new Uri(assm.CodeBase).LocalPath;
                     return path;
                 }
                 catch (Exception ex)
