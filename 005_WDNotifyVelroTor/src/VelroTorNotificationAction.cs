@@ -33,12 +33,12 @@ namespace WDNotifyVelroTor
             switch (Type)
             {
                 case "INFO":
-                    MessageBox.Show(Description, LocaleMgr.Instance.LookupString("MAIN_win","VelroTor"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    ShowInfo();
                     break;
                 case "CONFLICT":
                     break;
                 case "ERROR":
-                    MessageBox.Show(Description, LocaleMgr.Instance.LookupString("MAIN_win","VelroTor"), MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowError();
                     break;
                 case "SOFTWAREUPDATE":
                     // Uses the static values SoftwareUpdate filled at construction, so the dialog
@@ -46,6 +46,20 @@ namespace WDNotifyVelroTor
                     UpdateMgr.Instance.PresentUpdateDialog(LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"), SoftwareUpdate.SoftwareID, SoftwareUpdate.ProductVersion);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The MessageBox calls stand in methods of their own, so DoAction runs where WPF cannot
+        /// load (Mono) for the actions that need none.
+        /// </summary>
+        private void ShowInfo()
+        {
+            MessageBox.Show(Description, LocaleMgr.Instance.LookupString("MAIN_win","VelroTor"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+        }
+
+        private void ShowError()
+        {
+            MessageBox.Show(Description, LocaleMgr.Instance.LookupString("MAIN_win","VelroTor"), MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         #endregion

@@ -19,6 +19,7 @@ namespace VelroTor.Tests.Notifier
     {
         private readonly VelroTorNotify notify;
         private readonly List<string> shown = new List<string>();
+        private readonly List<IWDNotificationAction> actions = new List<IWDNotificationAction>();
         private readonly StringWriter output = new StringWriter();
 
         /// <summary>
@@ -61,6 +62,14 @@ namespace VelroTor.Tests.Notifier
             {
                 return shown.ToArray();
             }
+        }
+
+        /// <summary>
+        /// Runs the action of the first notification shown that starts with the text, as the host's button does.
+        /// </summary>
+        public void DoAction(string start)
+        {
+            Run(actions[Array.FindIndex(Shown(), x => x.StartsWith(start))].DoAction);
         }
 
         /// <summary>
@@ -114,6 +123,7 @@ namespace VelroTor.Tests.Notifier
             lock (shown)
             {
                 shown.Add(string.Join("|", notification.Category, notification.Name, notification.Description, notification.IsVisible, notification.Action.Name, notification.Action.Description));
+                actions.Add(notification.Action);
             }
         }
     }

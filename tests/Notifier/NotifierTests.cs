@@ -110,6 +110,8 @@ namespace VelroTor.Tests.Notifier
             fixture.Notifier.CheckForUpdate();
             Assert.Equal("SOFTWAREUPDATE|Software Update|A new version of DALMEVIA Sync (9.9.9) is available.|True|Update|Software Update\r\n\r\nA new version of DALMEVIA Sync (9.9.9) is available.",
                 fixture.Shown("SOFTWAREUPDATE|"));
+            fixture.Notifier.DoAction("SOFTWAREUPDATE|");
+            Assert.Contains("DALMEVIA Sync: version 9.9.9 is available (installed: 1.0.0).", fixture.Notifier.Output());
         }
 
         [Fact]
