@@ -221,7 +221,7 @@ namespace DorraTia
                 // The address holds the current user's id, so each user reaches only their own
                 // service instance.
                 Uri baseNotificationServiceAddress = ServiceEndpoint.GetAddress("notificationservice");
-                this.NotificationChannel = new DuplexChannelFactory<INotification>(this, ServiceEndpoint.CreateBinding(), new EndpointAddress(baseNotificationServiceAddress));
+                this.NotificationChannel = new DuplexChannelFactory<INotification>(this, ServiceEndpoint.CreateBinding(true), new EndpointAddress(baseNotificationServiceAddress));
                 this.NotificationChannel.Faulted += Notification_Channel_Faulted;
                 this.NotificationClient = this.NotificationChannel.CreateChannel();
                 // The subscribe call goes out right after the channel is made, and a failure here
@@ -488,7 +488,7 @@ namespace DorraTia
             {
                 this.SyncEventsTearDown();
                 Uri baseNotificationServiceAddress = ServiceEndpoint.GetAddress("velrotorservice");
-                this.SyncEventsChannel = new DuplexChannelFactory<IVelroTor>(this, ServiceEndpoint.CreateBinding(), new EndpointAddress(baseNotificationServiceAddress));
+                this.SyncEventsChannel = new DuplexChannelFactory<IVelroTor>(this, ServiceEndpoint.CreateBinding(true), new EndpointAddress(baseNotificationServiceAddress));
                 this.SyncEventsChannel.Faulted += SyncEvents_Channel_Faulted;
                 this.SyncEventsClient = this.SyncEventsChannel.CreateChannel();
                 this.SyncEventsClient.Subscribe(new SubscribeRequest());

@@ -90,7 +90,7 @@ namespace WDNotifyVelroTor
                 TearDown();
 
                 var serviceUri = VelroTorDataContracts.ServiceEndpoint.GetAddress("notificationservice");
-                Channel = new DuplexChannelFactory<INotification>(this, VelroTorDataContracts.ServiceEndpoint.CreateBinding(), new EndpointAddress(serviceUri));
+                Channel = new DuplexChannelFactory<INotification>(this, VelroTorDataContracts.ServiceEndpoint.CreateBinding(true), new EndpointAddress(serviceUri));
                 Channel.Faulted += Channel_Faulted;
                 Client = Channel.CreateChannel();
                 // Without subscribing, the service has no callback to call, so OnNotification

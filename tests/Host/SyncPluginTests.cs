@@ -59,10 +59,17 @@ namespace VelroTor.Tests.Host
 
             plugin.Start();
             int first = WaitForService();
+            var menu = VelroTor.Tests.Menu.MenuDriver.Create(AppDomain.CurrentDomain.BaseDirectory, new System.Collections.Generic.Dictionary<string, string> { { "VelroTorServicePort", port.ToString() } });
+            VelroTor.Tests.Menu.MenuFixture.Until(menu.Pinged, "the menu's ping");
             System.Diagnostics.Process.GetProcessById(first).Kill();
 
             Assert.True(WaitForResetBusy(messages));
             Assert.NotEqual(first, WaitForService());
+            // The menu's channel to the killed service fails in seconds, and its next one reaches the new service.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            VelroTor.Tests.Menu.MenuFixture.Until(menu.Pinged, "the menu's ping of the new service");
+            Assert.InRange(watch.Elapsed.TotalSeconds, 0, 15);
+            menu.Dispose();
 
             plugin.Stop();
             ((IDisposable)plugin).Dispose();

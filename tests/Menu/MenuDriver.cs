@@ -137,6 +137,23 @@ namespace VelroTor.Tests.Menu
             return output.ToString();
         }
 
+        /// <summary>
+        /// Whether the menu's channel to the velrotorservice answers a ping (after a failed ping the
+        /// menu makes a new channel).
+        /// </summary>
+        public bool Pinged()
+        {
+            try
+            {
+                menu.SyncEventsClient.Ping(new VelroTorDataContracts.PingRequest());
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         public void Dispose()
         {
             menu.Dispose();

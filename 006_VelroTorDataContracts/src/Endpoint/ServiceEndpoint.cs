@@ -21,6 +21,7 @@ namespace VelroTorDataContracts
         public const int DefaultPort = 8735;
         public const String HostName = "www.wdc.velrotor";
         public static readonly String[] ServiceNames = { "velrotorservice", "notificationservice", "restoreservice" };
+        public static readonly TimeSpan PingTimeout = TimeSpan.FromSeconds(3);
         #endregion
 
         #region properties
@@ -59,15 +60,24 @@ namespace VelroTorDataContracts
 
         #region public methods
         /// <summary>
-        /// Creates the binding for every service and client.
+        /// Creates the binding for every service and client. Under Mono a client's channel is not
+        /// faulted when its service dies, and its next call waits out the send timeout (a minute,
+        /// which long operations such as AddSyncDevice or a restore need); a channel that only
+        /// subscribes and pings takes PingTimeout, so that a ping to a dead service fails soon.
         /// </summary>
-        public static Binding CreateBinding()
+        /// <param name="subscription">True for a channel of Subscribe, Unsubscribe and Ping only</param>
+        public static Binding CreateBinding(Boolean subscription = false)
         {
             if (UseNamedPipes)
             {
                 return new NetNamedPipeBinding();
             }
-            return new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            if (subscription)
+            {
+                binding.SendTimeout = PingTimeout;
+            }
+            return binding;
         }
 
         /// <summary>
