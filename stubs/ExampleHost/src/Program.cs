@@ -24,6 +24,7 @@ namespace ExampleHost
         private static readonly List<IWDNotification> notifications = new List<IWDNotification>();
         private static readonly List<Action> menuCommands = new List<Action>();
         private static List<IWDMenu> menus;
+        private static List<IWDNotify> notifiers;
         private static Dispatcher dispatcher;
         #endregion
 
@@ -50,7 +51,7 @@ namespace ExampleHost
             }
 
             var cancel = new CancellationTokenSource();
-            List<IWDNotify> notifiers = PluginLoader.Create<IWDNotify>(folders);
+            notifiers = PluginLoader.Create<IWDNotify>(folders);
             foreach (IWDNotify notifier in notifiers)
             {
                 Console.WriteLine("Notifier {0}", notifier.AppName);
@@ -69,7 +70,7 @@ namespace ExampleHost
             OnUiThread(() => menus = PluginLoader.Create<IWDMenu>(folders));
 
             Console.WriteLine("Commands: m shows the menus, <n> runs menu entry n, d runs the menus' default actions,");
-            Console.WriteLine("a <n> runs notification n's action, q quits.");
+            Console.WriteLine("a <n> runs notification n's action, l lists the notifiers' locales, l <culture> sets it, q quits.");
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "q")
             {
@@ -161,6 +162,18 @@ namespace ExampleHost
                     }
                     notification.Action.DoAction();
                 }
+                else if (command[0] == "l" && command.Length <= 2)
+                {
+                    // The notifier host's locale calls: list the cultures, get and set the current one.
+                    foreach (IWDNotify notifier in notifiers)
+                    {
+                        if (command.Length == 2)
+                        {
+                            notifier.Locale = command[1];
+                        }
+                        Console.WriteLine("{0}: {1} (locales: {2})", notifier.AppName, notifier.Locale, String.Join(", ", notifier.GetSupportedLocales()));
+                    }
+                }
             }
             catch (Exception ex)
             {
@@ -169,7 +182,8 @@ namespace ExampleHost
         }
 
         /// <summary>
-        /// Prints the visible entries, numbering those that run a command.
+        /// Prints the visible entries, numbering those that run a command (an entry with children
+        /// opens them), with the text the host shows.
         /// </summary>
         private static void ShowMenuItems(IEnumerable<IMenuItem> items, string indent)
         {
@@ -181,7 +195,9 @@ namespace ExampleHost
                     Console.WriteLine(indent + "----");
                     continue;
                 }
-                Console.WriteLine("{0}{1}{2}", indent, option.IsEnabled ? AddMenuCommand(option.Command, option.CommandParameter) : string.Empty, option.Text);
+                bool hasChildren = option.Children != null && option.Children.Count > 0;
+                Console.WriteLine("{0}{1}{2}", indent, option.IsEnabled && !hasChildren ? AddMenuCommand(option.Command, option.CommandParameter) : string.Empty,
+                    option is MenuStringFormattedOption ? ((MenuStringFormattedOption)option).FormattedText : option.Text);
                 var status = item as IMenuStatus;
                 if (status != null && status.RecentlyChanged != null)
                 {
