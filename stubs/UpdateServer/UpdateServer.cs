@@ -1,6 +1,6 @@
 // Stand-in for the maker's software-update server, which WDAppPlugin's update check asks for a
-// product's newest version. It answers from the setting "UpdateServer.LatestVersion" of the running
-// program's config file (empty or missing: no update). Compiled into WDAppPlugin.dll.
+// product's newest version. It answers from the setting "UpdateServer.LatestVersion.<software id>"
+// of the running program's config file (empty or missing: no update). Compiled into WDAppPlugin.dll.
 using System.Configuration;
 
 namespace WDAppPlugin
@@ -10,13 +10,6 @@ namespace WDAppPlugin
     /// </summary>
     public static class UpdateServer
     {
-        #region Fields
-        /// <summary>
-        /// The newest version the server gives out; read from the setting.
-        /// </summary>
-        public static string LatestVersion = ConfigurationManager.AppSettings["UpdateServer.LatestVersion"];
-        #endregion
-
         #region Methods
         /// <summary>
         /// The newest version of a product, or null.
@@ -24,7 +17,7 @@ namespace WDAppPlugin
         /// <param name="softwareId">The product's software id</param>
         public static string GetLatestVersion(string softwareId)
         {
-            return LatestVersion;
+            return ConfigurationManager.AppSettings["UpdateServer.LatestVersion." + softwareId];
         }
         #endregion
     }

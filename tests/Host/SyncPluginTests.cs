@@ -2,8 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -35,15 +33,9 @@ namespace VelroTor.Tests.Host
 
         public SyncPluginTests()
         {
-            string built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "004_WDSyncPlugin", "bin", "Debug"));
-            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(root, file.Substring(built.Length).TrimStart(Path.DirectorySeparatorChar));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            VelroTor.Tests.Service.ServiceFixture.CopyOutput("004_WDSyncPlugin", root);
             serviceExe = Path.Combine(root, "App", "WDSyncService.exe");
-            port = FreePorts();
+            port = VelroTor.Tests.Service.ServiceFixture.FreePorts(3);
             string config = serviceExe + ".config";
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "key=\"VelroTorServicePort\" value=\"\\d+\"", "key=\"VelroTorServicePort\" value=\"" + port + "\""));
         }
@@ -157,31 +149,6 @@ namespace VelroTor.Tests.Host
                     return false;
                 }
             }).Select(Int32.Parse).ToArray();
-        }
-
-        /// <summary>
-        /// The first of three free consecutive local ports (one a service).
-        /// </summary>
-        private static int FreePorts()
-        {
-            var random = new Random();
-            while (true)
-            {
-                int first = random.Next(20000, 40000);
-                try
-                {
-                    for (int i = 0; i < 3; i++)
-                    {
-                        var listener = new TcpListener(IPAddress.Loopback, first + i);
-                        listener.Start();
-                        listener.Stop();
-                    }
-                    return first;
-                }
-                catch (SocketException)
-                {
-                }
-            }
         }
     }
 }

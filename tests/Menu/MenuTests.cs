@@ -45,7 +45,7 @@ namespace VelroTor.Tests.Menu
                 device.SyncPairs = Pairs.Select(x => new SyncPair { LocalDisplayPath = x, LocalPath = x, RemotePath = "Public/" + Path.GetFileName(x.TrimEnd('/')), CanDelete = true }).ToList();
                 Client.AddSyncDevice(device, "alice", "secret");
             }
-            Menu = MenuDriver.Create(Folder, new Dictionary<string, string> { { "VelroTorServicePort", Service.ServicePort.ToString() }, { "UpdateServer.LatestVersion", "9.9.9" } });
+            Menu = MenuDriver.Create(Folder, new Dictionary<string, string> { { "VelroTorServicePort", Service.ServicePort.ToString() }, { UpdateServerSetting.Key, "9.9.9" } });
         }
 
         public ServiceFixture Service { get; private set; }

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using System.Text;
 using NasStandIn;
@@ -28,7 +26,7 @@ namespace VelroTor.Tests.Nas
 
         public NasTransportTests()
         {
-            var port = FreePort();
+            var port = VelroTor.Tests.Service.ServiceFixture.FreePorts(1);
             _server = new NasServer(NasSettings.Load(new[] { "Port=" + port, "DataFolder=" + _data, "SerialNumber=" + Serial, "Users=alice:secret:Alice:user" }));
             _server.Start();
         }
@@ -37,15 +35,6 @@ namespace VelroTor.Tests.Nas
         {
             _server.Dispose();
             Directory.Delete(_data, true);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary> A MyCloud session whose configuration points at the stand-in (device and portal), holding the given credentials. </summary>
@@ -127,7 +116,7 @@ namespace VelroTor.Tests.Nas
             var deviceUser = ActivateDeviceUser();
             using (var session = Open(deviceUser[0], deviceUser[1]))
             {
-                session.Url = new Uri(string.Format("http://127.0.0.1:{0}/", FreePort()));
+                session.Url = new Uri(string.Format("http://127.0.0.1:{0}/", VelroTor.Tests.Service.ServiceFixture.FreePorts(1)));
                 session.Login();
                 Assert.Equal(new Uri(_server.Settings.BaseUrl), session.Url);
                 Assert.True(session.Folder.Folder(string.Format(@"MyCloud:{0}\Public\", Serial)).Exists);

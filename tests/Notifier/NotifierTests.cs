@@ -27,7 +27,7 @@ namespace VelroTor.Tests.Notifier
             Local = Service.LocalFolder;
             Share = Path.Combine(Service.Root, "nas", "shares", "Public", "sync") + Path.DirectorySeparatorChar;
             Port = Service.ServicePort.ToString();
-            Notifier = NotifierDriver.Create(Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", Port }, { "UpdateServer.LatestVersion", "9.9.9" } });
+            Notifier = NotifierDriver.Create(Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", Port }, { UpdateServerSetting.Key, "9.9.9" } });
             MenuFixture.Until(() => Notifier.Started(true), "the notifier's subscription");
         }
 
@@ -149,7 +149,7 @@ namespace VelroTor.Tests.Notifier
         {
             // Out of the service's reach the update check cannot read the user's settings: its
             // notification is still shown, and the plug-in goes on pinging for the service.
-            NotifierDriver offline = NotifierDriver.Create(fixture.Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", "1" }, { "UpdateServer.LatestVersion", "9.9.9" } });
+            NotifierDriver offline = NotifierDriver.Create(fixture.Service.Root, new Dictionary<string, string> { { "VelroTorServicePort", "1" }, { UpdateServerSetting.Key, "9.9.9" } });
             try
             {
                 MenuFixture.Until(() => offline.Started(false), "the notifier's start");

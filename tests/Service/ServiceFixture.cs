@@ -33,13 +33,7 @@ namespace VelroTor.Tests.Service
             Nas.Start();
 
             string app = Path.Combine(Root, "App");
-            string built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "009_VelroTor", "bin", "Debug"));
-            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(app, file.Substring(built.Length).TrimStart(Path.DirectorySeparatorChar));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            CopyOutput("009_VelroTor", app);
             ServicePort = FreePorts(3);
             string config = Path.Combine(app, "WDSyncService.exe.config");
             string text = File.ReadAllText(config);
@@ -169,9 +163,23 @@ namespace VelroTor.Tests.Service
         }
 
         /// <summary>
+        /// Copies a part's build output (e.g. 009_VelroTor's) into a folder.
+        /// </summary>
+        internal static void CopyOutput(string part, string folder)
+        {
+            string built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", part, "bin", "Debug"));
+            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(folder, file.Substring(built.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+
+        /// <summary>
         /// The first of count consecutive free local ports.
         /// </summary>
-        private static int FreePorts(int count)
+        internal static int FreePorts(int count)
         {
             Random random = new Random();
             while (true)
