@@ -76,18 +76,16 @@ namespace VelroTor.Tests.Engine
         [InlineData(ToDoOps.RenameLeftItem)]
         public void EachOperationReachesTheOtherSide(ToDoOps op)
         {
-            string from = left;
-            string to = right;
-            Write(to + "f.txt", "old", Synced);
+            Write(right + "f.txt", "old", Synced);
             manifest.SetDone(pairID, -1, "f.txt", 3, new PosixDateTime(Synced));
             IToDoItem item = new ToDoItem() { PairID = pairID, DirectoryID = -1, Name = "f.txt", Op = op };
             switch (op)
             {
                 case ToDoOps.CopyLeftToRight:
-                    Write(from + "f.txt", "new", Synced.AddHours(1));
+                    Write(left + "f.txt", "new", Synced.AddHours(1));
                     break;
                 case ToDoOps.RenameLeftItem:
-                    Write(from + "g.txt", "old", Synced);
+                    Write(left + "g.txt", "old", Synced);
                     item.Name = "g.txt";
                     item.OldName = "f.txt";
                     break;
@@ -98,17 +96,17 @@ namespace VelroTor.Tests.Engine
             switch (op)
             {
                 case ToDoOps.CopyLeftToRight:
-                    Assert.Equal("new", File.ReadAllText(to + "f.txt"));
-                    Assert.Equal(Synced.AddHours(1), File.GetLastWriteTimeUtc(to + "f.txt"));
+                    Assert.Equal("new", File.ReadAllText(right + "f.txt"));
+                    Assert.Equal(Synced.AddHours(1), File.GetLastWriteTimeUtc(right + "f.txt"));
                     Assert.Equal("old", File.ReadAllText(Kept("Changed", "f-*.txt")));
                     break;
                 case ToDoOps.DeleteLeftItem:
-                    Assert.False(File.Exists(to + "f.txt"));
+                    Assert.False(File.Exists(right + "f.txt"));
                     Assert.Equal("old", File.ReadAllText(Kept("Deleted", "f-*.txt")));
                     break;
                 default:
-                    Assert.False(File.Exists(to + "f.txt"));
-                    Assert.Equal("old", File.ReadAllText(to + "g.txt"));
+                    Assert.False(File.Exists(right + "f.txt"));
+                    Assert.Equal("old", File.ReadAllText(right + "g.txt"));
                     break;
             }
             Assert.Equal(0, propagate.Pending);

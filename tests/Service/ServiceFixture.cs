@@ -126,9 +126,16 @@ namespace VelroTor.Tests.Service
         /// </summary>
         public T Client<T>(object callback, string serviceName)
         {
+            return new DuplexChannelFactory<T>(new InstanceContext(callback), ServiceEndpoint.CreateBinding(), Address(serviceName)).CreateChannel();
+        }
+
+        /// <summary>
+        /// A service's address with the test's port.
+        /// </summary>
+        public EndpointAddress Address(string serviceName)
+        {
             Uri address = ServiceEndpoint.GetAddress(serviceName);
-            UriBuilder builder = new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + ServicePort };
-            return new DuplexChannelFactory<T>(new InstanceContext(callback), ServiceEndpoint.CreateBinding(), new EndpointAddress(builder.Uri)).CreateChannel();
+            return new EndpointAddress(new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + ServicePort }.Uri);
         }
 
         public void Dispose()

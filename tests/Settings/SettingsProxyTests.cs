@@ -34,7 +34,7 @@ namespace VelroTor.Tests.Settings
         [Fact]
         public void G1_G2_PreferencesApplyAndTheAccountIsSubscribed()
         {
-            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {
                 VelroTorDevice device = Device(fixture, client);
                 UserPreferences preferences = client.UserSettings;
@@ -52,7 +52,7 @@ namespace VelroTor.Tests.Settings
         [Fact]
         public void G4_G5_NasFolderIsMadeBrowsedAndPaired()
         {
-            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {
                 VelroTorDevice device = Device(fixture, client);
                 string local = Path.Combine(fixture.Root, "pair") + Path.DirectorySeparatorChar;
@@ -76,8 +76,8 @@ namespace VelroTor.Tests.Settings
             File.WriteAllText(Path.Combine(share, ".WDSyncHistory", "Changed", "hist", "kept-2026-01-01_00-00-00-000.txt"), "v1");
             File.WriteAllText(Path.Combine(share, ".WDSyncHistory", "Changed", "hist", "kept-2026-01-03_00-00-00-000.txt"), "v2");
             RestoreCallbacks callbacks = new RestoreCallbacks();
-            RestoreClient restore = new RestoreClient(new InstanceContext(callbacks), ServiceEndpoint.CreateBinding(), Address(fixture, "restoreservice"));
-            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), Address(fixture, "velrotorservice")))
+            RestoreClient restore = new RestoreClient(new InstanceContext(callbacks), ServiceEndpoint.CreateBinding(), fixture.Address("restoreservice"));
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {
                 VelroTorDevice device = Device(fixture, client);
                 string local = Path.Combine(fixture.Root, "hist") + Path.DirectorySeparatorChar;
@@ -98,15 +98,6 @@ namespace VelroTor.Tests.Settings
             }
             // As the settings window leaves it; Mono's duplex channels would wait out the close timeout.
             restore.Abort();
-        }
-
-        /// <summary>
-        /// A service's address at the fixture's port.
-        /// </summary>
-        internal static EndpointAddress Address(ServiceFixture fixture, string serviceName)
-        {
-            Uri address = ServiceEndpoint.GetAddress(serviceName);
-            return new EndpointAddress(new UriBuilder(address) { Port = address.Port - ServiceEndpoint.DefaultPort + fixture.ServicePort }.Uri);
         }
 
         /// <summary>
@@ -153,7 +144,7 @@ namespace VelroTor.Tests.Settings
         [Fact]
         public void G3_DeviceIsRemoved()
         {
-            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), SettingsProxyTests.Address(fixture, "velrotorservice")))
+            using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {
                 client.RemoveSyncDevice(SettingsProxyTests.Device(fixture, client));
                 // The service waits up to 30 s for the device's sync to stop before it forgets it.

@@ -74,8 +74,7 @@ namespace VelroTor.Tests.Setup
         /// </summary>
         internal static VelroTorClient Client(ServiceFixture fixture)
         {
-            UriBuilder address = new UriBuilder(ServiceEndpoint.GetAddress("velrotorservice")) { Port = fixture.ServicePort };
-            return new VelroTorClient(ServiceEndpoint.CreateBinding(), new EndpointAddress(address.Uri));
+            return new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice"));
         }
     }
 
