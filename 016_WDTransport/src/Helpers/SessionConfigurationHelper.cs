@@ -17,7 +17,7 @@ namespace WDTransport.Helpers
         private const string EmptyConfiguration = "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings /></configuration>";
 
         /// <summary>
-        /// Sessions of one device share its file: a read must not see a save half written.
+        /// Sessions of one device share its file: an open or a read must not see a save half written.
         /// </summary>
         private static readonly object FileLock = new object();
 
@@ -35,13 +35,16 @@ namespace WDTransport.Helpers
                                             .Replace("/", string.Empty)
                                             .Replace("?", string.Empty);
             string path = Path.Combine(configPath, name + ".config");
-            if (!File.Exists(path))
+            lock (FileLock)
             {
-                Directory.CreateDirectory(configPath);
-                File.WriteAllText(path, EmptyConfiguration);
+                if (!File.Exists(path))
+                {
+                    Directory.CreateDirectory(configPath);
+                    File.WriteAllText(path, EmptyConfiguration);
+                }
+                ExeConfigurationFileMap map = new ExeConfigurationFileMap() { ExeConfigFilename = path };
+                return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
             }
-            ExeConfigurationFileMap map = new ExeConfigurationFileMap() { ExeConfigFilename = path };
-            return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
         }
 
         /// <summary>
