@@ -101,7 +101,7 @@ namespace WDManifest
         }
 
         /// <summary>
-        /// The command and reader are released, but the cloned connection is never disposed here.
+        /// The reader, the command and the cloned connection are released.
         /// </summary>
         public void Dispose()
         {
@@ -115,6 +115,11 @@ namespace WDManifest
             {
                 Command.Dispose();
                 Command = null;
+            }
+            if (Connection != null)
+            {
+                Connection.Dispose();
+                Connection = null;
             }
         }
     }

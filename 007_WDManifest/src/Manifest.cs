@@ -69,7 +69,7 @@ namespace WDManifest
 				{
 					FileSystemRights rights = 0;
 					rights = FileSystemRights.FullControl;
-					var sec = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+					var sec = WindowsIdentity.GetCurrent().User;
 					NTAccount account = (NTAccount)sec.Translate(typeof(NTAccount));
 					string user = account.ToString();
 
@@ -189,6 +189,15 @@ namespace WDManifest
 						Transaction.Rollback();
 						Transaction.Dispose();
 						Transaction = null;
+					}
+					foreach (var command in this)
+					{
+						command.Dispose();
+					}
+					Clear();
+					if (Connection != null)
+					{
+						Connection.Close();
 					}
 				}
 				catch (System.Exception) {}

@@ -356,9 +356,7 @@ namespace WDManifest
             {
                 IEnumerable<IMetricsInfo> info = Enumerable.Empty<IMetricsInfo>();
                 var interimResults = new List<MetricsInfo>();
-                // A new command is prepared and registered on every call instead of reusing
-                // InfoGetCommand.
-                var command = PrepareMetricsInfoGetCommand();
+                var command = InfoGetCommand;
                 using (var reader = command.ExecuteReader())
                 {
                     while (reader.Read())
@@ -416,8 +414,7 @@ namespace WDManifest
             /// <param name="info"></param>
             public void InsertMetricsInfo(IMetricsInfo info)
             {
-                // Prepares and registers a new command on every call.
-                var command = PrepareMetricsInfoInsertCommand();
+                var command = InfoInsertCommand;
                 command.Parameters["@Ec"].Value = info.Ec;
                 command.Parameters["@Ea"].Value = info.Ea;
                 command.Parameters["@El"].Value = info.El;
@@ -431,7 +428,7 @@ namespace WDManifest
             public IMetricsInfo GetMetricsInfo()
             {
                 IMetricsInfo info = null;
-                var command = PrepareMetricsInfoGetCommand();
+                var command = InfoGetCommand;
                 using (var reader = command.ExecuteReader())
                 {
                     // Only the first row is read. With no rows, the result is null.
@@ -449,8 +446,8 @@ namespace WDManifest
             /// <param name="id"></param>
             public void DeleteMetricsInfo(long id)
             {
-                // Prepares a new command on every call. An ID that does not exist deletes nothing.
-                var command = PrepareMetricsInfoDeleteCommand();
+                // An ID that does not exist deletes nothing.
+                var command = InfoDeleteCommand;
                 command.Parameters["@ID"].Value = id;
                 command.ExecuteNonQuery();
             }

@@ -37,6 +37,7 @@ namespace VelroTor.Tests.Manifest
                     manifest.UpdateBytesTransfer("07", HostTypes.LAN, 10);
                     Assert.Equal(10UL, manifest.GetBytesTransfers().Single(x => x.Hour == "07").HostTypeBytes[HostTypes.LAN]);
                 }
+                Assert.Equal(0, db.OpenCount(db.FileName));
             }
         }
 

@@ -45,6 +45,7 @@ namespace VelroTor.Tests.Manifest
                 var tokens = new[] { "sync" + Path.DirectorySeparatorChar };
                 IJournalCache journal = manifest;
                 journal.SetCurrent(pairID, tokens, List(folder));
+                int connections = db.OpenCount(db.FileName + "-wal");
 
                 File.WriteAllText(Path.Combine(folder.FullName, "grows.txt"), "12");
                 File.Delete(Path.Combine(folder.FullName, "goes.txt"));
@@ -58,6 +59,7 @@ namespace VelroTor.Tests.Manifest
                 Assert.Equal(new[] { "new" }, Names(added));
                 Assert.Equal("goes.txt", Assert.IsAssignableFrom<IFile>(Assert.Single(deleted)).Name);
                 Assert.Equal(new[] { "grows.txt" }, Names(changed));
+                Assert.Equal(connections, db.OpenCount(db.FileName + "-wal"));
             }
         }
 
