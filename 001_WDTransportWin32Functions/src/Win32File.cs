@@ -197,8 +197,8 @@ namespace WDTransportWin32.Functions
             }
 
             // With overwrite the file is created or truncated and preallocated to size; without it
-            // an existing file is opened as is, so data past the end of a shorter write remains.
-            return overwrite ? Win32FileStream.CreateNew(this, WinApi.FileAccess.ReadWrite, FileShare.Read, attributes,size) : Win32FileStream.OpenReadWrite(this, FileMode.OpenOrCreate, FileShare.Read, attributes);
+            // only a new file is created, and an existing one is refused.
+            return overwrite ? Win32FileStream.CreateNew(this, WinApi.FileAccess.ReadWrite, FileShare.Read, attributes,size) : Win32FileStream.OpenReadWrite(this, FileMode.CreateNew, FileShare.Read, attributes);
         }
 
         /// <summary>

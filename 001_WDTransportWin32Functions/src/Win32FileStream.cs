@@ -65,10 +65,9 @@ namespace WDTransportWin32.Functions
         {
 
             Win32FileStream stream = CreateFile(file, access, share, mode, attributes);
-            // Every mode other than OpenOrCreate truncates the file to zero length and rewinds, so
-            // Open with FileMode.Open discards existing content; the result of SetEndOfFile is not
-            // checked.
-            if (mode != FileMode.OpenOrCreate)
+            // Create and Truncate end the file at zero length and rewind; Open, OpenOrCreate and
+            // Append keep the existing content. The result of SetEndOfFile is not checked.
+            if (mode == FileMode.Create || mode == FileMode.Truncate)
             {
                 if (WinApi.SetFilePointerEx(stream.FileHandle, 0, IntPtr.Zero, FILE_BEGIN))
                 {

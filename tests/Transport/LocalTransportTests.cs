@@ -112,6 +112,7 @@ namespace VelroTor.Tests.Transport
             Write(_folder.File("b.txt"), "older text");
 
             Assert.Throws<COMException>(() => _folder.File("b.txt").Copy(_folder.File("a.txt"), CancellationToken.None));
+            Assert.ThrowsAny<Exception>(() => Write(_folder.File("b.txt"), "new"));
             Assert.Equal("older text", File.ReadAllText(_root + "b.txt"));
 
             _folder.File("b.txt").Copy(_folder.File("a.txt"), CancellationToken.None, true);
