@@ -49,10 +49,10 @@ namespace WDTransportMyCloud.Factories
 			IsPendingEvent = new ManualResetEvent(true);
 			_pathHelper = new MyCloudPath();
 
-			// The first token holds the identifier and an optional share, split on either
-			// separator character.
+			// The first token holds the identifier and an optional share, split on '\' and '/'
+			// alike; the tokens after it make the path.
 			var elements = PathHelper.Tokenize(path).ToArray();
-			var segments = elements[0].Split(new char[] { System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+			var segments = elements[0].Split(new char[] { '\\', System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 			Identifier = segments[0];
 			if (segments.Length > 1)
 			{
@@ -60,7 +60,7 @@ namespace WDTransportMyCloud.Factories
 			}
 			if (elements.Length > 1)
 			{
-				Path = System.IO.Path.Combine(elements.Skip(2).ToArray());
+				Path = System.IO.Path.Combine(elements.Skip(1).ToArray());
 			}
 			UseSnapshot = false;
 
@@ -151,7 +151,7 @@ namespace WDTransportMyCloud.Factories
 						inStream.CopyTo(cacheInStream);
 
 						/* convert cache back to string */
-						var ansyncLog = System.Text.Encoding.UTF8.GetString(cacheInStream.GetBuffer());
+						var ansyncLog = System.Text.Encoding.UTF8.GetString(cacheInStream.GetBuffer(), 0, (int)cacheInStream.Length);
 
 						// interact with Orion's log manager
 						LogString(ansyncLog, location, false);
@@ -917,8 +917,10 @@ namespace WDTransportMyCloud.Factories
 			bool success = false;
 			try
 			{
-				var ping = new Ping();
-				success = ping.Send("www.google.com").Status == IPStatus.Success;
+				using (var ping = new Ping())
+				{
+					success = ping.Send("www.google.com").Status == IPStatus.Success;
+				}
 			}
 			catch (Exception)
 			{

@@ -500,6 +500,11 @@ namespace WDTransportMyCloud.Functions
 						OrionDelegate.Dispose();
 	                    OrionDelegate = null;
 					}
+					if (SambaDelegate != null)
+					{
+						SambaDelegate.Dispose();
+						SambaDelegate = null;
+					}
 					if (WebDAVDelegate != null)
 					{
 						WebDAVDelegate.Dispose();
