@@ -1502,9 +1502,10 @@ namespace VelroTorConfiguration
                                 }));
 
 
-                                // Pressing OK on an error marks the run as canceled. Every later
-                                // progress or message callback then answers Cancel.
-                                if (MessageBoxResult.OK == result)
+                                // Pressing OK on an error box with no other button marks the run as
+                                // canceled. Every later progress or message callback then answers
+                                // Cancel.
+                                if (MessageBoxResult.OK == result && MessageBoxButton.OK == msgbox)
                                 {
                                     this.Canceled = true;
                                 }
