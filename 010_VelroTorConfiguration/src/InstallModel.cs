@@ -1627,9 +1627,10 @@ namespace VelroTorConfiguration
                 }
 
 
-                 // The app manager is scheduled again after a fresh install or an upgrade.
-                 // ScheduleAppManager decides itself whether that applies.
-                 if (LaunchAction.Install == this.Command.Action || this.Upgrade == true)
+                 // The app manager is scheduled after a fresh install or an upgrade with the
+                 // full UI; the other runs scheduled it above. ScheduleAppManager decides itself
+                 // whether that applies.
+                 if ((LaunchAction.Install == this.Command.Action || this.Upgrade == true) && Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full == this.Command.Display && !(this._gInstalled || Downgrade))
                  {
                      Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose, "DALMEVIA: ApplyComplete Action: " + this.Command.Action.ToString() + " Upgrade: " + this.Upgrade.ToString());
         
