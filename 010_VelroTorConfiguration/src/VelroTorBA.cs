@@ -97,7 +97,7 @@ namespace VelroTorConfiguration
                     if (Environment.OSVersion.Version == new Version(6,0))
                     {
                         Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Error,"IsSupportedOS Major.Minor: " + Environment.OSVersion.Version.Major + "." + Environment.OSVersion.Version.Minor);
-                        success = int.TryParse(Environment.OSVersion.ServicePack, out servicePack);
+                        success = int.TryParse(Environment.OSVersion.ServicePack.Replace("Service Pack", ""), out servicePack);
                         if (success && servicePack >= 2)
                         {
                             Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Error, "IsSupportedOS SP: " + servicePack);
