@@ -182,8 +182,8 @@ namespace VelroTorSettings
             if (Environment.Is64BitOperatingSystem)
             {
                 // Points the agent path at the native Program Files root so a 64-bit install is
-                // scanned too.
-                var nativeAgent = agent.Replace(programFilesx86, programFiles);
+                // scanned too; the install folder was lowercased above, so the root is too.
+                var nativeAgent = agent.Replace(programFilesx86.ToLower(), programFiles);
                 components.AddRange(WDUtilities.ComponentInfo.GetComponentInfo(nativeAgent, false));
             }
 
