@@ -40,6 +40,7 @@ namespace VelroTorConfiguration
                 // The cast throws if the value is stored as a non-string type; the empty catch
                 // then leaves the flag false.
                 string val = (string)key.GetValue("IsMirrorMan");
+                key.Close();
                 // Comparison is exact and case-sensitive, so "True" or "1" leaves the default
                 // branding.
                 if (false == String.IsNullOrEmpty(val) && "true" == val)
