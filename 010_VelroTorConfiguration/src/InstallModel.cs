@@ -2032,6 +2032,7 @@ namespace VelroTorConfiguration
                 // The entry under the user's Run key starts the original bundle once at the next
                 // logon. ClearLaunchOnReboot removes it when the installer starts.
                 hkLFServiceApp.SetValue(_velroTorLaunchKey, _binPath);
+                hkLFServiceApp.Close();
 
             }
             catch (Exception ex)
@@ -2058,6 +2059,7 @@ namespace VelroTorConfiguration
 
                         hkLFServiceApp.DeleteValue(_velroTorLaunchKey);
                     }
+                    hkLFServiceApp.Close();
                 }
           
             }
