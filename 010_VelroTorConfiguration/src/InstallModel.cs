@@ -1697,7 +1697,7 @@ namespace VelroTorConfiguration
                             // The wait runs once (executeOnlyOnce is true) and gives up after
                             // 60000 ms. OnSyncReady is called both when the event is signalled and
                             // when the wait times out, and it does not check which one happened.
-                            SyncReadyWait = System.Threading.ThreadPool.RegisterWaitForSingleObject(syncReadyEvent, new System.Threading.WaitOrTimerCallback(OnSyncReady), null, 60000, true);              
+                            SyncReadyWait = System.Threading.ThreadPool.RegisterWaitForSingleObject(syncReadyEvent, new System.Threading.WaitOrTimerCallback(OnSyncReady), syncReadyEvent, 60000, true);              
 
                             Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Error, "No RebootRequired and Not Upgrade");
                             
@@ -1860,9 +1860,10 @@ namespace VelroTorConfiguration
             if(this.SyncReadyWait != null)
             {
                 // With executeOnlyOnce set the callback cannot fire again. Unregistering here only
-                // releases the registration.
+                // releases the registration; the event it waited on is closed below.
                 this.SyncReadyWait.Unregister(null);
             }
+            ((System.Threading.WaitHandle)state).Close();
             
 
             this.Progress = 100;
