@@ -2208,15 +2208,15 @@ namespace VelroTorSettings
         }
 
         /// <summary>
-        /// This returns null for a null listing. Files come before folders in the result, each
-        /// grouped by base name with the newest first.
+        /// This returns an empty list for a null listing. Files come before folders in the result,
+        /// each grouped by base name with the newest first.
         /// </summary>
         protected List<HistoryInfo> PopulateDeletedVersions(VelroTorDevice device, VelroTorDirListing listing)
         {
             if (null == listing)
             {
                 LogHistory("No deleted files/folders");
-                return null;
+                return new List<HistoryInfo>();
             }
 
             List<HistoryInfo> historyList = new List<HistoryInfo>();
@@ -2574,7 +2574,7 @@ namespace VelroTorSettings
             if (null == files)
             {
                 LogHistory("No previous files");
-                return null;
+                return new List<HistoryInfo>();
             }
 
             List<HistoryInfo> infoList = new List<HistoryInfo>();
