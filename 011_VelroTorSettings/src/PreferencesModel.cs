@@ -47,8 +47,8 @@ namespace VelroTorSettings
 
             // Faulted tasks that nobody waits on are marked observed here, and each inner
             // exception is logged. The restore calls started with FromAsync are never awaited, so
-            // their faults surface only through this handler.
-            TaskScheduler.UnobservedTaskException += (sender, eventArgs) =>
+            // their faults surface only through this handler, which Dispose removes.
+            _unobservedTaskException = (sender, eventArgs) =>
             {
                 eventArgs.SetObserved();
                 eventArgs.Exception.Handle((ex) =>
@@ -57,6 +57,7 @@ namespace VelroTorSettings
                     return true;
                 });
             };
+            TaskScheduler.UnobservedTaskException += _unobservedTaskException;
 
             Devices = new SortableObservableCollection<SyncPairDevice>();
             SyncPairs = new SortableObservableCollection<SyncPair>();
@@ -84,9 +85,11 @@ namespace VelroTorSettings
 
         #region IDisposable
         protected System.Threading.Timer _updateTimer;
+        private EventHandler<UnobservedTaskExceptionEventArgs> _unobservedTaskException;
 
         public void Dispose()
         {
+            TaskScheduler.UnobservedTaskException -= _unobservedTaskException;
             if (null != _updateTimer)
             {
                 // The using block disposes the timer. A callback already queued before Dispose may
