@@ -13,9 +13,9 @@ namespace WDManifest
 
 
 	/// <summary>
-	/// Thread-safe front for FileManifestImpl. Every call except GetChanges takes a lock on the
-	/// implementation object, so calls from different threads run one at a time on the single
-	/// SQLite connection and its shared prepared commands.
+	/// Thread-safe front for FileManifestImpl. Every call takes a lock on the implementation
+	/// object, so calls from different threads run one at a time on the single SQLite connection
+	/// and its shared prepared commands; GetChanges holds it only while it reads the journal.
 	/// </summary>
 	public class FileManifest : Manifest, IFileManifest, IJournalCache
 	{
@@ -365,10 +365,13 @@ namespace WDManifest
 			// as added.
 			var journalDirectoryID = GetJournalDirectoryID(directoryTokens);
 			var journalDirectoryItems = Enumerable.Empty<IItem>();
-			// The entries are read through the implementation's shared connection. They are copied
-			// into a list so the reader is closed before the set operations run.
-			using (IJournalEntries journalEntries = new JournalEntries(FileImplementation.Connection, journalDirectoryID)) {
-				journalDirectoryItems = new List<IItem>(journalEntries);
+			// The entries are read through a clone of the implementation's shared connection, made
+			// under the lock, as cloning queries the shared one. They are copied into a list so the
+			// reader is closed before the set operations run.
+			lock (FileImplementation) {
+				using (IJournalEntries journalEntries = new JournalEntries(FileImplementation.Connection, journalDirectoryID)) {
+					journalDirectoryItems = new List<IItem>(journalEntries);
+				}
 			}
 			itemsAdded = currentDirectoryItems.Except(journalDirectoryItems, isEqual).ToArray();
 			// Deleted items exist only as snapshot rows, so each one is rebuilt as a folder or
