@@ -355,10 +355,8 @@ namespace DorraTia
                             }
 
 
-                            // Devices are taken from the first one without a matching slot onward,
-                            // so a device already shown after that point is matched by no check
-                            // here and takes a free slot as well.
-                            var newDevices = syncDevices.SkipWhile(x => DeviceStatusMenus.FirstOrDefault(y => object.Equals(x.SerialNumber, y.Tag)) != null);
+                            // Only the devices without a matching slot take a free one.
+                            var newDevices = syncDevices.Where(x => DeviceStatusMenus.FirstOrDefault(y => object.Equals(x.SerialNumber, y.Tag)) == null);
                             foreach (var newly in newDevices)
                             {
                                 // There are only 10 slots, made in the constructor; an eleventh

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using VelroTor.SyncService;
 using VelroTor.Tests.Service;
@@ -192,6 +193,25 @@ namespace VelroTor.Tests.Menu
             fixture.Menu.Run("Update DALMEVIA Sync...");
             Assert.Contains("version 9.9.9 is available", fixture.Menu.Output());
             MenuFixture.Until(() => !fixture.Menu.Visible().Contains("Update DALMEVIA Sync..."), "the update item hidden");
+        }
+
+        [Fact]
+        public void DeviceListedBeforeTheShownOneTakesOneEntry()
+        {
+            string config = Path.Combine(fixture.Service.DataFolder, "DALMEVIA Sync", "SyncInfo.config");
+            string text = File.ReadAllText(config);
+            string device = Regex.Match(text, "<device .*?</device>", RegexOptions.Singleline).Value;
+            File.WriteAllText(config, text.Replace(device, device.Replace(fixture.Service.Nas.Settings.SerialNumber, "OTHER0001") + device));
+            try
+            {
+                MenuFixture.Until(() => fixture.Menu.Devices().Length > 1, "the new device's entry");
+                Assert.Equal(2, fixture.Menu.Devices().Length);
+            }
+            finally
+            {
+                File.WriteAllText(config, text);
+                MenuFixture.Until(() => fixture.Menu.Devices().Length == 1, "the new device's entry gone");
+            }
         }
 
         [Fact]
