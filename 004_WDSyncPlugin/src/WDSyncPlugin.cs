@@ -258,13 +258,13 @@ namespace WDSyncPlugin
                     // always told and Stopped is always set again.
                     SendAppManagerNotification(ResetBusy);
                     SyncServicesStarted.Reset();
-                    SyncServicesStarting.Reset();
                     SyncServicesStopped.Set();
                 }
                 // Puts a 200 ms gap between restarts so a service that exits at once doesn't spin.
                 Thread.Sleep(200);
             }
             while (!SyncServicesStop.WaitOne(0));
+            SyncServicesStarting.Reset();
         }
 
         public void Start()
@@ -272,7 +272,7 @@ namespace WDSyncPlugin
             lock (SyncDomain)
             {
                 // The Starting flag keeps a second Start from launching another host loop;
-                // HostSyncServices clears it when the service exits.
+                // HostSyncServices clears it when its loop ends.
                 if (!SyncServicesStarting.WaitOne(0))
                 {
                     SyncServicesStopped.Reset();

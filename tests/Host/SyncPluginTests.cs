@@ -56,7 +56,12 @@ namespace VelroTor.Tests.Host
             System.Diagnostics.Process.GetProcessById(first).Kill();
 
             Assert.True(WaitForResetBusy(messages));
-            Assert.NotEqual(first, WaitForService());
+            int second = WaitForService();
+            Assert.NotEqual(first, second);
+            // A second Start while the restarted service runs starts no other loop.
+            plugin.Start();
+            Thread.Sleep(2000);
+            Assert.Equal(new[] { second }, ServiceProcesses());
             // The menu's channel to the killed service fails in seconds, and its next one reaches the new service.
             var watch = System.Diagnostics.Stopwatch.StartNew();
             VelroTor.Tests.Menu.MenuFixture.Until(menu.Pinged, "the menu's ping of the new service");
