@@ -103,23 +103,25 @@ namespace DorraTia
         }
 
         /// <summary>
-        /// Unlike PushRecentlyChanged, this reads and rebuilds the list without taking the lock on
-        /// it.
+        /// Like PushRecentlyChanged, this reads and rebuilds the list under the lock on it.
         /// </summary>
         public void RemoveRecentlyDeleted()
         {
             // delete all values which do not exist in the file system.
             var equalityComparer = new RecentlyChangedEqualityComparer();
 
-            // look at the items which do no exist in the file system
-            var notExist = _limit.Where(x => !Exists(x)).ToArray();
+            lock (_limit)
+            {
+                // look at the items which do no exist in the file system
+                var notExist = _limit.Where(x => !Exists(x)).ToArray();
 
-            // Delete those items
-            var final = _limit.Except(notExist, equalityComparer).ToArray();
+                // Delete those items
+                var final = _limit.Except(notExist, equalityComparer).ToArray();
 
-            // The list is refilled in place so the same object stays the lock target.
-            _limit.Clear();
-            _limit.AddRange(final);
+                // The list is refilled in place so the same object stays the lock target.
+                _limit.Clear();
+                _limit.AddRange(final);
+            }
 
             DispatcherNotifyPropertyChanged(() => RecentlyChanged);
         }
