@@ -32,7 +32,7 @@ namespace VelroTor
 
                 if (blacklist != null)
                 {
-                    blacklist.IsBlacklisted(path);
+                    isBlacklisted = blacklist.IsBlacklisted(path);
                 }
             }
             catch (Exception ex)
