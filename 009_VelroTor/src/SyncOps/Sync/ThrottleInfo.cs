@@ -96,10 +96,9 @@ namespace VelroTor.SyncOps.Sync
                 // With a zero rate, WaitTime is not recomputed and keeps its earlier value.
                 if (Limits.DataRateLimit > 0) {
                     var elapsedTime = EndTime - StartTime;
-                    // This is integer division before the conversion to double, so fractions of a
-                    // second are dropped. For example, 10,000,000 bytes at a limit of 1,000,000
-                    // gives 5.
-                    double expectedElapsedTime = BytesProcessed / (2 * Limits.DataRateLimit);
+                    // The time the bytes take at the limit. For example, 10,000,000 bytes at a
+                    // limit of 1,000,000 gives 10.
+                    double expectedElapsedTime = (double) BytesProcessed / Limits.DataRateLimit;
                     // Negative results clamp to zero, and the cast truncates. For example, 5
                     // expected minus 3.4 elapsed gives 1.
                     WaitTime = (int) Math.Max(0.0, expectedElapsedTime - elapsedTime.TotalSeconds);
