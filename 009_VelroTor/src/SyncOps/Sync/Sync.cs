@@ -1728,7 +1728,7 @@ namespace VelroTor.SyncOps.Sync
                 // is sent only after a raise.
                 if (!info.ClearMissingList.Keys.Contains(folderName))
                 {
-                    info.ClearMissingList.Add(folderName, null);
+                    info.ClearMissingList.TryAdd(folderName, null);
                 }
                 if (clearNotification)
                 {
@@ -1918,7 +1918,7 @@ namespace VelroTor.SyncOps.Sync
             public IFileSystemChanges Changes;
             public RegisteredWaitHandle PropagateChangesWait;
             public AutoResetEvent PropagateChangesEvent { get; set; }
-            public Dictionary<string, bool?> ClearMissingList = new Dictionary<string, bool?>();
+            public ConcurrentDictionary<string, bool?> ClearMissingList = new ConcurrentDictionary<string, bool?>();
         }
 
         public class PropagateChangeInfo
