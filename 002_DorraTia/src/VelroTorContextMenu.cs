@@ -120,8 +120,11 @@ namespace DorraTia
 						{
 							// Find returns null when no slot has this device serial, and the next
 							// line then throws; the inner catch logs that and goes on.
-							var menuOption = this.DeviceStatusMenus.Find(x => object.Equals(notifyEvent.EventID, x.Tag));
-							menuOption.Text = notifyEvent.EventDescription;
+							lock (this.DeviceStatusMenus)
+							{
+								var menuOption = this.DeviceStatusMenus.Find(x => object.Equals(notifyEvent.EventID, x.Tag));
+								menuOption.Text = notifyEvent.EventDescription;
+							}
 						}
 					}
 					catch (Exception e)
@@ -247,8 +250,12 @@ namespace DorraTia
         {
             Console.WriteLine("{0}: {1}", 
                 DateTime.Now, "Channel_Faulted");
-            // Rebuilds the link at once; the setup method tears the old factory down first.
-            this.NotificationSetupCallbackClient();
+            // Rebuilds the link at once, under the ping's lock; the setup method tears the old
+            // factory down first.
+            lock (syncroot)
+            {
+                this.NotificationSetupCallbackClient();
+            }
         }
 
         private void NotificationPing()
@@ -509,7 +516,10 @@ namespace DorraTia
         {
             Console.WriteLine("{0}: {1}", 
                 DateTime.Now, "Channel_Faulted");
-            this.SyncEventsSetupCallbackClient();
+            lock (syncroot2)
+            {
+                this.SyncEventsSetupCallbackClient();
+            }
         }
 
         private void SyncEventsPing()
@@ -673,13 +683,20 @@ namespace DorraTia
                 {
                     this.shareCommand = new RelayCommand<string>((param) =>
                     {
-                        Assembly thisExe = Assembly.GetExecutingAssembly();
-                        // WDSyncUI.exe is looked up in the App subfolder next to this assembly,
-                        // which is also its working directory.
-                        string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), "App");
-                        ProcessStartInfo procStartInfo =
-                            new ProcessStartInfo(System.IO.Path.Combine(workingDirectoryPath, "WDSyncUI.exe"), @"-share """ + param + '\"') { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
-                        Process.Start(procStartInfo);
+                        try
+                        {
+                            Assembly thisExe = Assembly.GetExecutingAssembly();
+                            // WDSyncUI.exe is looked up in the App subfolder next to this assembly,
+                            // which is also its working directory.
+                            string workingDirectoryPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(thisExe.Location), "App");
+                            ProcessStartInfo procStartInfo =
+                                new ProcessStartInfo(System.IO.Path.Combine(workingDirectoryPath, "WDSyncUI.exe"), @"-share """ + param + '\"') { UseShellExecute = true, WorkingDirectory = workingDirectoryPath, CreateNoWindow = true };
+                            Process.Start(procStartInfo);
+                        }
+                        catch (Exception e)
+                        {
+                            WDLog.Logger.LogError(e.Message, this.GetType().Name + ": ShareCommand", e, 0);
+                        }
                     });            
                 }
 
@@ -1009,7 +1026,8 @@ namespace DorraTia
 			}
 			catch (Exception e)
 			{
-				WDLog.Logger.LogError("VelroTorContextMenu.OnResumeSyncing", e.ToString(), e, 0);
+				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(e.Message, text, e, 0);
 			}
 		}
 
@@ -1188,9 +1206,12 @@ namespace DorraTia
 				}
 				NotificationTimer = null;
 			}
-			// Each link is torn down after its timer is disposed, so a ping does not begin
-			// reconnecting it after the teardown.
-			NotificationTearDown();
+			// Each link is torn down after its timer is disposed and under its ping's lock, so a
+			// running ping does not reconnect it after the teardown.
+			lock (syncroot)
+			{
+				NotificationTearDown();
+			}
 			if (SyncEventsTimer != null)
 			{
 				using (SyncEventsTimer)
@@ -1199,7 +1220,10 @@ namespace DorraTia
 				SyncEventsTimer = null;
 			}
 
-			SyncEventsTearDown();
+			lock (syncroot2)
+			{
+				SyncEventsTearDown();
+			}
 			if ( this.softwareUpdate != null)
 			{
 				this.softwareUpdate.Dispose();
