@@ -77,7 +77,10 @@ namespace WDSyncPlugin
             len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
             var inBuffer = new byte[len];
-            ioStream.Read(inBuffer, 0, len);
+            for (int read = 0, n = 1; read < len && n > 0; read += n)
+            {
+                n = ioStream.Read(inBuffer, read, len - read);
+            }
 
             return streamEncoding.GetString(inBuffer);
         }
@@ -247,6 +250,7 @@ namespace WDSyncPlugin
                         }
                     }
                     process.WaitForExit();
+                    process.Dispose();
                 }
                 catch (Exception ex)
                 {
