@@ -48,6 +48,7 @@ namespace WDNotifyVelroTor
 
         public void Dispose()
         {
+            this.updateCheckTimer.Dispose();
         }
 
         #endregion

@@ -109,9 +109,12 @@ namespace WDNotifyVelroTor
         public void Channel_Faulted(object sender, EventArgs e)
         {
             Logger.LogError(String.Format("{0}: {1}", DateTime.Now, "WDNotifyVelroTor Channel_Faulted"), "");
-            // Runs on whatever thread raised the fault and can overlap a setup started by Ping,
-            // because only Ping holds the lock.
-            SetupCallbackClient();
+            // Runs on whatever thread raised the fault, under Ping's lock so that it does not
+            // overlap a setup started by Ping.
+            lock (syncroot)
+            {
+                SetupCallbackClient();
+            }
         }
 
         private void Ping()
@@ -146,7 +149,11 @@ namespace WDNotifyVelroTor
                 using (Timer) { }
                 Timer = null;
             }
-            TearDown();
+            // Under Ping's lock, so a running ping does not rebuild the channel after teardown.
+            lock (syncroot)
+            {
+                TearDown();
+            }
 
         }
 
