@@ -36,6 +36,7 @@ namespace VelroTor
                 }
 
                 string value = (string)key.GetValue(@"IsMirrorMan");
+                key.Close();
 
                 // Only the exact lower-case text "true" selects the mirrorman variant; "True" does
                 // not.

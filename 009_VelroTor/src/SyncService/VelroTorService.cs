@@ -333,11 +333,11 @@ namespace VelroTor.SyncService
                 using (Orion orion = OrionLogin(device))
                 {
                     StorageUsage storageUsage = orion.GetStorageUsage();
-                    // Usage and Size are converted to double before dividing, so the ratio keeps
-                    // its fraction and the cast to uint truncates the percentage. For example, 250
-                    // used of 1000 gives 0.25, then 25. Usage above Size would give a result over
-                    // 100.
-                    storageUsed = (uint)(100.0 * ((double)storageUsage.Usage / (double)storageUsage.Size));
+                    // Usage and Size are divided as decimals, so the ratio keeps its fraction (a
+                    // Size of 0 throws DivideByZeroException) and the cast to uint truncates the
+                    // percentage. For example, 250 used of 1000 gives 25. Usage above Size would
+                    // give a result over 100.
+                    storageUsed = (uint)(100m * storageUsage.Usage / storageUsage.Size);
                 }
             }
             catch (DivideByZeroException)
@@ -1004,7 +1004,8 @@ namespace VelroTor.SyncService
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                string source = this.GetType().Name + ": " + MethodBase.GetCurrentMethod();
+                Common.HandleException(source, ex, null);
             }
         }
 

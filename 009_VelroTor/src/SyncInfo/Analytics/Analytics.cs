@@ -46,6 +46,7 @@ namespace VelroTor.SyncInfo.Analytics
             Analytics.PROD_TID = LookupString("DNT_ANALYTICS_SYNC_TID");
             Analytics.PROD_AN = LookupString("DNT_ANALYTICS_SYNC_AN");
             Analytics.PROD_METRICS_AN = LookupString("DNT_ANALYTICS_SYNC_METRICS_AN");
+            Analytics.WDSyncMetricsAN = Analytics.PROD_METRICS_AN;
 
             // GetBuckets and GetHosts use Dictionary.Add, so a second call would throw on
             // duplicate keys. They run only here.

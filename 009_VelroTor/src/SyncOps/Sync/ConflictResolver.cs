@@ -354,6 +354,7 @@ namespace VelroTor.SyncOps.Sync
             // the same item cannot leak into this decision.
             item.ConflictType = ConflictTypes.None;
             item.ResolutionType = ResolutionTypes.NoRename;
+            item.ResolutionOp = ToDoOps.None;
 
             switch (item.Op)
             {
