@@ -525,12 +525,10 @@ namespace WDManifest
 			/// </summary>
 			public override void Dispose()
 			{
+				// The base has already disposed the registered commands, emptied the list and
+				// closed the connection.
 				base.Dispose();
 				try {
-					foreach (var command in this) {
-						command.Transaction = null; // must be set before preparing the connection for closing
-					}
-					Clear();
 					if(JournalInsertItemCommand != null) JournalInsertItemCommand.Dispose();
 					if(JournalDeleteItemCommand != null) JournalDeleteItemCommand.Dispose();
 					if(JournalDeleteItemsCommand != null) JournalDeleteItemsCommand.Dispose();
