@@ -1573,7 +1573,8 @@ namespace VelroTorConfiguration
             // Silent or passive runs, reruns when the bundle was already installed, and downgrades
             // finish here without the wizard pages. The shell is restarted and the app manager
             // rescheduled right away.
-            if (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full != this.Command.Display || (this._gInstalled || Downgrade))
+            bool finishesHere = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full != this.Command.Display || (this._gInstalled || Downgrade);
+            if (finishesHere)
             {
                 RestartExplorer();
 
@@ -1630,7 +1631,7 @@ namespace VelroTorConfiguration
                  // The app manager is scheduled after a fresh install or an upgrade with the
                  // full UI; the other runs scheduled it above. ScheduleAppManager decides itself
                  // whether that applies.
-                 if ((LaunchAction.Install == this.Command.Action || this.Upgrade == true) && Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full == this.Command.Display && !(this._gInstalled || Downgrade))
+                 if ((LaunchAction.Install == this.Command.Action || this.Upgrade == true) && !finishesHere)
                  {
                      Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose, "DALMEVIA: ApplyComplete Action: " + this.Command.Action.ToString() + " Upgrade: " + this.Upgrade.ToString());
         
