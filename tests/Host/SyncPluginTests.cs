@@ -33,7 +33,7 @@ namespace VelroTor.Tests.Host
 
         public SyncPluginTests()
         {
-            VelroTor.Tests.Service.ServiceFixture.CopyOutput("004_WDSyncPlugin", root);
+            VelroTor.Tests.Service.ServiceFixture.CopyOutput("WDSyncPlugin", root);
             serviceExe = Path.Combine(root, "App", "WDSyncService.exe");
             port = VelroTor.Tests.Service.ServiceFixture.FreePorts(3);
             string config = serviceExe + ".config";
