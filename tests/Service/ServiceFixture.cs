@@ -33,7 +33,7 @@ namespace VelroTor.Tests.Service
             Nas.Start();
 
             string app = Path.Combine(Root, "App");
-            CopyOutput("009_VelroTor", app);
+            CopyOutput("VelroTor", app);
             ServicePort = FreePorts(3);
             string config = Path.Combine(app, "WDSyncService.exe.config");
             string text = File.ReadAllText(config);
@@ -170,7 +170,7 @@ namespace VelroTor.Tests.Service
         }
 
         /// <summary>
-        /// Copies a part's build output (e.g. 009_VelroTor's) into a folder.
+        /// Copies a part's build output (e.g. VelroTor's) into a folder.
         /// </summary>
         internal static void CopyOutput(string part, string folder)
         {
