@@ -37,24 +37,24 @@ namespace WDManifest
         /// </summary>
         static public Int64 GetInt64(this SQLiteCommand command, Int64 retDefault = -1)
         {
-            Int64 ordinal = retDefault;
-            Object reader = command.ExecuteScalar();
-            if (reader != null && typeof(DBNull) != reader.GetType())
+            Int64 result = retDefault;
+            Object value = command.ExecuteScalar();
+            if (value != null && typeof(DBNull) != value.GetType())
             {
-                ordinal = Convert.ToInt64(reader);
+                result = Convert.ToInt64(value);
             }
-            return ordinal;
+            return result;
         }
 
         static public Int32 GetInt32(this SQLiteCommand command, Int32 retDefault = -1)
         {
-            int ordinal = retDefault;
-            Object reader = command.ExecuteScalar();
-            if (reader != null && typeof(DBNull) != reader.GetType())
+            int result = retDefault;
+            Object value = command.ExecuteScalar();
+            if (value != null && typeof(DBNull) != value.GetType())
             {
-                ordinal = Convert.ToInt32(reader);
+                result = Convert.ToInt32(value);
             }
-            return ordinal;
+            return result;
         }
 
         /// <summary>
@@ -64,10 +64,10 @@ namespace WDManifest
         static public String GetString(this SQLiteCommand command)
         {
             String ret = String.Empty;
-            Object reader = command.ExecuteScalar();
-            if (reader != null && typeof(DBNull) != reader.GetType())
+            Object value = command.ExecuteScalar();
+            if (value != null && typeof(DBNull) != value.GetType())
             {
-                ret = Convert.ToString(reader);
+                ret = Convert.ToString(value);
             }
             return ret;
         }
