@@ -444,12 +444,12 @@ namespace WDManifest
 			private SQLiteCommand SetDoneCommand = null;
 			private SQLiteCommand SetToDoAsDoneCommand = null;
 			private SQLiteCommand SetToDoCommand = null;
-			private SQLiteCommand SetToDoTempNameCommand = null;
+			private SQLiteCommand SetToDoTempInfoCommand = null;
 			private SQLiteCommand SetToDoErrorCommand = null;
 			private SQLiteCommand DeleteToDoCommand = null;
 			private SQLiteCommand GetToDoCountsCommand = null;
 			private SQLiteCommand GetToDoCommand = null;
-			private SQLiteCommand GetToDo2Command = null;
+			private SQLiteCommand GetToDoByNameCommand = null;
 			private SQLiteCommand GetHighestPriorityToDoCommand = null;
 			private SQLiteCommand GetToDoErrorsCommand = null;
 			private SQLiteCommand GetToDoConflictsCommand = null;
@@ -485,12 +485,12 @@ namespace WDManifest
 				GetDoneCommand = PrepareGetDoneCommand();
 				SetToDoAsDoneCommand = PrepareSetToDoAsDoneCommand();
 				SetToDoCommand = PrepareSetToDoCommand();
-				SetToDoTempNameCommand = PrepareSetToDoTempNameCommand();
+				SetToDoTempInfoCommand = PrepareSetToDoTempInfoCommand();
 				SetToDoErrorCommand = PrepareSetToDoErrorCommand();
 				DeleteToDoCommand = PrepareDeleteToDoCommand();
 				GetToDoCountsCommand = PrepareGetToDoCountsCommand();
 				GetToDoCommand = PrepareGetToDoCommand();
-				GetToDo2Command = PrepareGetToDo2Command();
+				GetToDoByNameCommand = PrepareGetToDoByNameCommand();
 				GetHighestPriorityToDoCommand = PrepareGetHighestPriorityToDoCommand();
 				GetToDoErrorsCommand = PrepareGetToDoErrorsCommand();
 				GetToDoConflictsCommand = PrepareGetToDoConflictsCommand();
@@ -545,12 +545,12 @@ namespace WDManifest
 					if(SetDoneCommand != null) SetDoneCommand.Dispose();
 					if(SetToDoAsDoneCommand != null) SetToDoAsDoneCommand.Dispose();
 					if(SetToDoCommand != null) SetToDoCommand.Dispose();
-					if(SetToDoTempNameCommand != null) SetToDoTempNameCommand.Dispose();
+					if(SetToDoTempInfoCommand != null) SetToDoTempInfoCommand.Dispose();
 					if(SetToDoErrorCommand != null) SetToDoErrorCommand.Dispose();
 					if(DeleteToDoCommand != null) DeleteToDoCommand.Dispose();
 					if(GetToDoCountsCommand != null) GetToDoCountsCommand.Dispose();
 					if(GetToDoCommand != null) GetToDoCommand.Dispose();
-					if(GetToDo2Command != null) GetToDo2Command.Dispose();
+					if(GetToDoByNameCommand != null) GetToDoByNameCommand.Dispose();
 					if(GetHighestPriorityToDoCommand != null) GetHighestPriorityToDoCommand.Dispose();
 					if(GetToDoErrorsCommand != null) GetToDoErrorsCommand.Dispose();
 					if(GetToDoConflictsCommand != null) GetToDoConflictsCommand.Dispose();
@@ -576,12 +576,12 @@ namespace WDManifest
 					SetDoneCommand = null;
 					SetToDoAsDoneCommand = null;
 					SetToDoCommand = null;
-					SetToDoTempNameCommand = null;
+					SetToDoTempInfoCommand = null;
 					SetToDoErrorCommand = null;
 					DeleteToDoCommand = null;
 					GetToDoCountsCommand = null;
 					GetToDoCommand = null;
-					GetToDo2Command = null;
+					GetToDoByNameCommand = null;
 					GetHighestPriorityToDoCommand = null;
 					GetToDoErrorsCommand = null;
 					GetToDoConflictsCommand = null;
@@ -710,11 +710,11 @@ namespace WDManifest
 			{
 				JournalSelectDirectoryIdCommand.Parameters["@JournalDirectoryParentID"].Value = parentID;
 				JournalSelectDirectoryIdCommand.Parameters["@Name"].Value = name;
-				var pid = JournalSelectDirectoryIdCommand.GetInt64(-1);
-				if (pid == -1) {
-					pid = InsertJournalDirectory(name, parentID);
+				var journalDirectoryID = JournalSelectDirectoryIdCommand.GetInt64(-1);
+				if (journalDirectoryID == -1) {
+					journalDirectoryID = InsertJournalDirectory(name, parentID);
 				}
-				return pid;
+				return journalDirectoryID;
 			}
 
 
@@ -1049,7 +1049,7 @@ namespace WDManifest
 			}
 
 
-			SQLiteCommand PrepareGetToDo2Command()
+			SQLiteCommand PrepareGetToDoByNameCommand()
 			{
 				var command = Connection.CreateCommand();
 				command.CommandText = @"SELECT [RecordID], [PairID], [DirectoryID], [Name], [OldName], [Op], [Size], [LastWriteTime], [IsDirectory], [ErrorID], [ConflictType], [ResolutionType], [TempName], [TempOffset], [TempOp], [TempSize], [TempLastWriteTime], [PendingSince], [ConflictID] FROM [ToDo] WHERE [PairID]=@PairID AND [DirectoryID]=@DirectoryID AND [Name]=@Name;";
@@ -1113,7 +1113,7 @@ namespace WDManifest
 			}
 
 
-			SQLiteCommand PrepareSetToDoTempNameCommand()
+			SQLiteCommand PrepareSetToDoTempInfoCommand()
 			{
 				var command = Connection.CreateCommand();
 				command.Transaction = Transaction;
@@ -1213,11 +1213,11 @@ namespace WDManifest
 			{
 				SelectDirectoryIdCommand.Parameters["@DirectoryParentID"].Value = parentID;
 				SelectDirectoryIdCommand.Parameters["@Name"].Value = name;
-				var pid = SelectDirectoryIdCommand.GetInt64(-1);
-				if (pid == -1) {
-					pid = InsertDirectory(name, parentID);
+				var directoryID = SelectDirectoryIdCommand.GetInt64(-1);
+				if (directoryID == -1) {
+					directoryID = InsertDirectory(name, parentID);
 				}
-				return pid;
+				return directoryID;
 			}
 
 
@@ -1376,13 +1376,13 @@ namespace WDManifest
 
 			public bool SetToDoTempInfo(IToDoItem item)
 			{
-				SetToDoTempNameCommand.Parameters["@RecordID"].Value = item.RecordID;
-				SetToDoTempNameCommand.Parameters["@TempName"].Value = string.IsNullOrEmpty(item.TempName) ? string.Empty : item.TempName;
-				SetToDoTempNameCommand.Parameters["@TempOffset"].Value = item.TempOffset;
-				SetToDoTempNameCommand.Parameters["@TempOp"].Value = item.TempOp;
-				SetToDoTempNameCommand.Parameters["@TempSize"].Value = item.TempSize;
-				SetToDoTempNameCommand.Parameters["@TempLastWriteTime"].Value = item.TempLastWriteTime;
-				return SetToDoTempNameCommand.ExecuteNonQuery() != 0;
+				SetToDoTempInfoCommand.Parameters["@RecordID"].Value = item.RecordID;
+				SetToDoTempInfoCommand.Parameters["@TempName"].Value = string.IsNullOrEmpty(item.TempName) ? string.Empty : item.TempName;
+				SetToDoTempInfoCommand.Parameters["@TempOffset"].Value = item.TempOffset;
+				SetToDoTempInfoCommand.Parameters["@TempOp"].Value = item.TempOp;
+				SetToDoTempInfoCommand.Parameters["@TempSize"].Value = item.TempSize;
+				SetToDoTempInfoCommand.Parameters["@TempLastWriteTime"].Value = item.TempLastWriteTime;
+				return SetToDoTempInfoCommand.ExecuteNonQuery() != 0;
 			}
 
 
@@ -1470,10 +1470,10 @@ namespace WDManifest
 			{
 				var result = false;
 				item = null;
-				GetToDo2Command.Parameters["@PairID"].Value = pairID;
-				GetToDo2Command.Parameters["@DirectoryID"].Value = directoryID;
-				GetToDo2Command.Parameters["@Name"].Value = name;
-				using (var reader = GetToDo2Command.ExecuteReader(CommandBehavior.SingleRow)) {
+				GetToDoByNameCommand.Parameters["@PairID"].Value = pairID;
+				GetToDoByNameCommand.Parameters["@DirectoryID"].Value = directoryID;
+				GetToDoByNameCommand.Parameters["@Name"].Value = name;
+				using (var reader = GetToDoByNameCommand.ExecuteReader(CommandBehavior.SingleRow)) {
 					if (reader.Read()) {
 						item = new ToDoItem() {
 							RecordID = reader.GetInt64(0),
