@@ -395,7 +395,6 @@ namespace WDManifest
             
             public IEnumerable<IFileBucket> GetFileBuckets()
             {
-                IEnumerable<IFileBucket> buckets = Enumerable.Empty<IFileBucket>();
                 var bucketsList = new List<FileBucket>();
 
                 using (var reader = FileBucketsGetCommand.ExecuteReader())
@@ -419,8 +418,7 @@ namespace WDManifest
 
                 // The rows are copied into an array before returning. The result is then fully
                 // read while the caller still holds the lock, and the reader is closed by then.
-                buckets = bucketsList.ToArray<FileBucket>();
-                return buckets;
+                return bucketsList.ToArray<FileBucket>();
             }
             
             private SQLiteCommand PrepareBytesTransferInsertCommand()
@@ -644,7 +642,6 @@ namespace WDManifest
 
             public IEnumerable<IBytesTransfer> GetBytesTransfers()
             {
-                IEnumerable<IBytesTransfer> bytes = Enumerable.Empty<IBytesTransfer>();
                 var bytesList = new List<BytesTransfer>();
 
                 using (var reader = BytesTransferGetCommand.ExecuteReader())
@@ -667,8 +664,7 @@ namespace WDManifest
 
                 // The array is built before returning, so no database read happens after the
                 // caller's lock is released.
-                bytes = bytesList.ToArray<BytesTransfer>();
-                return bytes;
+                return bytesList.ToArray<BytesTransfer>();
             }
 
             public ulong GetBytesTransferCount(string hour, string host)

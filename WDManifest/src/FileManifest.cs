@@ -413,7 +413,7 @@ namespace WDManifest
 				foreach (var item in currentDirectoryItems) {
 					// The size is stored as a signed 64-bit value and the write time as POSIX
 					// seconds in a uint. A folder is marked by its type, not by its size.
-					SetJournalItem(pairID, item.Name, (long) item.Size, (uint) new WDUtilities.PosixDateTime(item.LastWriteTimeUTC), item is IFolder, journalDirectoryID);
+					SetJournalItem(pairID, item.Name, (long) item.Size, new WDUtilities.PosixDateTime(item.LastWriteTimeUTC), item is IFolder, journalDirectoryID);
 				}
 			}
 		}

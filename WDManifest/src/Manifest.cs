@@ -67,8 +67,7 @@ namespace WDManifest
 			{
 				try
 				{
-					FileSystemRights rights = 0;
-					rights = FileSystemRights.FullControl;
+					FileSystemRights rights = FileSystemRights.FullControl;
 					var sec = WindowsIdentity.GetCurrent().User;
 					NTAccount account = (NTAccount)sec.Translate(typeof(NTAccount));
 					string user = account.ToString();
@@ -86,8 +85,7 @@ namespace WDManifest
 						return false;
 					}
 
-					var iFlags = InheritanceFlags.ObjectInherit;
-					iFlags = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
+					var iFlags = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
 					rule = new FileSystemAccessRule(user, rights, iFlags, PropagationFlags.InheritOnly, AccessControlType.Allow);
 
 					// All objects 

@@ -254,8 +254,8 @@ namespace WDManifest
                 command.Transaction = Transaction;
                 // Upsert in two statements: the UPDATE adds one to an existing row, and the INSERT
                 // runs only when changes() shows that the UPDATE touched nothing.
-                command.CommandText = String.Format("UPDATE [MetricsInfo] SET [Count] = [Count] + 1 WHERE [Ec] = @Ec AND [Ea] = @Ea AND [El] = @El;"
-                                                    + " INSERT OR IGNORE INTO [MetricsInfo] ([Ec], [Ea], [El], [Count]) SELECT @Ec, @Ea, @El, 1 WHERE changes() = 0;" );
+                command.CommandText = "UPDATE [MetricsInfo] SET [Count] = [Count] + 1 WHERE [Ec] = @Ec AND [Ea] = @Ea AND [El] = @El;"
+                                    + " INSERT OR IGNORE INTO [MetricsInfo] ([Ec], [Ea], [El], [Count]) SELECT @Ec, @Ea, @El, 1 WHERE changes() = 0;";
 
                 command.AddStringParam("@Ec");
                 command.AddStringParam("@Ea");
@@ -275,7 +275,7 @@ namespace WDManifest
                 command.Transaction = Transaction;
                 // Affects only a row that already exists. When there is no match, nothing is
                 // inserted.
-                command.CommandText = String.Format("UPDATE [MetricsInfo] SET [Count] = @Count WHERE [Ec] = @Ec AND [Ea] = @Ea AND [El] = @El;");
+                command.CommandText = "UPDATE [MetricsInfo] SET [Count] = @Count WHERE [Ec] = @Ec AND [Ea] = @Ea AND [El] = @El;";
 
                 command.AddStringParam("@Ec");
                 command.AddStringParam("@Ea");
@@ -310,8 +310,7 @@ namespace WDManifest
                 var command = Connection.CreateCommand();
                 command.Transaction = Transaction;
 
-                var sql = String.Format(@"SELECT [Count] FROM [MetricsInfo] WHERE [Ec] = @Ec AND [Ea] = @Ea AND [El] = @El;");
-                command.CommandText = sql;
+                command.CommandText = @"SELECT [Count] FROM [MetricsInfo] WHERE [Ec] = @Ec AND [Ea] = @Ea AND [El] = @El;";
                 command.AddStringParam("@Ec");
                 command.AddStringParam("@Ea");
                 command.AddStringParam("@El");
@@ -354,21 +353,18 @@ namespace WDManifest
             /// <returns>Enumeration of the MetricsInfo objects.</returns>
             public IEnumerable<IMetricsInfo> GetAllMetrics()
             {
-                IEnumerable<IMetricsInfo> info = Enumerable.Empty<IMetricsInfo>();
                 var interimResults = new List<MetricsInfo>();
                 var command = InfoGetCommand;
                 using (var reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
-                        var results = new MetricsInfo(Convert.ToInt64(reader.GetInt64(0)), reader.GetString(1), reader.GetString(2), reader.GetString(3), Convert.ToInt32(reader.GetInt32(4)));
-                        interimResults.Add(results);
+                        interimResults.Add(new MetricsInfo(reader.GetInt64(0), reader.GetString(1), reader.GetString(2), reader.GetString(3), reader.GetInt32(4)));
                     }
                 }
                 // The rows are copied into an array before returning, so the reader is closed and
                 // the caller does not hold it open.
-                info = interimResults.ToArray();
-                return info;
+                return interimResults.ToArray();
             }
 
             public void SaveMetricsEvent(string ec, string ea, string el)
@@ -398,8 +394,7 @@ namespace WDManifest
                 command.Parameters["@El"].Value = el;
                 // When there is no matching row, the scalar is null and Convert.ToInt32 turns it
                 // into 0.
-                var x = command.ExecuteScalar();
-                return Convert.ToInt32(x);
+                return Convert.ToInt32(command.ExecuteScalar());
             }
 
             public void ClearAllMetrics()

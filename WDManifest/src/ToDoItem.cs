@@ -229,14 +229,13 @@
         // Optional parts are left out when empty. oldName appears only when set, conflictID only
         // when non-zero, and tempName/tempOffset only when TempName is set. For example, an item
         // without a conflict prints "op = copyLeft, conflictType = ..." with nothing in between.
-        string s = string.Format("name = {0}{1}, size = {2}, modified = {3}, recordedSize = {4}, recordedModified = {5}, op = {6}{7}, "
+        return string.Format("name = {0}{1}, size = {2}, modified = {3}, recordedSize = {4}, recordedModified = {5}, op = {6}{7}, "
           + "conflictType = {8}, resolutionType = {9}, resolutionOp = {10}{11}, recordID = {12}, pairID = {13}, directoryID = {14}.",
           Name, string.IsNullOrEmpty(OldName)?string.Empty:", oldName = " + OldName, 
           Size, LastWriteTime, RecordedSize, RecordedLastWriteTime, 
           Op.ToString(), ConflictID==0L?string.Empty:", conflictID = "+ConflictID, 
           ConflictType.ToString(), ResolutionType.ToString(), ResolutionOp.ToString(), string.IsNullOrEmpty(TempName)?string.Empty:", tempName = "+TempName+", tempOffset = "+TempOffset, 
           RecordID, PairID, DirectoryID);
-        return s;
       }
     }
   }
