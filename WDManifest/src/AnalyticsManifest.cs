@@ -728,12 +728,12 @@ namespace WDManifest
             public IAnalyticsInfo GetAnalyticsInfo()
             {
                 IAnalyticsInfo info = null;
-                using (SQLiteDataReader col = AnalyticsInfoGetCommand.ExecuteReader())
+                using (SQLiteDataReader reader = AnalyticsInfoGetCommand.ExecuteReader())
                 {
                     // Only the first row, if any, is returned. With an empty table this gives
                     // null. The caller is expected to delete that row by its ID before fetching
                     // the next one.
-                    info = (from row in col.Cast<IDataRecord>()
+                    info = (from row in reader.Cast<IDataRecord>()
                             select new AnalyticsInfo
                             (
                                 row.GetInt64(0),
