@@ -46,7 +46,7 @@ namespace WDManifest
 
         /// <summary>
         /// Get the total number for pairs. If this ever approaches SQLITE_MAX_INT test
-        /// and test some more when using the returnd huge value.
+        /// and test some more when using the returned huge value.
         /// </summary>
         /// <see cref="SQLiteCommandExtensions.GetInt32()"/>
         /// <see cref="SQLiteCommandExtensions.GetInt64()"/>
@@ -139,8 +139,8 @@ namespace WDManifest
         /// up the directory ID from the DirectoryKeyValue table with the directory tokens.
         /// </summary>
         /// <param name="pairID">Pair ID</param>
-        /// <param name="directoryID">Directory ID, -1 otherwise. Should be used when looking for child itemss in a folder.</param>
-        /// <param name="name">File or folder name to look up in the direcory ID (child)</param>
+        /// <param name="directoryID">Directory ID, -1 otherwise. Should be used when looking for child items in a folder.</param>
+        /// <param name="name">File or folder name to look up in the directory ID (child)</param>
         /// <param name="size">On return if the DONE entry was found, the stored size. Undefined otherwise</param>
         /// <param name="modified">On return if the DONE entry was found, the stored last modified time. Undefined otherwise</param>
         /// <returns>True if a DONE entry was found, otherwise false.</returns>
@@ -176,7 +176,7 @@ namespace WDManifest
         /// <summary>
         /// Reset or update an error entry. This is only used by the Sync.GenerateDownloadTodos and the Sync.GenerateUploadTodos algorithms.
         /// The reason for this update method to only touch the error ID is that the Action and Type will not be updated for existing ToDo entries.
-        /// In ohter words the files and folders to be Downloaded will not be switched to be Uploaded or vice versa. Any error return from the IDriver
+        /// In other words the files and folders to be Downloaded will not be switched to be Uploaded or vice versa. Any error return from the IDriver
         /// code will be associated with source of the ToDo entry. If the remote item is desired to be on the receiving end of deletion the
         /// appropriate local name / sync error code will be used.
         /// </summary>
@@ -194,7 +194,7 @@ namespace WDManifest
 
         /// <summary>
         /// Remove any deleted ToDoItem(s) that match both TransportPath and Error. These are Items that have maybe been reported as
-        /// deleted from the Transport (for example, it no longer exixts) but have not been acknowledged as deleted by the client.
+        /// deleted from the Transport (for example, it no longer exists) but have not been acknowledged as deleted by the client.
         /// This method is useful when the client is acknowledging the deletion and is not wishing to hear about deleted events anymore.
         /// </summary>
         /// <param name="item">The deleted item to be cleared.</param>
@@ -222,7 +222,7 @@ namespace WDManifest
         Boolean GetToDo(Int64 recordID, out IToDoItem item);
 
         /// <summary>
-        /// Get a ToDo entry give a pair ID, a directory ID which also might be the ToDo folder ID, and a name. This method is useful
+        /// Get a ToDo entry given a pair ID, a directory ID which also might be the ToDo folder ID, and a name. This method is useful
         /// when updating any of the ToDo entry values.
         /// </summary>
         /// <param name="pairID">Sync pair ID</param>

@@ -143,7 +143,7 @@ namespace WDManifest
         }
 
         /// <summary>
-        /// Declare the begining of a transaction.
+        /// Declare the beginning of a transaction.
         /// </summary>
         public override void BeginTransaction()
         {

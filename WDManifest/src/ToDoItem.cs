@@ -8,7 +8,7 @@
     public class ToDoItem : IToDoItem {
       /// <summary>
       /// Accession number of an item in the ToDoList, which is passed to the caller by a RecordedEventArgs. It
-      /// should incude an earlier RecordID to reestablish the same state when the program restarts.
+      /// should include an earlier RecordID to reestablish the same state when the program restarts.
       /// </summary>
       public long RecordID { get; set; }
       /// <summary>
@@ -56,7 +56,7 @@
       public ToDoOps ResolutionOp { get; set; }
       /// <summary>
       /// In cases where a user interface is called, errorID is initialized to point to tile GUID and/or
-      /// button array that it contains. Both peers may ask a user interface to resove an issue. The issue
+      /// button array that it contains. Both peers may ask a user interface to resolve an issue. The issue
       /// should hang around until the user has confirmed the answer.
       /// </summary>
       public long ErrorID { get; set; }
