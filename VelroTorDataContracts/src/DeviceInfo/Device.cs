@@ -93,7 +93,7 @@ namespace VelroTorDataContracts.DeviceInfo
             return this.Equals(obj as Device);
         }
         /// <summary>
-        /// GetHashCode override. Used to ensure some implementions that rely heavily on hashing objects don't instantly fail if they are compared to another object
+        /// GetHashCode override. Used to ensure some implementations that rely heavily on hashing objects don't instantly fail if they are compared to another object
         /// </summary>
         /// <returns>A hashcode used to compare objects for equality</returns>
         public override int GetHashCode()

@@ -50,7 +50,7 @@ namespace VelroTorDataContracts.SyncInfo
             get { return _localPath; }
         }
         /// <summary>
-        /// This is a just a relative, localized display name of the local path
+        /// This is just a relative, localized display name of the local path
         /// </summary>
         public String LocalName 
         {
