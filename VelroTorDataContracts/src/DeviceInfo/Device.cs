@@ -181,7 +181,7 @@ namespace VelroTorDataContracts.DeviceInfo
                     }
                     catch
                     {
-                        _minVersion = new Version("0.0.0.0");
+                        _minVersion = NoVersion;
                     }
                 }
                 return _minVersion; 
