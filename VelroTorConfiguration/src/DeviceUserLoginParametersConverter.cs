@@ -32,8 +32,7 @@ namespace VelroTorConfiguration
                     // A value of another type, such as an unset binding value before both sources
                     // resolve, makes a cast throw and the result null. Null entries pass into the
                     // tuple as they are.
-                    var retVal = new Tuple<DataContracts.User, ShowPasswordBox>((DataContracts.User)values[0], (ShowPasswordBox)values[1]);
-                    retValue = retVal;
+                    retValue = new Tuple<DataContracts.User, ShowPasswordBox>((DataContracts.User)values[0], (ShowPasswordBox)values[1]);
                 }
             }
             catch

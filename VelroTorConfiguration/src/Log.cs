@@ -112,8 +112,7 @@ namespace VelroTorConfiguration
         {
             try
             {
-                Dispatcher dispatcher = VelroTorBA.Dispatcher;
-                dispatcher.Invoke(() =>
+                VelroTorBA.Dispatcher.Invoke(() =>
                 {
                     if (error)
                     {

@@ -24,8 +24,7 @@ namespace VelroTorConfiguration
                 {
                     // Order matters: values[0] must be the string and values[1] the
                     // ShowPasswordBox.
-                    Tuple<string, ShowPasswordBox> tuple = new Tuple<string, ShowPasswordBox>((string)values[0], (ShowPasswordBox)values[1]);
-                    result = tuple;
+                    result = new Tuple<string, ShowPasswordBox>((string)values[0], (ShowPasswordBox)values[1]);
                 }
 
             }

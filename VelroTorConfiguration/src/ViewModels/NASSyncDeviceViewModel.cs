@@ -233,7 +233,6 @@ namespace VelroTorConfiguration.ViewModels
 
             if (Users == null || Users.Length == 0)
             {
-                string logLocation = this.GetType().Name + ": " + MethodBase.GetCurrentMethod();
                 // GetAutoMigrate catches this, logs it and leaves the wizard on its current page.
                 throw new Exception(LocaleMgr.Instance.LookupString("ASSIST_NO_USERS_FOUND_hdr", "VelroTor"));
             }
