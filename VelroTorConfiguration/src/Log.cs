@@ -116,11 +116,11 @@ namespace VelroTorConfiguration
                 {
                     if (error)
                     {
-                        MessageBox.Show((Window)VelroTorBA.View, msg, LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"), MessageBoxButton.OK, MessageBoxImage.Error);
+                        MessageBox.Show(VelroTorBA.View, msg, LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"), MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     else
                     {
-                        MessageBox.Show((Window)VelroTorBA.View, msg, LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"));
+                        MessageBox.Show(VelroTorBA.View, msg, LocaleMgr.Instance.LookupString("MAIN_win", "VelroTor"));
                     }
                 }
                 );
