@@ -386,7 +386,7 @@ namespace VelroTorConfiguration
             /// A fixed buffer of 260 UTF-16 characters. It must stay inline so the struct layout
             /// matches what shell32 expects.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string szPath;
         }
 
