@@ -1738,12 +1738,12 @@ namespace VelroTorConfiguration
             {
                 // This creates the Task Scheduler COM object from its class id. Connect with all
                 // arguments missing uses the local machine and the current user.
-                TaskScheduler.TaskScheduler schedulerTask = (TaskScheduler.TaskScheduler)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("0F87369F-A4E5-4CFC-BD3E-73E6154572DD")));
-                schedulerTask.Connect(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                TaskScheduler.TaskScheduler taskService = (TaskScheduler.TaskScheduler)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("0F87369F-A4E5-4CFC-BD3E-73E6154572DD")));
+                taskService.Connect(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
 
                 uint flags = 0;
-                TaskScheduler.ITaskDefinition newTask = schedulerTask.NewTask(flags);
-                TaskScheduler.ITaskFolder rootFolder = schedulerTask.GetFolder(@"\");
+                TaskScheduler.ITaskDefinition newTask = taskService.NewTask(flags);
+                TaskScheduler.ITaskFolder rootFolder = taskService.GetFolder(@"\");
 
                 newTask.RegistrationInfo.Author = "DALMEVIA";
                 newTask.RegistrationInfo.Description = "DALMEVIA uninstall task -> relaunch app manager";
@@ -1777,8 +1777,8 @@ namespace VelroTorConfiguration
 
                 // On a 64-bit OS the app manager is looked up under the 32-bit Program Files
                 // folder.
-                string appManagerPath = Environment.Is64BitOperatingSystem ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) : System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
-                executableAction.Path = System.IO.Path.Combine(appManagerPath, @"ObsaVio\DALMEVIA App Manager\WDAppManager.exe");
+                string programFilesPath = Environment.Is64BitOperatingSystem ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) : System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
+                executableAction.Path = System.IO.Path.Combine(programFilesPath, @"ObsaVio\DALMEVIA App Manager\WDAppManager.exe");
                 executableAction.WorkingDirectory = System.IO.Path.GetDirectoryName(executableAction.Path);
 
                 executableAction.Id = Guid.NewGuid().ToString();
@@ -1801,13 +1801,13 @@ namespace VelroTorConfiguration
         {
             ProcessStartInfo appManagerStartInfo = null;
 
-            string uninstallPath = System.Environment.Is64BitOperatingSystem ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) : System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
+            string programFilesPath = System.Environment.Is64BitOperatingSystem ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) : System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
 
-            string appManagerFolder = "obsavio\\wd app manager\\wdappmanager.exe";
+            string appManagerRelativePath = "obsavio\\wd app manager\\wdappmanager.exe";
 
             try
             {
-                string appManagerPath = System.IO.Path.Combine(uninstallPath, appManagerFolder);
+                string appManagerPath = System.IO.Path.Combine(programFilesPath, appManagerRelativePath);
 
                 // A missing executable is skipped silently. Only an exception from starting it
                 // gets logged.
@@ -1843,8 +1843,8 @@ namespace VelroTorConfiguration
         private bool IsAppManagerRunning()
         {
             const string processName = "WDAppManager";
-            Process[] process = Process.GetProcessesByName(processName);
-            if (process == null || process.Count() < 1)
+            Process[] processes = Process.GetProcessesByName(processName);
+            if (processes == null || processes.Count() < 1)
             {                
                 return false;
             }
@@ -2030,11 +2030,11 @@ namespace VelroTorConfiguration
                 _binPath = this.Engine.StringVariables["WixBundleOriginalSource"];
 
                 Microsoft.Win32.RegistryKey hkCurrentUser = Microsoft.Win32.Registry.CurrentUser;
-                Microsoft.Win32.RegistryKey hkLFServiceApp = hkCurrentUser.OpenSubKey(_runSubKey, true);
+                Microsoft.Win32.RegistryKey runKey = hkCurrentUser.OpenSubKey(_runSubKey, true);
                 // The entry under the user's Run key starts the original bundle once at the next
                 // logon. ClearLaunchOnReboot removes it when the installer starts.
-                hkLFServiceApp.SetValue(_velroTorLaunchKey, _binPath);
-                hkLFServiceApp.Close();
+                runKey.SetValue(_velroTorLaunchKey, _binPath);
+                runKey.Close();
 
             }
             catch (Exception ex)
@@ -2049,19 +2049,19 @@ namespace VelroTorConfiguration
             try
             {
                 Microsoft.Win32.RegistryKey hkCurrentUser = Microsoft.Win32.Registry.CurrentUser;
-                Microsoft.Win32.RegistryKey hkLFServiceApp;
+                Microsoft.Win32.RegistryKey runKey;
 
-                if ((hkLFServiceApp = hkCurrentUser.OpenSubKey(_runSubKey, true)) != null)
+                if ((runKey = hkCurrentUser.OpenSubKey(_runSubKey, true)) != null)
                 {
-                    string value = (string)hkLFServiceApp.GetValue(_velroTorLaunchKey, null);
+                    string value = (string)runKey.GetValue(_velroTorLaunchKey, null);
 
                     // The value is deleted only when it exists and is non-empty.
                     if (!string.IsNullOrEmpty(value))
                     {
 
-                        hkLFServiceApp.DeleteValue(_velroTorLaunchKey);
+                        runKey.DeleteValue(_velroTorLaunchKey);
                     }
-                    hkLFServiceApp.Close();
+                    runKey.Close();
                 }
           
             }

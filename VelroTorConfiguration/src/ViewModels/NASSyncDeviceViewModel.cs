@@ -704,14 +704,14 @@ namespace VelroTorConfiguration.ViewModels
                 }
                 if (string.IsNullOrEmpty(Device.User.ShareName))
                 {
-                    bool yup = false;
+                    bool exists = false;
                     using (VelroTorCommunicationEndpoint endpoint = VelroTorCommunicationEndpoint.GetInstance())
                     {
                         //This should be enough to validate that we are using the default public sync folder.
                         result = "Public/DALMEVIA Sync-" + Device.User.UserName + "/";
-                        yup = endpoint.DirectoryExists(Device, result);
+                        exists = endpoint.DirectoryExists(Device, result);
                     }
-                    if(yup)
+                    if(exists)
                     {
                         Device.User.ShareName = result;
                     }
