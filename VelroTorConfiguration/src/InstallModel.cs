@@ -87,7 +87,7 @@ namespace VelroTorConfiguration
         private string _binPath;
 
         /// <summary>
-        /// Variables used to keepl track of the install version numbers
+        /// Variables used to keep track of the install version numbers
         /// </summary>
         private Version _installedBundleVersion = new Version(0,0,0,0);
         private Version _currentBundleVersion = new Version(0,0,0,0);
@@ -201,7 +201,7 @@ namespace VelroTorConfiguration
         private string _finishHeader;
 
         /// <summary>
-        /// Indiicates if a reboot needed message should be displayed
+        /// Indicates if a reboot needed message should be displayed
         /// </summary>
         private Visibility _restartWarningVisible = System.Windows.Visibility.Collapsed;
 
@@ -836,7 +836,7 @@ namespace VelroTorConfiguration
         #region Elevation Check
 
         /// <summary>
-        /// Does wd sync have elvated permissions
+        /// Does wd sync have elevated permissions
         /// </summary>
        private bool IsElevated()
         {

@@ -8,7 +8,7 @@ using VelroTorDataContracts;
 namespace VelroTorConfiguration
 {
     /// <summary>
-    /// This class is used to create a communicaiton endpoint with the VelroTor service.
+    /// This class is used to create a communication endpoint with the VelroTor service.
     /// </summary>
     public class VelroTorCommunicationEndpoint : VelroTorService.VelroTorClient, IDisposable
     {
