@@ -31,8 +31,8 @@ namespace DorraTia
         private Timer SyncEventsTimer;
         StatusViewer statusViewer = null;
         SoftwareUpdate softwareUpdate;
-        private readonly object syncroot = new object();
-        private readonly object syncroot2 = new object();
+        private readonly object notificationSyncRoot = new object();
+        private readonly object syncEventsSyncRoot = new object();
         /// <summary>
         /// Shared fixed width for every menu item; when it is set to null, items get no min or max
         /// width.
@@ -252,7 +252,7 @@ namespace DorraTia
                 DateTime.Now, "Channel_Faulted");
             // Rebuilds the link at once, under the ping's lock; the setup method tears the old
             // factory down first.
-            lock (syncroot)
+            lock (notificationSyncRoot)
             {
                 this.NotificationSetupCallbackClient();
             }
@@ -262,7 +262,7 @@ namespace DorraTia
         {
             // A tick that comes while the previous ping or reconnect is still running is dropped,
             // so ticks cannot pile up.
-            if (Monitor.TryEnter(syncroot))
+            if (Monitor.TryEnter(notificationSyncRoot))
             {
                 try
                 {
@@ -286,7 +286,7 @@ namespace DorraTia
                 {
                     // Exit runs only on the branch where TryEnter succeeded, which keeps the
                     // monitor count balanced.
-                    Monitor.Exit(syncroot);
+                    Monitor.Exit(notificationSyncRoot);
                 }
             }
         }
@@ -516,7 +516,7 @@ namespace DorraTia
         {
             Console.WriteLine("{0}: {1}", 
                 DateTime.Now, "Channel_Faulted");
-            lock (syncroot2)
+            lock (syncEventsSyncRoot)
             {
                 this.SyncEventsSetupCallbackClient();
             }
@@ -526,7 +526,7 @@ namespace DorraTia
         {
             // Same non-blocking guard as the notification ping, with its own lock, so the two
             // links reconnect independently.
-            if (Monitor.TryEnter(syncroot2))
+            if (Monitor.TryEnter(syncEventsSyncRoot))
             {
                 try
                 {
@@ -549,7 +549,7 @@ namespace DorraTia
                 }
                 finally
                 {
-                    Monitor.Exit(syncroot2);
+                    Monitor.Exit(syncEventsSyncRoot);
                 }
             }
         }
@@ -1208,7 +1208,7 @@ namespace DorraTia
 			}
 			// Each link is torn down after its timer is disposed and under its ping's lock, so a
 			// running ping does not reconnect it after the teardown.
-			lock (syncroot)
+			lock (notificationSyncRoot)
 			{
 				NotificationTearDown();
 			}
@@ -1220,7 +1220,7 @@ namespace DorraTia
 				SyncEventsTimer = null;
 			}
 
-			lock (syncroot2)
+			lock (syncEventsSyncRoot)
 			{
 				SyncEventsTearDown();
 			}
