@@ -387,11 +387,11 @@ namespace DorraTia
                             }
 
                             bool isPaused = endPoint.IsPaused;
-                            ((IMenuItem)this.ConfigureDeviceMenu).IsVisible = syncDevices.Count() == 0;
+                            this.ConfigureDeviceMenu.IsVisible = syncDevices.Count() == 0;
                             this.DeviceStatusSeparator.IsVisible = syncDevices.Count() > 0;
-                            ((IMenuItem)this.OpenLocalFolderMenu).IsVisible = syncDevices.Count() > 0;
-                            ((IMenuItem)this.PauseMenu).IsVisible = totalSyncPairs > 0 && !isPaused;
-                            ((IMenuItem)this.ResumeMenu).IsVisible = totalSyncPairs > 0 && isPaused;
+                            this.OpenLocalFolderMenu.IsVisible = syncDevices.Count() > 0;
+                            this.PauseMenu.IsVisible = totalSyncPairs > 0 && !isPaused;
+                            this.ResumeMenu.IsVisible = totalSyncPairs > 0 && isPaused;
                         }
                     }
                     finally
@@ -428,7 +428,7 @@ namespace DorraTia
                 {
                     UserPreferences preferences = endPoint.UserSettings;
                     this.ResolveConflictsMenu.Text = newValue.ToString();
-                    ((IMenuItem)this.ResolveConflictsMenu).IsVisible = !preferences.UseAutomaticConflictResolution && newValue > 0;
+                    this.ResolveConflictsMenu.IsVisible = !preferences.UseAutomaticConflictResolution && newValue > 0;
                 }
             }
             catch (Exception e)
@@ -565,10 +565,10 @@ namespace DorraTia
                     bool isPaused = endPoint.IsPaused;
                     UserPreferences preferences = endPoint.UserSettings;
                     var syncDevices = preferences.SyncDevices;
-                    ((IMenuItem)this.ConfigureDeviceMenu).IsVisible =
+                    this.ConfigureDeviceMenu.IsVisible =
                         syncDevices.Count() == 0;
                     int totalSyncPairs = syncDevices.Sum(x => x.SyncPairs.Count());
-                    ((IMenuItem)this.OpenLocalFolderMenu).IsVisible = syncDevices.Count() > 0;
+                    this.OpenLocalFolderMenu.IsVisible = syncDevices.Count() > 0;
                     if (totalSyncPairs == 1)
                     {
                         OpenLocalFolderMenu.CommandParameter = syncDevices.First().SyncPairs.First().LocalDisplayPath;
@@ -586,9 +586,9 @@ namespace DorraTia
                             }
                         }
                     }
-                    ((IMenuItem)this.SettingsMenu).IsVisible = true; 
-                    ((IMenuItem)this.PauseMenu).IsVisible = totalSyncPairs > 0 && !isPaused;
-                    ((IMenuItem)this.ResumeMenu).IsVisible = totalSyncPairs > 0 && isPaused;
+                    this.SettingsMenu.IsVisible = true; 
+                    this.PauseMenu.IsVisible = totalSyncPairs > 0 && !isPaused;
+                    this.ResumeMenu.IsVisible = totalSyncPairs > 0 && isPaused;
                     ThreadPool.QueueUserWorkItem(UpdateMenu);
 
                     this.DeviceStatusSeparator.IsVisible = syncDevices.Count() > 0;
@@ -623,7 +623,7 @@ namespace DorraTia
                     {
                         UpdateMenuItems();
                     }
-                    ((IMenuItem)SoftwareUpdateMenu).IsVisible = (SoftwareUpdate.IsUpdateAvailable);
+                    SoftwareUpdateMenu.IsVisible = SoftwareUpdate.IsUpdateAvailable;
                 }
             }
             catch (Exception e)
@@ -982,8 +982,8 @@ namespace DorraTia
 						// Shown state is read back from the service in finally, so the items match
 						// the real state even when Pause threw.
 						bool isPaused = endPoint.IsPaused;
-						((IMenuItem)this.PauseMenu).IsVisible = !isPaused;
-						((IMenuItem)this.ResumeMenu).IsVisible = isPaused;
+						this.PauseMenu.IsVisible = !isPaused;
+						this.ResumeMenu.IsVisible = isPaused;
 					}
 				}
 			}
@@ -1014,8 +1014,8 @@ namespace DorraTia
 					{
 						// Read back in finally for the same reason as in OnPauseSyncing.
 						bool isPaused = endPoint.IsPaused;
-						((IMenuItem)this.PauseMenu).IsVisible = !isPaused;
-						((IMenuItem)this.ResumeMenu).IsVisible = isPaused;
+						this.PauseMenu.IsVisible = !isPaused;
+						this.ResumeMenu.IsVisible = isPaused;
 					}
 				}
 			}
