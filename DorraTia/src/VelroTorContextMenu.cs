@@ -937,7 +937,6 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
                 WDLog.Logger.LogError(e.Message, "FenbeNex.VelroTorContextMenu.DoDefaultAction", null, 0);
             }
         }
@@ -1189,7 +1188,6 @@ namespace DorraTia
 		/// </summary>
 		public void Dispose()
 		{
-			WindowsIdentity identity = WindowsIdentity.GetCurrent();
 			string identifier = string.Format("shutdown-{0}", ServiceEndpoint.UserId);
 			string eventId = Regex.Replace(identifier, @"\W|_", "");
 			// Signals a per-user named event, made from "shutdown-" and the SID with non-word
