@@ -129,8 +129,8 @@ namespace DorraTia
 					}
 					catch (Exception e)
 					{
-						var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-						WDLog.Logger.LogError(e.Message, text, e, 0);
+						var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+						WDLog.Logger.LogError(e.Message, location, e, 0);
 					}
 					
 				}
@@ -211,8 +211,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
@@ -234,8 +234,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
@@ -278,8 +278,8 @@ namespace DorraTia
                 }
                 catch (Exception e)
                 {
-                    var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                    WDLog.Logger.LogError(e.Message, text, null, 0);
+                    var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                    WDLog.Logger.LogError(e.Message, location, null, 0);
                     this.NotificationSetupCallbackClient();
                 }
                 finally
@@ -402,8 +402,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
@@ -433,8 +433,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }        
         }
 
@@ -481,8 +481,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }        
         }
 
@@ -492,16 +492,16 @@ namespace DorraTia
             try
             {
                 this.SyncEventsTearDown();
-                Uri baseNotificationServiceAddress = ServiceEndpoint.GetAddress("velrotorservice");
-                this.SyncEventsChannel = new DuplexChannelFactory<IVelroTor>(this, ServiceEndpoint.CreateBinding(true), new EndpointAddress(baseNotificationServiceAddress));
+                Uri baseServiceAddress = ServiceEndpoint.GetAddress("velrotorservice");
+                this.SyncEventsChannel = new DuplexChannelFactory<IVelroTor>(this, ServiceEndpoint.CreateBinding(true), new EndpointAddress(baseServiceAddress));
                 this.SyncEventsChannel.Faulted += SyncEvents_Channel_Faulted;
                 this.SyncEventsClient = this.SyncEventsChannel.CreateChannel();
                 this.SyncEventsClient.Subscribe(new SubscribeRequest());
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
@@ -543,8 +543,8 @@ namespace DorraTia
                 }
                 catch (Exception e)
                 {
-                    var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                    WDLog.Logger.LogError(e.Message, text, null, 0);
+                    var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                    WDLog.Logger.LogError(e.Message, location, null, 0);
                     this.SyncEventsSetupCallbackClient();
                 }
                 finally
@@ -600,13 +600,13 @@ namespace DorraTia
             }
             catch (FaultException<VelroTorFault> faultException)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(faultException.Message, text, faultException, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(faultException.Message, location, faultException, 0);
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }        
         }
 
@@ -628,8 +628,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
@@ -960,8 +960,8 @@ namespace DorraTia
 			}
 			catch (Exception e)
 			{
-				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-				WDLog.Logger.LogError(e.Message, text, e, 0);
+				var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(e.Message, location, e, 0);
 			}
 		}
 
@@ -988,13 +988,13 @@ namespace DorraTia
 			}
 			catch (FaultException<VelroTorFault> faultException)
 			{
-				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-				WDLog.Logger.LogError(faultException.Message, text, faultException, 0);
+				var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(faultException.Message, location, faultException, 0);
 			}
 			catch (Exception e)
 			{
-				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-				WDLog.Logger.LogError(e.Message, text, e, 0);
+				var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(e.Message, location, e, 0);
 			}
 		}
 
@@ -1020,13 +1020,13 @@ namespace DorraTia
 			}
 			catch (FaultException<VelroTorFault> faultException)
 			{
-				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-				WDLog.Logger.LogError(faultException.Message, text, faultException, 0);
+				var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(faultException.Message, location, faultException, 0);
 			}
 			catch (Exception e)
 			{
-				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-				WDLog.Logger.LogError(e.Message, text, e, 0);
+				var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(e.Message, location, e, 0);
 			}
 		}
 
@@ -1044,8 +1044,8 @@ namespace DorraTia
 			}
 			catch (Exception e)
 			{
-				var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-				WDLog.Logger.LogError(e.Message, text, e, 0);
+				var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+				WDLog.Logger.LogError(e.Message, location, e, 0);
 			}
 		}
 
@@ -1070,8 +1070,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
@@ -1088,8 +1088,8 @@ namespace DorraTia
             }
             catch (Exception e)
             {
-                var text = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
-                WDLog.Logger.LogError(e.Message, text, e, 0);
+                var location = this.GetType().Name + ": " + System.Reflection.MethodBase.GetCurrentMethod().ToString();
+                WDLog.Logger.LogError(e.Message, location, e, 0);
             }
         }
 
