@@ -13,7 +13,7 @@ namespace DorraTia
     public class SyncMenuStatus : WDMenu.Functions.MenuOption, IMenuStatus
     {
         private short _recentlyChangedMax;
-        private List<IRecentlyChanged> _limit;
+        private List<IRecentlyChanged> _recentlyChanged;
 
         private bool _isExpanded;
         // Current upload progress
@@ -26,7 +26,7 @@ namespace DorraTia
         public SyncMenuStatus(string text, IEnumerable<IMenuItem> children = null)
             : base(text, children, null)
         {
-            _limit = new List<IRecentlyChanged>();
+            _recentlyChanged = new List<IRecentlyChanged>();
             IsExpanded = true;
             _recentlyChangedMax = 3;
         }
@@ -56,34 +56,34 @@ namespace DorraTia
             {
                 // Copying to an array inside the lock keeps callers from enumerating the list
                 // while another thread pushes into it.
-                lock (_limit)
+                lock (_recentlyChanged)
                 {
                     // Only return subset
-                    return _limit.Take(RecentlyChangedMax).ToArray();
+                    return _recentlyChanged.Take(RecentlyChangedMax).ToArray();
                 }
             }
         }
 
         public void PushRecentlyChanged(IRecentlyChanged item)
         {
-            lock (_limit)
+            lock (_recentlyChanged)
             {
                 // Duplicates are matched on CommandOpenParameter with a case-insensitive culture
                 // comparison; a repeat is ignored and keeps its old position instead of moving to
                 // the top.
-                if (_limit.Any(x => StringComparer.CurrentCultureIgnoreCase.Equals(x.CommandOpenParameter, item.CommandOpenParameter)))
+                if (_recentlyChanged.Any(x => StringComparer.CurrentCultureIgnoreCase.Equals(x.CommandOpenParameter, item.CommandOpenParameter)))
                 {
                     return;
                 }
                 // Newest goes first, so trimming from the end drops the oldest entries.
-                _limit.Insert(0, item);
+                _recentlyChanged.Insert(0, item);
 
                 // Limit size
-                while (_limit.Count > this.RecentlyChangedMax)
+                while (_recentlyChanged.Count > this.RecentlyChangedMax)
                 {
                     // With a cap of 3 and four items after the insert, the fourth (oldest) is
                     // removed.
-                    _limit.RemoveAt(_limit.Count - 1);
+                    _recentlyChanged.RemoveAt(_recentlyChanged.Count - 1);
                 }
             }
 
@@ -110,17 +110,17 @@ namespace DorraTia
             // delete all values which do not exist in the file system.
             var equalityComparer = new RecentlyChangedEqualityComparer();
 
-            lock (_limit)
+            lock (_recentlyChanged)
             {
                 // look at the items which do no exist in the file system
-                var notExist = _limit.Where(x => !Exists(x)).ToArray();
+                var notExist = _recentlyChanged.Where(x => !Exists(x)).ToArray();
 
                 // Delete those items
-                var final = _limit.Except(notExist, equalityComparer).ToArray();
+                var final = _recentlyChanged.Except(notExist, equalityComparer).ToArray();
 
                 // The list is refilled in place so the same object stays the lock target.
-                _limit.Clear();
-                _limit.AddRange(final);
+                _recentlyChanged.Clear();
+                _recentlyChanged.AddRange(final);
             }
 
             DispatcherNotifyPropertyChanged(() => RecentlyChanged);
