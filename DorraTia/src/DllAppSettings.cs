@@ -41,10 +41,10 @@ namespace DorraTia
         }
 
         /// <summary>
-        /// Use this function to get specific a app setting.
+        /// Use this function to get a specific app setting.
         /// </summary>
         /// <param name="key">contains the key in the app.config file.</param>
-        /// <returns>a string containg the value based on the key</returns>
+        /// <returns>a string containing the value based on the key</returns>
         public static string GetAppSetting(string key)
         {
             // Any failure, such as a missing key or null settings, yields an empty string rather

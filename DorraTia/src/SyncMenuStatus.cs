@@ -112,7 +112,7 @@ namespace DorraTia
 
             lock (_recentlyChanged)
             {
-                // look at the items which do no exist in the file system
+                // look at the items which do not exist in the file system
                 var notExist = _recentlyChanged.Where(x => !Exists(x)).ToArray();
 
                 // Delete those items

@@ -5,7 +5,7 @@ using System.IO;
 namespace DorraTia
 {
     /// <summary>
-    /// A single instace to update mgr to be used by appname
+    /// A single instance of the update mgr to be used by appname
     /// </summary>
     internal static class UpdateMgr
     {
@@ -21,7 +21,7 @@ namespace DorraTia
         }
 
         /// <summary>
-        /// Gets the singletone instance of the update mgr.
+        /// Gets the singleton instance of the update mgr.
         /// </summary>
         public static IUpdate Instance
         {
@@ -33,7 +33,7 @@ namespace DorraTia
     }
 
     /// <summary>
-    /// A single instace to locale mgr to be used by appname
+    /// A single instance of the locale mgr to be used by appname
     /// </summary>
     internal static class LocaleMgr
     {
@@ -54,7 +54,7 @@ namespace DorraTia
         }
 
         /// <summary>
-        /// Gets the singletone instance of the locale mgr.
+        /// Gets the singleton instance of the locale mgr.
         /// </summary>
         public static ILocale Instance
         {

@@ -19,7 +19,7 @@ namespace DorraTia
         {
             get
             {
-                // Instanitiate the logger library
+                // Instantiate the logger library
                 if (_logger == null)
                 {
                     // Created lazily on first access with no lock, so two threads reaching this at
