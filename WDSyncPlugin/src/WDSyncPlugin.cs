@@ -31,10 +31,10 @@ namespace WDSyncPlugin
             try
             {
                 // "g" gives the short date and time in the current culture.
-                string formated_message = DateTime.Now.ToString("g") + " " + type.ToString() + " " + location + ", " + message;
+                string formatted_message = DateTime.Now.ToString("g") + " " + type.ToString() + " " + location + ", " + message;
                 if (ex != null)
                 {
-                    formated_message += ( ", " + ex.ToString());
+                    formatted_message += ( ", " + ex.ToString());
                 }
                 string logPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                                       "ObsaVio", "Logs", "DALMEVIA Sync", Environment.UserName);
@@ -47,7 +47,7 @@ namespace WDSyncPlugin
                 // Opens in append mode, so lines from earlier runs are kept.
                 using (var outputFile = new StreamWriter(logFile, true))
                 {
-                    outputFile.WriteLine(formated_message);
+                    outputFile.WriteLine(formatted_message);
                 }
             }
             catch
