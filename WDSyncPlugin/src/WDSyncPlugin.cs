@@ -93,7 +93,7 @@ namespace WDSyncPlugin
             // bytes.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = UInt16.MaxValue;
             }
             ioStream.WriteByte((byte)(len / 256));
             ioStream.WriteByte((byte)(len & 255));
@@ -140,7 +140,6 @@ namespace WDSyncPlugin
                 };
                 var es = AppDomain.CurrentDomain.Evidence;
                 SyncDomain = AppDomain.CreateDomain("SyncDomain", es, sds);
-                var bi = System.Security.Principal.WindowsIdentity.GetCurrent();
                 SyncServicesStarting = new ManualResetEvent(false);
                 // Named with the user's id (the SID on Windows), so these events are shared by every process of the
                 // same user, not just this plugin instance.
