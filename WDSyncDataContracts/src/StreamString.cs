@@ -47,7 +47,7 @@ namespace WDSyncDataContracts
         public int WriteString(string text)
         {
             byte[] buffer = _encoding.GetBytes(text);
-            int length = Math.Min(buffer.Length, (int)UInt16.MaxValue);
+            int length = Math.Min(buffer.Length, UInt16.MaxValue);
             _stream.WriteByte((byte)(length / 256));
             _stream.WriteByte((byte)(length & 255));
             _stream.Write(buffer, 0, length);
