@@ -74,7 +74,7 @@ namespace WDUPnP
                 client.Client.ReceiveTimeout = 500;
                 foreach (var type in DiscoverDeviceTypes)
                 {
-                    var request = Encoding.ASCII.GetBytes(string.Format("M-SEARCH * HTTP/1.1\r\nHOST: 239.255.255.250:1900\r\nMAN: \"ssdp:discover\"\r\nMX: {0}\r\nST: {1}\r\n\r\n", Math.Max(1, SearchSeconds - 1), type));
+                    var request = Encoding.ASCII.GetBytes(string.Format("M-SEARCH * HTTP/1.1\r\nHOST: {0}\r\nMAN: \"ssdp:discover\"\r\nMX: {1}\r\nST: {2}\r\n\r\n", SsdpEndPoint, Math.Max(1, SearchSeconds - 1), type));
                     client.Send(request, request.Length, SsdpEndPoint);
                 }
                 var end = DateTime.UtcNow.AddSeconds(SearchSeconds);
