@@ -34,7 +34,7 @@ namespace VelroTor.Tests.Engine
         }
 
         [Fact]
-        public void S14_LocalFolderAndShareKeptInStep()
+        public void LocalFolderAndShareKeptInStep()
         {
             Callbacks callbacks = new Callbacks();
             IVelroTor client = fixture.Client<IVelroTor>(callbacks, "velrotorservice");

@@ -84,7 +84,7 @@ namespace VelroTor.Tests.Notifier
         }
 
         [Fact]
-        public void N1_SyncErrorInfoAndConflictReachTheHost()
+        public void SyncErrorInfoAndConflictReachTheHost()
         {
             string name = fixture.RaiseError();
             string text = name + " is not synced: names are limited to 200 characters.";
@@ -105,7 +105,7 @@ namespace VelroTor.Tests.Notifier
         }
 
         [Fact]
-        public void N2_UpdateAvailableGivesSoftwareUpdate()
+        public void UpdateAvailableGivesSoftwareUpdate()
         {
             fixture.Notifier.CheckForUpdate();
             Assert.Equal("SOFTWAREUPDATE|Software Update|A new version of DALMEVIA Sync (9.9.9) is available.|True|Update|Software Update\r\n\r\nA new version of DALMEVIA Sync (9.9.9) is available.",
@@ -115,7 +115,7 @@ namespace VelroTor.Tests.Notifier
         }
 
         [Fact]
-        public void N3_LocaleSetThenGet()
+        public void LocaleSetThenGet()
         {
             Assert.Contains("en-US", fixture.Notifier.SupportedLocales());
             fixture.Notifier.Locale = "fr-FR";

@@ -21,7 +21,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S8_PairsAreUpdatedAndTheDeviceRemoved()
+        public void PairsAreUpdatedAndTheDeviceRemoved()
         {
             Callbacks callbacks = new Callbacks();
             IVelroTor client = fixture.Client<IVelroTor>(callbacks, "velrotorservice");

@@ -36,7 +36,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S1_SettingsAreKeptByTheService()
+        public void SettingsAreKeptByTheService()
         {
             client.Locale = "fr-FR";
             var settings = client.UserSettings;
@@ -51,7 +51,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S2_RemoteAccountSignsInSubscribesAndSignsOut()
+        public void RemoteAccountSignsInSubscribesAndSignsOut()
         {
             Assert.True(client.WD2goSignIn("alice@example.com", "secret"));
             Assert.Equal("alice@example.com", client.UserSettings.WD2goEmail);
@@ -65,21 +65,21 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S3_DeviceUsersComeFromTheDevice()
+        public void DeviceUsersComeFromTheDevice()
         {
             Assert.Equal("alice", client.GetUserInfo(fixture.Device()).UserName);
             Assert.Equal(new[] { "admin", "alice" }, client.GetUsers(fixture.Device()).Select(x => x.UserName).OrderBy(x => x));
         }
 
         [Fact]
-        public void S4_StorageIsTheDevicesCapacity()
+        public void StorageIsTheDevicesCapacity()
         {
             Assert.Equal(fixture.Nas.Settings.CapacityBytes, client.GetStorage(fixture.Device()));
             Assert.InRange(client.GetStoragePercentage(fixture.Device()), 0u, 100u);
         }
 
         [Fact]
-        public void S5_BrowseListsFoldersFilesAndVersions()
+        public void BrowseListsFoldersFilesAndVersions()
         {
             var device = fixture.SyncDevice(client);
             string history = Path.Combine(fixture.Root, "nas", "shares", "Public", ".WDSyncHistory", "Changed", "sync");
@@ -93,7 +93,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S6_SharesAndFoldersAreMadeOnTheDevice()
+        public void SharesAndFoldersAreMadeOnTheDevice()
         {
             client.CreateShare(fixture.Device(), "Photos");
             client.CreateDirectory(fixture.Device(), "/Public/made");
@@ -104,7 +104,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S7_AddSyncDeviceRecordsItAndStartsSyncing()
+        public void AddSyncDeviceRecordsItAndStartsSyncing()
         {
             client.Subscribe("OnDevicesChanged");
             var device = fixture.SyncDevice(client);
@@ -118,7 +118,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S9_PauseAndResume()
+        public void PauseAndResume()
         {
             client.Pause();
             Assert.True(client.IsPaused);
@@ -127,7 +127,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S10_DeviceFactsAndAutoMigrate()
+        public void DeviceFactsAndAutoMigrate()
         {
             var device = fixture.SyncDevice(client);
             string file = Path.Combine(fixture.LocalFolder, "link.txt");
@@ -143,7 +143,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S11_SubscriptionsAndPingCallBack()
+        public void SubscriptionsAndPingCallBack()
         {
             client.Subscribe(null);
             client.Subscribe("OnSyncPairsChanged");
@@ -158,7 +158,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S12_SubscribersHearTheSync()
+        public void SubscribersHearTheSync()
         {
             var notifications = fixture.Client<INotification>(callbacks, "notificationservice");
             notifications.Subscribe("OnNotification");
@@ -169,7 +169,7 @@ namespace VelroTor.Tests.Service
         }
 
         [Fact]
-        public void S13_RestoreFileCopiesAVersionBack()
+        public void RestoreFileCopiesAVersionBack()
         {
             var device = fixture.SyncDevice(client);
             string history = Path.Combine(fixture.Root, "nas", "shares", "Public", ".WDSyncHistory", "Changed", "sync");

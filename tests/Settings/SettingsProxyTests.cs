@@ -32,7 +32,7 @@ namespace VelroTor.Tests.Settings
         }
 
         [Fact]
-        public void G1_G2_PreferencesApplyAndTheAccountIsSubscribed()
+        public void PreferencesApplyAndTheAccountIsSubscribed()
         {
             using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {
@@ -50,7 +50,7 @@ namespace VelroTor.Tests.Settings
         }
 
         [Fact]
-        public void G4_G5_NasFolderIsMadeBrowsedAndPaired()
+        public void NasFolderIsMadeBrowsedAndPaired()
         {
             using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {
@@ -67,7 +67,7 @@ namespace VelroTor.Tests.Settings
         }
 
         [Fact]
-        public async Task G6_G7_DeletedFileAndVersionsAreListedAndRestored()
+        public async Task DeletedFileAndVersionsAreListedAndRestored()
         {
             string share = Path.Combine(fixture.Root, "nas", "shares", "Public");
             Directory.CreateDirectory(Path.Combine(share, ".WDSyncHistory", "Deleted", "hist"));
@@ -142,7 +142,7 @@ namespace VelroTor.Tests.Settings
         }
 
         [Fact]
-        public void G3_DeviceIsRemoved()
+        public void DeviceIsRemoved()
         {
             using (VelroTorClient client = new VelroTorClient(ServiceEndpoint.CreateBinding(), fixture.Address("velrotorservice")))
             {

@@ -28,7 +28,7 @@ namespace VelroTor.Tests.Setup
         }
 
         [Fact]
-        public void C3_DeviceIsLoggedInToAndAddedForSyncThroughTheSetupsProxy()
+        public void DeviceIsLoggedInToAndAddedForSyncThroughTheSetupsProxy()
         {
             VelroTorDevice device = Device(fixture, "admin", "admin");
             // Choose NAS: the device as the wizard has it before its user signs in.
@@ -92,7 +92,7 @@ namespace VelroTor.Tests.Setup
         }
 
         [Fact]
-        public void C3_UserWhoIsNoAdminIsAddedOnThePublicShareWithoutAnAdmin()
+        public void UserWhoIsNoAdminIsAddedOnThePublicShareWithoutAnAdmin()
         {
             VelroTorDevice device = SetupProxyTests.Device(fixture, "alice", "secret");
             string remote = "/Public/DALMEVIA Sync-alice/";

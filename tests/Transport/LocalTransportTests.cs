@@ -63,7 +63,7 @@ namespace VelroTor.Tests.Transport
         }
 
         [Fact]
-        public void T1_LocalFolder_ListCreateWriteReadCopyMoveDelete()
+        public void LocalFolder_ListCreateWriteReadCopyMoveDelete()
         {
             IFolder sub = _folder.Folder("sub");
             sub.Create();

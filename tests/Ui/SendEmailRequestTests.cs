@@ -27,7 +27,7 @@ namespace VelroTor.Tests.Ui
         }
 
         [Fact]
-        public void W2_FilesAreSharedAsLinksByEmailToEachRecipient()
+        public void FilesAreSharedAsLinksByEmailToEachRecipient()
         {
             string[] files = Synced("a.txt", "b.txt");
             client.WD2goSubscribe(fixture.Device(), "alice@example.com");
