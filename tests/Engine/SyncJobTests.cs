@@ -12,9 +12,9 @@ using Xunit;
 namespace VelroTor.Tests.Engine
 {
     /// <summary>
-    /// S14: WDSyncService.exe keeps a local folder and a folder of the NAS stand-in's share in step
-    /// after AddSyncDevice (the device's firmware in its own form), both ways, pausing and resuming
-    /// as a client asks, and again once the local folder was deleted.
+    /// The sync itself: WDSyncService.exe keeps a local folder and a folder of the NAS stand-in's
+    /// share in step after AddSyncDevice (the device's firmware in its own form), both ways,
+    /// pausing and resuming as a client asks, and again once the local folder was deleted.
     /// </summary>
     public class SyncJobTests : IClassFixture<ServiceFixture>
     {

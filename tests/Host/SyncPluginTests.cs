@@ -14,7 +14,7 @@ using Xunit;
 namespace VelroTor.Tests.Host
 {
     /// <summary>
-    /// P1: the app-manager plug-in (004), loaded as the example host loads it from a copy of its
+    /// The app-manager plug-in (WDSyncPlugin), loaded as the example host loads it from a copy of its
     /// folder whose App/WDSyncService.exe.config names a free port.
     /// </summary>
     public class SyncPluginTests : IDisposable

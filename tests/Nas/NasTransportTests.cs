@@ -15,7 +15,7 @@ using Xunit;
 namespace VelroTor.Tests.Nas
 {
     /// <summary>
-    /// T2: the NAS transport (008 over the Orion transport 025 and WDOrionAPI) against the NAS
+    /// The NAS transport (WDTransportMyCloud over the Orion transport and WDOrionAPI) against the NAS
     /// stand-in, started in-process on a free loopback port with its own data folder.
     /// </summary>
     public class NasTransportTests : IDisposable

@@ -71,7 +71,7 @@ namespace VelroTor.Tests.Notifier
     }
 
     /// <summary>
-    /// N1-N4: the notifier plug-in turns the service's notifications and the update check into
+    /// The notifier plug-in turns the service's notifications and the update check into
     /// the host's notifications, with their actions, and keeps its locale.
     /// </summary>
     public class NotifierTests : IClassFixture<NotifierFixture>

@@ -9,7 +9,8 @@ using Xunit;
 namespace VelroTor.Tests.Service
 {
     /// <summary>
-    /// S8 on a service of its own, since it removes the sync device.
+    /// Managing devices and pairs (UpdateDeviceSyncPairs, GetSyncPairs, RemoveSyncDevice) on a
+    /// service of its own, since it removes the sync device.
     /// </summary>
     public class DeviceManagementTests : IClassFixture<ServiceFixture>
     {

@@ -16,9 +16,9 @@ using VelroTor.SyncService;
 namespace VelroTor.Tests.Service
 {
     /// <summary>
-    /// Starts the NAS stand-in and WDSyncService.exe (a copy of 009's output, as its README
-    /// command starts it) on free ports, with the user's data in a temporary folder, and makes
-    /// clients of its three services.
+    /// Starts the NAS stand-in and WDSyncService.exe (a copy of VelroTor's build output, as the
+    /// README's command starts it) on free ports, with the user's data in a temporary folder, and
+    /// makes clients of its three services.
     /// </summary>
     public class ServiceFixture : IDisposable
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace VelroTor.Tests.Service
 {
     /// <summary>
-    /// The service's jobs S1-S13 over its real endpoints, WDSyncService.exe against the NAS
+    /// The service's operations over its real endpoints, WDSyncService.exe against the NAS
     /// stand-in, and the faults a client gets for a device that is unknown, offline or refuses
     /// the credentials. Each test has a service of its own.
     /// </summary>

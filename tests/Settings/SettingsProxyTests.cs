@@ -16,11 +16,12 @@ using Xunit;
 namespace VelroTor.Tests.Settings
 {
     /// <summary>
-    /// G1-G7 end in the service's operations, called here through the settings window's own
-    /// proxies (the setup's VelroTorClient, which its VelroTorCommunicationEndpoint is, and its
-    /// duplex RestoreClient) with the paths its model builds: pairs on "/share/folder/", NAS
-    /// folders made as "/share/name/", history asked for by the pair's remote path. The window
-    /// and its model are WPF and do not run here.
+    /// The settings window's jobs (preferences, remote-access account, devices, sync folders, new
+    /// NAS folder, deleted files, versions and restore) end in the service's operations, called
+    /// here through the settings window's own proxies (the setup's VelroTorClient, which its
+    /// VelroTorCommunicationEndpoint is, and its duplex RestoreClient) with the paths its model
+    /// builds: pairs on "/share/folder/", NAS folders made as "/share/name/", history asked for by
+    /// the pair's remote path. The window and its model are WPF and do not run here.
     /// </summary>
     public class SettingsProxyTests : IClassFixture<ServiceFixture>
     {
@@ -130,7 +131,8 @@ namespace VelroTor.Tests.Settings
     }
 
     /// <summary>
-    /// G3's removal on a service of its own, since it removes the sync device.
+    /// The settings window's removal of a device, on a service of its own since it removes the
+    /// sync device.
     /// </summary>
     public class SettingsDeviceRemovalTests : IClassFixture<ServiceFixture>
     {

@@ -14,7 +14,8 @@ using Xunit;
 namespace VelroTor.Tests.Setup
 {
     /// <summary>
-    /// C3 ends in the service's operations, called through the setup's own proxy (VelroTorClient,
+    /// The setup's device pages (choose NAS, log in, shares, auto-migrate, configure sync) end in
+    /// the service's operations, called through the setup's own proxy (VelroTorClient,
     /// not duplex) in the order NASSyncDeviceViewModel calls them for a device on the local
     /// network; the wizard's pages themselves are WPF and do not run here.
     /// </summary>
@@ -79,8 +80,9 @@ namespace VelroTor.Tests.Setup
     }
 
     /// <summary>
-    /// C3 for a user who is no admin and picks the public share (NonAdminUserShareSelection): no
-    /// admin is known, so the setup sends AddSyncDevice with an empty admin.
+    /// The setup's device pages for a user who is no admin and picks the public share
+    /// (NonAdminUserShareSelection): no admin is known, so the setup sends AddSyncDevice with an
+    /// empty admin.
     /// </summary>
     public class SetupPublicShareTests : IClassFixture<ServiceFixture>
     {

@@ -12,7 +12,8 @@ using Xunit;
 namespace VelroTor.Tests.Transport
 {
     /// <summary>
-    /// T1: the local-disk transport (001) as SessionFactory.GetSession finds it beside the program.
+    /// The local-disk transport (WDTransportWin32Functions) as SessionFactory.GetSession finds it
+    /// beside the program.
     /// </summary>
     public class LocalTransportTests : IDisposable
     {

@@ -11,9 +11,9 @@ using Xunit;
 namespace VelroTor.Tests.Ui
 {
     /// <summary>
-    /// W2: WDSyncUI's SendEmailRequest, run as the share window runs it (in an application domain
-    /// whose config names the test service's port), against WDSyncService.exe with the NAS stand-in
-    /// synced and the stand-in's portal.
+    /// Sharing files by e-mail link: WDSyncUI's SendEmailRequest, run as the share window runs it
+    /// (in an application domain whose config names the test service's port), against
+    /// WDSyncService.exe with the NAS stand-in synced and the stand-in's portal.
     /// </summary>
     public class SendEmailRequestTests : IClassFixture<ServiceFixture>
     {
