@@ -81,8 +81,7 @@ namespace WDTransportWin32.Functions
         internal static IStream OpenReadWrite(IFile file, FileMode mode, FileShare share, WinApi.FileAttributes attributes)
         {
 
-            Win32FileStream stream = CreateFile(file, WinApi.FileAccess.ReadWrite, share, mode, attributes);
-            return stream;
+            return CreateFile(file, WinApi.FileAccess.ReadWrite, share, mode, attributes);
         }
 
         internal static IStream CreateNew(IFile file, WinApi.FileAccess access, FileShare share, WinApi.FileAttributes attributes, ulong size)
