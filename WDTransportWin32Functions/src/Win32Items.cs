@@ -139,7 +139,7 @@ namespace WDTransportWin32.Functions
             }
 
             // anything other than no more files
-            if (18 != last_error)
+            if (WinApi.ERROR_NO_MORE_FILES != last_error)
             {
                 // find a match
                 while (!(validMatch = MatchFilter(ref findData)))

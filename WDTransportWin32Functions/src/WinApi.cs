@@ -27,7 +27,7 @@ namespace WDTransportWin32.Functions
 
         private const int ERROR_FILE_NOT_FOUND = 2;
         private const int ERROR_INVALID_HANDLE = 6;
-        private const int ERROR_NO_MORE_FILES = 18;
+        internal const int ERROR_NO_MORE_FILES = 18;
 
         [Flags]
         public enum FileAttributes : uint
