@@ -25,8 +25,7 @@ namespace VelroTorSettings
             {
                 // string.CompareTo is culture-sensitive, so the sort order follows the current
                 // culture.
-                int retVal = x.FileDescription.CompareTo(y.FileDescription);
-                return (retVal);
+                return x.FileDescription.CompareTo(y.FileDescription);
             }
 
             #endregion

@@ -38,12 +38,10 @@ namespace VelroTorSettings
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                Object data = e.Data.GetData(DataFormats.FileDrop);
-                String[] fileNames = (String[])data;
+                String[] fileNames = (String[])e.Data.GetData(DataFormats.FileDrop);
                 // Only the first dropped file is used; any other files in the same drop are
                 // ignored.
-                String filePath = fileNames[0];
-                Model.GetDeletedVersions(filePath);
+                Model.GetDeletedVersions(fileNames[0]);
             }
         }
     }

@@ -67,8 +67,7 @@ namespace VelroTorSettings
             try
             {
                 NewFolderName = PART_tbxNewFolder.Text;
-                string newPath = ParentPath + NewFolderName + "/";
-                NewFolderPath = newPath;
+                NewFolderPath = ParentPath + NewFolderName + "/";
 
                 if (_model == null)
                 {

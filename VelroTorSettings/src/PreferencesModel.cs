@@ -502,8 +502,7 @@ namespace VelroTorSettings
             get
             {
                 // This is hidden when no device is configured or WD2go was already accessed.
-                Visibility visibility = (0 == ConfiguredDevices || WD2goAccessed) ? Visibility.Collapsed : Visibility.Visible;
-                return visibility;
+                return (0 == ConfiguredDevices || WD2goAccessed) ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -541,8 +540,7 @@ namespace VelroTorSettings
                             // empty, and it is stored on the device before subscribing.
                             if (null == device.Device.User || string.IsNullOrEmpty(device.Device.User.UserID))
                             {
-                                var linkedUser = comm.GetUserInfo(device.Device);
-                                device.Device.User = linkedUser;
+                                device.Device.User = comm.GetUserInfo(device.Device);
                             }
 
                             comm.WD2goSubscribe(device.Device, WD2goAccount);
@@ -757,8 +755,7 @@ namespace VelroTorSettings
                                         continue;
                                     }
 
-                                    string name = comm.GetDeviceName(device.Device);
-                                    device.Text = name;
+                                    device.Text = comm.GetDeviceName(device.Device);
                                 }
                                 catch { }
                             }
@@ -1721,8 +1718,7 @@ namespace VelroTorSettings
         {
             get
             {
-                Visibility visibility = ((null == VersionHistoryFile) || (null == VersionHistoryList) || (0 == VersionHistoryList.Count)) ? Visibility.Collapsed : Visibility.Visible;
-                return visibility;
+                return ((null == VersionHistoryFile) || (null == VersionHistoryList) || (0 == VersionHistoryList.Count)) ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -1732,8 +1728,7 @@ namespace VelroTorSettings
             {
                 // Hidden rather than Collapsed keeps the layout space for this text when it is not
                 // shown.
-                Visibility visibility = ((null == VersionHistoryFile) || ((null != VersionHistoryFile) && (null != VersionHistoryList) && (0 < VersionHistoryList.Count))) ? Visibility.Hidden : Visibility.Visible;
-                return visibility;
+                return ((null == VersionHistoryFile) || ((null != VersionHistoryFile) && (null != VersionHistoryList) && (0 < VersionHistoryList.Count))) ? Visibility.Hidden : Visibility.Visible;
             }
         }
 
@@ -1741,8 +1736,7 @@ namespace VelroTorSettings
         {
             get
             {
-                Visibility visibility = (null == VersionHistoryFile) ? Visibility.Visible : Visibility.Collapsed;
-                return visibility;
+                return (null == VersionHistoryFile) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -1754,8 +1748,7 @@ namespace VelroTorSettings
         {
             get
             {
-                Visibility visibility = ((null == DeleteHistoryFolder) || (null == DeleteHistoryList) || (0 == DeleteHistoryList.Count)) ? Visibility.Collapsed : Visibility.Visible;
-                return visibility;
+                return ((null == DeleteHistoryFolder) || (null == DeleteHistoryList) || (0 == DeleteHistoryList.Count)) ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -1763,8 +1756,7 @@ namespace VelroTorSettings
         {
             get
             {
-                Visibility visibility = ((null == DeleteHistoryFolder) || ((null != DeleteHistoryFolder) &&(null != DeleteHistoryList) && (0 < DeleteHistoryList.Count))) ? Visibility.Hidden : Visibility.Visible;
-                return visibility;
+                return ((null == DeleteHistoryFolder) || ((null != DeleteHistoryFolder) &&(null != DeleteHistoryList) && (0 < DeleteHistoryList.Count))) ? Visibility.Hidden : Visibility.Visible;
             }
         }
 
@@ -1772,8 +1764,7 @@ namespace VelroTorSettings
         {
             get
             {
-                Visibility visibility = (null == DeleteHistoryFolder) ? Visibility.Visible : Visibility.Collapsed;
-                return visibility;
+                return (null == DeleteHistoryFolder) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -2699,8 +2690,7 @@ namespace VelroTorSettings
                     _progressFileInfoLabel = LocaleMgr.Instance.LookupString("PREF_PROGRESS_inf", "VelroTor");
                 }
 
-                var filename = string.Format(_progressFileInfoLabel, ProgressFileName);
-                return filename;
+                return string.Format(_progressFileInfoLabel, ProgressFileName);
             }
         }
 
@@ -2709,8 +2699,7 @@ namespace VelroTorSettings
             get
             {
                 // For example, 42 gives (42%).
-                var status = string.Format("({0}%)", ProgressValue);
-                return status;
+                return string.Format("({0}%)", ProgressValue);
             }
         }
 
@@ -2890,7 +2879,7 @@ namespace VelroTorSettings
 
                 // FromAsync starts the call immediately. The task is not awaited, so completion is
                 // tracked only through the restore callbacks.
-                var restoreValue = Task<bool>.Factory.FromAsync(RestoreClient.BeginRestoreFile, RestoreClient.EndRestoreFile, tupleData, null);
+                Task<bool>.Factory.FromAsync(RestoreClient.BeginRestoreFile, RestoreClient.EndRestoreFile, tupleData, null);
                 ShowProgressWindow();
             }
             catch (FaultException<VelroTorFault> ex)
@@ -2919,7 +2908,7 @@ namespace VelroTorSettings
                 tupleData.m_Item3 = new Guid?(Guid.NewGuid());
                 ProgressGuid = tupleData.m_Item3.Value;
 
-                var restoreValue = Task<bool>.Factory.FromAsync(RestoreClient.BeginRestoreFolder, RestoreClient.EndRestoreFolder, tupleData, null);
+                Task<bool>.Factory.FromAsync(RestoreClient.BeginRestoreFolder, RestoreClient.EndRestoreFolder, tupleData, null);
                 ShowProgressWindow();
             }
             catch (FaultException<VelroTorFault> ex)
