@@ -26,13 +26,13 @@ namespace VelroTorSettings
                 return;
             }
 
-            UserPreferences _UserPreferences = null;
+            UserPreferences userPreferences = null;
             using (VelroTorCommunicationEndpoint endpoint = VelroTorCommunicationEndpoint.GetInstance())
             {
-                _UserPreferences = endpoint.UserSettings;
+                userPreferences = endpoint.UserSettings;
             }
             // First throws if no saved device has this serial number.
-            VelroTorDevice device = _UserPreferences.SyncDevices.First(x => x.SerialNumber.Equals(serialNumber, StringComparison.InvariantCultureIgnoreCase));
+            VelroTorDevice device = userPreferences.SyncDevices.First(x => x.SerialNumber.Equals(serialNumber, StringComparison.InvariantCultureIgnoreCase));
             NasFolderModel model = new NasFolderModel(device);
             // A folder that fails validation or is blacklisted on this device ends the command
             // without showing the remote browser.

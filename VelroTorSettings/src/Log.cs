@@ -85,12 +85,12 @@ namespace VelroTorSettings
                     {
                         ErrorString.ErrorCode errorCode = ErrorString.ErrorCode.ERROR_UNKNOWN;
 
-                        FaultException<VelroTorConfiguration.VelroTorService.VelroTorFault> lff = ex as FaultException<VelroTorConfiguration.VelroTorService.VelroTorFault>;
+                        FaultException<VelroTorConfiguration.VelroTorService.VelroTorFault> fault = ex as FaultException<VelroTorConfiguration.VelroTorService.VelroTorFault>;
                         // Only a VelroTorFault carries a specific error code; every other
                         // exception is localized as ERROR_UNKNOWN.
-                        if (lff != null)
+                        if (fault != null)
                         {
-                            errorCode = lff.Detail.Error;
+                            errorCode = fault.Detail.Error;
                         }
 
                         msgToShow = ErrorString.FromException(ex, errorCode, LocaleMgr.Instance.CultureName);

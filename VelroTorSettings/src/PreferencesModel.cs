@@ -2655,7 +2655,7 @@ namespace VelroTorSettings
 
                     if (null == _restoreService)
                     {
-                        var tcpBinding = VelroTorDataContracts.ServiceEndpoint.CreateBinding();
+                        var binding = VelroTorDataContracts.ServiceEndpoint.CreateBinding();
                         // Each user reaches its own restore service (ServiceEndpoint).
                         var address = VelroTorDataContracts.ServiceEndpoint.GetAddress("restoreservice");
                         var endPoint = new EndpointAddress(address);
@@ -2663,7 +2663,7 @@ namespace VelroTorSettings
                         // Callbacks from the restore service are dispatched to this model through
                         // its IRestoreCallback methods.
                         var context = new InstanceContext(this);
-                        _restoreService = new RestoreClient(context, tcpBinding, endPoint);
+                        _restoreService = new RestoreClient(context, binding, endPoint);
                         // These three names must match the callback methods OnRestore,
                         // OnRestoreComplete and OnRestoreFailed.
                         _restoreService.Subscribe("OnRestore");
