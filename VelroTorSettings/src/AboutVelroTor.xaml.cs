@@ -94,7 +94,7 @@ namespace VelroTorSettings
         /// </summary>
         private static void AddComponentInfo(List<FileVersionInfo> components)
         {
-            //always dispatch to the main thread whern updating a collection of components
+            //always dispatch to the main thread when updating a collection of components
             PreferencesModel.Dispatcher.Invoke(new Action(() =>
             {
                 foreach (FileVersionInfo info in components)

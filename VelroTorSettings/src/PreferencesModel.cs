@@ -53,7 +53,7 @@ namespace VelroTorSettings
                 eventArgs.SetObserved();
                 eventArgs.Exception.Handle((ex) =>
                 {
-                    LogError(ex.Message, "PrefrencesModel.UnobservedTaskException", ex);
+                    LogError(ex.Message, "PreferencesModel.UnobservedTaskException", ex);
                     return true;
                 });
             };
