@@ -123,11 +123,11 @@ namespace WDSyncUI
                 // Example: LocalPath "C:\Sync", item "C:\Sync\Docs\a.txt" and RemotePath
                 // "/Public/Sync/" give TargetPath "/Public/Sync/Docs/a.txt" and LinkPath
                 // "/<PublicLS>/a.txt". Two items with the same file name get the same LinkPath.
-                var b = item.Substring(LocalPath.Length).Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Trim(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                var relativePath = item.Substring(LocalPath.Length).Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Trim(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 
-                var a = RemotePath.Trim(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                var remoteRoot = RemotePath.Trim(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
-                var TargetPath = $"{Path.AltDirectorySeparatorChar}{a}{Path.AltDirectorySeparatorChar}{b}";
+                var TargetPath = $"{Path.AltDirectorySeparatorChar}{remoteRoot}{Path.AltDirectorySeparatorChar}{relativePath}";
                 var file = item.Split("\\/".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Last();
                 var LinkPath = $"{Path.AltDirectorySeparatorChar}{PublicLS}{Path.AltDirectorySeparatorChar}{file}";
 
@@ -330,12 +330,12 @@ namespace WDSyncUI
                         // Content keys are numbered from 1 in item order, for example
                         // REQUESTOR_TEXT_CONTENT_1_NAME together with REQUESTOR_URL_CONTENT_1.
                         int index = 1;
-                        foreach (var i in Items)
+                        foreach (var itemPath in Items)
                         {
-                            var remotePathArray = i.Split("\\/".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                            var name = remotePathArray.LastOrDefault();
+                            var pathSegments = itemPath.Split("\\/".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                            var name = pathSegments.LastOrDefault();
                             var REQUESTOR_TEXT_CONTENT_KEY = $"REQUESTOR_TEXT_CONTENT_{index}_NAME";
-                            var download_url = host.GetDownloadURL(Device, i, true);
+                            var download_url = host.GetDownloadURL(Device, itemPath, true);
                             var REQUESTOR_URL_CONTENT_KEY = $"REQUESTOR_URL_CONTENT_{index}";
 
                             parameters.Add(REQUESTOR_TEXT_CONTENT_KEY, name);
