@@ -131,8 +131,7 @@ namespace WDSyncUI
                 var file = item.Split("\\/".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Last();
                 var LinkPath = $"{Path.AltDirectorySeparatorChar}{PublicLS}{Path.AltDirectorySeparatorChar}{file}";
 
-                var l = new link() { LinkPath = LinkPath, TargetPath = TargetPath };
-                body.Links.Add(l);                
+                body.Links.Add(new link() { LinkPath = LinkPath, TargetPath = TargetPath });
             }
 
             {
