@@ -614,10 +614,9 @@ namespace DorraTia
         {
             try
             {
-                bool exiting = false;
                 // Loops every 5 seconds until Dispose sets Shutdown. The service is polled only
                 // until one full read has worked, and the update item is refreshed on every pass.
-                while (!(exiting = Shutdown.WaitOne(5000)))
+                while (!Shutdown.WaitOne(5000))
                 {
                     if (!ServiceAvailable)
                     {
