@@ -12,7 +12,7 @@ namespace VelroTor
         public static Task<TResult> ToApm<TResult>(this Task<TResult> task, AsyncCallback callback, object state)
         {
             var tcs = new TaskCompletionSource<TResult>(state);
-            task.ContinueWith(param0 =>
+            task.ContinueWith(antecedent =>
             {
                 if (task.IsFaulted)
                 {

@@ -260,15 +260,15 @@ namespace VelroTor.SyncService
                     // The user ID is preferred and the user name is the fallback. Fields missing
                     // from the detailed record fall back to these first values.
                     var userid = string.IsNullOrEmpty(userInfo.UserId) ? userInfo.UserName : userInfo.UserId;
-                    WDOrionAPI.Serializable.User user2 = orion.GetUserInfo(userid);
+                    WDOrionAPI.Serializable.User userDetails = orion.GetUserInfo(userid);
 
                     user = new User()
                     {
-                        UserID = string.IsNullOrEmpty(user2.UserId) ? userid : user2.UserId,
-                        UserName = string.IsNullOrEmpty(user2.UserName) ? userInfo.UserName : user2.UserName,
-                        FullName = user2.FullName,
-                        IsAdmin = user2.IsAdmin,
-                        IsPassword = user2.IsPassword,
+                        UserID = string.IsNullOrEmpty(userDetails.UserId) ? userid : userDetails.UserId,
+                        UserName = string.IsNullOrEmpty(userDetails.UserName) ? userInfo.UserName : userDetails.UserName,
+                        FullName = userDetails.FullName,
+                        IsAdmin = userDetails.IsAdmin,
+                        IsPassword = userDetails.IsPassword,
                     };
                 }
             }
@@ -290,8 +290,8 @@ namespace VelroTor.SyncService
                 // which go through OrionLogin.
                 using (Orion orion = Orion.CreateInstanceById(device.Type.LocalDiscoverType, device.Url, null, null, 300 * 1000))
                 {
-                    Users users2 = orion.GetUsers();
-                    users = users2.Select(x => CreateUser(x)).ToArray();
+                    Users orionUsers = orion.GetUsers();
+                    users = orionUsers.Select(x => CreateUser(x)).ToArray();
                 }
             }
             catch (Exception ex)
@@ -511,8 +511,8 @@ namespace VelroTor.SyncService
                 using (ISession session = SessionFactory.GetSession(driveLetter, VelroTorUserConfiguration.ConfigPath))
                 {
                     ((ISessionMyCloud)session).Login();
-                    string prt = GetLocation(device, path, type);
-                    IFolder folder = session.Folder.Folder(prt);
+                    string location = GetLocation(device, path, type);
+                    IFolder folder = session.Folder.Folder(location);
                     try
                     {
                         // Files that fail to convert are skipped one at a time, so a single bad
@@ -584,8 +584,8 @@ namespace VelroTor.SyncService
                     ((ISessionMyCloud)session).Login();
                     // The location is the history folder that holds the file's saved copies,
                     // chosen by type, which is Changed unless the caller passes another value.
-                    string prt = GetLocation(device, path, type);
-                    IFolder folder = session.Folder.Folder(prt);
+                    string location = GetLocation(device, path, type);
+                    IFolder folder = session.Folder.Folder(location);
                     IItems<IItem> files = folder.Items(FilterBy.File, versionName);
                     try
                     {
@@ -662,10 +662,10 @@ namespace VelroTor.SyncService
                         username = info.UserName;
                     }
 
-                    WDOrionAPI.Serializable.Share[] shrs = orion.GetShares();
-                    if (null != shrs)
+                    WDOrionAPI.Serializable.Share[] deviceShares = orion.GetShares();
+                    if (null != deviceShares)
                     {
-                        foreach (WDOrionAPI.Serializable.Share share in shrs)
+                        foreach (WDOrionAPI.Serializable.Share share in deviceShares)
                         {
                             try
                             {
@@ -1198,8 +1198,8 @@ namespace VelroTor.SyncService
             try
             {
                 string remotePath = string.Empty;
-                VelroTorUserConfiguration lfuc = VelroTorUserConfiguration.GetVelroTorConfiguration();
-                DeviceElement de = lfuc.Devices[device.ID];
+                VelroTorUserConfiguration configuration = VelroTorUserConfiguration.GetVelroTorConfiguration();
+                DeviceElement de = configuration.Devices[device.ID];
 
                 foreach (var pair in device.SyncPairs)
                 {
