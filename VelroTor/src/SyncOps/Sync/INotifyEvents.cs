@@ -42,7 +42,7 @@ namespace VelroTor.SyncOps.Sync
         void RaiseUpToDateEvent(String mailboxid, String name);
         void RaisePendingEvent(String mailboxid, String name, Int64 x);
         void RaiseIsInitializingEvent(String mailboxid, String name);
-        void RaisedIsPausedEvent(String mailboxid, String name);
+        void RaiseIsPausedEvent(String mailboxid, String name);
         void RaiseDiskFullErrorEvent(String mailboxid, String name);
         void ClearDiskFullErrorEvent(String mailboxid);
         /// <summary>
@@ -54,7 +54,7 @@ namespace VelroTor.SyncOps.Sync
         /// <summary>
         /// max is the length limit that the name went over.
         /// </summary>
-        void RaiseNameToLongEvent(String mailboxid, String name, Int32 max);
+        void RaiseNameTooLongEvent(String mailboxid, String name, Int32 max);
         /// <summary>
         /// A file changed on both sides; conflictFile is the name the other version is kept under.
         /// </summary>

@@ -167,7 +167,7 @@ namespace VelroTor.SyncOps.Sync
             SendStatus(mailboxid, name, "Initializing");
         }
 
-        public void RaisedIsPausedEvent(String mailboxid, String name)
+        public void RaiseIsPausedEvent(String mailboxid, String name)
         {
             SendStatus(mailboxid, name, "Paused");
         }
@@ -209,7 +209,7 @@ namespace VelroTor.SyncOps.Sync
             Clear("InternalServerError" + mailboxid);
         }
 
-        public void RaiseNameToLongEvent(String mailboxid, String name, Int32 max)
+        public void RaiseNameTooLongEvent(String mailboxid, String name, Int32 max)
         {
             Send(new FileErrorsNotificationEvent(), mailboxid, name,
                 string.Format("{0} is not synced: names are limited to {1} characters.", name, max));

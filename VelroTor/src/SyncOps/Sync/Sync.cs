@@ -1400,7 +1400,7 @@ namespace VelroTor.SyncOps.Sync
                 // Names that are too long are marked done, not errored, so they are never retried.
                 // The user is told once through an event.
                 Propagate.SetItemDone(itemToDo);
-                NotifyEvents.RaiseNameToLongEvent(this.SyncDevice.ID, ex.Message, MaxNameLength);
+                NotifyEvents.RaiseNameTooLongEvent(this.SyncDevice.ID, ex.Message, MaxNameLength);
                 LogDebug(string.Format("File name > {0} chars - {1}.", MaxNameLength, ex.Message));
                 return;
             }
