@@ -54,8 +54,7 @@ namespace VelroTor
         {
             // The fault reason is the outer message only; VelroTorFault records every message in
             // the inner-exception chain.
-            FaultException<VelroTorFault> faultEx = new FaultException<VelroTorFault>(new VelroTorFault(ex, source), ex.Message);
-            throw faultEx;
+            throw new FaultException<VelroTorFault>(new VelroTorFault(ex, source), ex.Message);
         }
 
         /// <summary>

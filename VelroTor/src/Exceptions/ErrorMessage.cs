@@ -273,13 +273,11 @@ namespace VelroTor.Exceptions
         public static string GetStringFormatFromKey(string key, string cultureName = null)
         {
             // An empty cultureName uses the locale manager's current culture.
-            string formatted = WDLocale.LocaleMgr.Instance.LookupString(
+            return WDLocale.LocaleMgr.Instance.LookupString(
                 key,
                 String.IsNullOrEmpty(cultureName) ? WDLocale.LocaleMgr.Instance.CultureName : cultureName,
                 "VelroTor"
                 );
-
-            return formatted;
         }
 
         /// <summary>

@@ -74,8 +74,7 @@ namespace VelroTor.SyncService
                     Assembly assm = Assembly.GetAssembly(typeof(VelroTorService));
                     // CodeBase is a URI; its local path is the plain local path. If anything fails,
                     // an empty string is returned.
-                    string path = new Uri(assm.CodeBase).LocalPath;
-                    return path;
+                    return new Uri(assm.CodeBase).LocalPath;
                 }
                 catch (Exception ex)
                 {
@@ -391,10 +390,7 @@ namespace VelroTor.SyncService
             {
                 dirname = dirname.Substring(1);
             }
-            relativePath = driveLetter + dirname;
-
-
-            return relativePath;
+            return driveLetter + dirname;
         }
 
         protected string GetRemotePath(VelroTorDevice device, string path, DirType type)
@@ -761,7 +757,7 @@ namespace VelroTor.SyncService
                     MetaDirectoryInfo meta = orion.GetDirInfo(path);
                     // A null result means the directory does not exist. Errors are also reported
                     // as false.
-                    exists = !(null == meta);
+                    exists = null != meta;
                 }
             }
             catch (Exception ex)

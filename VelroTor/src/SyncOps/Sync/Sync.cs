@@ -736,7 +736,6 @@ namespace VelroTor.SyncOps.Sync
 
         private bool BeginMonitoring(IFileSystemChanges changes, long pairID, IFolder from, IFolder to, bool compare = false)
         {
-            bool returnVal = false;
             string cursor = null;
             string expiry = null;
             string skipCursor = null;
@@ -747,9 +746,8 @@ namespace VelroTor.SyncOps.Sync
             changes.Propagate = Propagate;
             changes.BeginMonitoring(pairID, from, to);
             changes.PropagateChanges(pairID, from, to, compare, cursor, expiry, skipCursor, TokenSource.Token);
-            returnVal = true;
             ClearMissing(changes, from.FullName);
-            return returnVal;
+            return true;
         }
 
         private void EndMonitoring(IToDoItem itemToDo, string leftFullPath, string rightFullPath)
