@@ -113,7 +113,7 @@ namespace VelroTor.SyncService
             {
                 if (null == device.User)
                 {
-                    using (Orion orion = Orion.CreateInstanceById(device.Type.LocalDiscoverType, device.Url, null, null, 300 * 1000))
+                    using (Orion orion = Orion.CreateInstanceById(device.Type.LocalDiscoverType, device.Url, null, null, SyncController.OrionTimeout))
                     {
                         orion.CreateWD2goDeviceUser(email, string.Empty, string.Empty);
                     }
@@ -287,7 +287,7 @@ namespace VelroTor.SyncService
             {
                 // Users are listed over a connection without credentials, unlike most calls here,
                 // which go through OrionLogin.
-                using (Orion orion = Orion.CreateInstanceById(device.Type.LocalDiscoverType, device.Url, null, null, 300 * 1000))
+                using (Orion orion = Orion.CreateInstanceById(device.Type.LocalDiscoverType, device.Url, null, null, SyncController.OrionTimeout))
                 {
                     Users orionUsers = orion.GetUsers();
                     users = orionUsers.Select(x => CreateUser(x)).ToArray();
@@ -1294,7 +1294,7 @@ namespace VelroTor.SyncService
             }
             catch
             {
-                return new Version("0.0.0.0");
+                return Device.NoVersion;
             }
         }
     }
