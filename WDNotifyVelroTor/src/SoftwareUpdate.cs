@@ -61,7 +61,7 @@ namespace WDNotifyVelroTor
         /// </summary>
         private Version GetInstalledVersion(string upgradeCode)
         {
-            Version r = null;
+            Version installedVersion = null;
             var relatedProducts = new StringBuilder(255); // Guid Length +2: {00000000-0000-0000-0000-000000000000}
             var valueBuf = new StringBuilder(255); // Version Length x.x.x
             // Buffer length in characters, passed by reference; Windows Installer writes back the
@@ -72,11 +72,11 @@ namespace WDNotifyVelroTor
                 if (MsiGetProductInfo(relatedProducts.ToString(), "VersionString", valueBuf, ref len) == ERROR_SUCCESS)
                 {
                     // Throws if the version string cannot be parsed; the constructor catches it.
-                    r = new Version(valueBuf.ToString());
+                    installedVersion = new Version(valueBuf.ToString());
                 }
             }
 
-            return r;
+            return installedVersion;
         }
 
         private Timer updateCheckTimer;
