@@ -216,7 +216,7 @@ namespace WDNotifyVelroTor
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex.ToString(), "WDNotifySync.VelroTorService.OnNotification");
+                Logger.LogError(ex.ToString(), "WDNotifyVelroTor.WDVelroTor.OnNotification");
             }
         }
 
