@@ -253,7 +253,7 @@ namespace WDSyncPlugin
                 }
                 catch (Exception ex)
                 {
-                    Log.LogError(ex.Message, "WDSyncPlugin.SyncPlugin.HostSyncService", ex);
+                    Log.LogError(ex.Message, "WDSyncPlugin.SyncPlugin.HostSyncServices", ex);
                 }
                 finally
                 {
