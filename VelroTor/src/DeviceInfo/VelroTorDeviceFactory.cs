@@ -74,7 +74,7 @@ namespace VelroTor.DeviceInfo
         /// Converts a SyncPair to a velrotorSyncPair
         /// </summary>
         /// <param name="pair">Syncpair to convert</param>
-        /// <returns>SynicPair converted to velrotorSyncPair</returns>
+        /// <returns>SyncPair converted to velrotorSyncPair</returns>
         private static SyncPair CreateSyncPair(SyncPairElement pair)
         {
             return new SyncPair()

@@ -9,11 +9,11 @@ namespace VelroTor.SyncOps.Sync
 {
     public class ConflictResolver : IConflictResolver
     {
-        #region Properies
+        #region Properties
         /// <summary>
-        /// Gets or sets the syn log.
+        /// Gets or sets the sync log.
         /// </summary>
-        /// <value>The syn log.</value>
+        /// <value>The sync log.</value>
         public ISyncLog SyncLog
         {
             // Callers may only set the logger. Reads are limited to this class and subclasses.
@@ -102,7 +102,7 @@ namespace VelroTor.SyncOps.Sync
                 }
             }
 
-            // We only care about renames that have changed, everyting else is a simple download
+            // We only care about renames that have changed, everything else is a simple download
             //  overwriting the source (which we know is the newer)
             if ((result.Recorded == false) || (result.ConflictType != ConflictTypes.None))
             {
@@ -256,7 +256,7 @@ namespace VelroTor.SyncOps.Sync
                     }
                 }
 
-                // Only check the other way if not not already conflicted
+                // Only check the other way if not already conflicted
                 if ((isConflict == false) && (sourceModified != 0))
                 {
                     if ((destOldModified != sourceModified) ||
@@ -316,7 +316,7 @@ namespace VelroTor.SyncOps.Sync
                         destOld.FriendlyPath));
                 }
 
-                // Check for possible operations when in a renmae conflict
+                // Check for possible operations when in a rename conflict
                 SyncLog.LogDebug(string.Format("Conflicted rename: Need to check for copy conflicts - source name = {0}, dest name = {1}, op = {2}",
                     source.FriendlyPath, dest.FriendlyPath, result.Op.ToString()));
                 switch (result.Op)

@@ -85,7 +85,7 @@ namespace VelroTor.SyncOps.Sync
                     Limits.DataRateLimit = Session.DataRateLimit;
                 }
                 catch {
-                    // Session doesn't suppoort limit (i.e. non-DALMEVIA User) or not found.
+                    // Session doesn't support limit (i.e. non-DALMEVIA User) or not found.
                     // No Throttling should be used in this case.
                 }// try
             }// if
