@@ -272,7 +272,7 @@ namespace VelroTor.SyncInfo.Analytics
                     }
                     catch (Exception ex)
                     {
-                        SyncLog.LogError(String.Format("Analytis.SetUpDB - Error deleting {0}. {1}.", file, ex.Message));
+                        SyncLog.LogError(String.Format("Analytics.SetUpDB - Error deleting {0}. {1}.", file, ex.Message));
                     }
                 }
 
@@ -281,7 +281,7 @@ namespace VelroTor.SyncInfo.Analytics
             }
             catch (Exception ex)
             {
-                SyncLog.LogError("Ignored - Analytis.SetUpDB - " + ex.Message);
+                SyncLog.LogError("Ignored - Analytics.SetUpDB - " + ex.Message);
             }
         }
         /// <summary>
