@@ -380,7 +380,7 @@ namespace VelroTor.SyncService
             // The session address takes the form "MyCloud:" followed by the serial number and a
             // backslash. The same form is used by the session lookups in GetDirListing and
             // GetVersions.
-            string driveLetter = string.Format(@"MyCloud:{0}\", device.SerialNumber);
+            string devicePath = string.Format(@"MyCloud:{0}\", device.SerialNumber);
             string relativePath = GetRemotePath(device, path, type);
             // Only the parent directory is kept, so the location names the folder holding the item
             // rather than the item itself. A leading slash is stripped so the path joins right
@@ -390,7 +390,7 @@ namespace VelroTor.SyncService
             {
                 dirname = dirname.Substring(1);
             }
-            return driveLetter + dirname;
+            return devicePath + dirname;
         }
 
         protected string GetRemotePath(VelroTorDevice device, string path, DirType type)
@@ -503,8 +503,8 @@ namespace VelroTor.SyncService
 
             try
             {
-                string driveLetter = string.Format(@"MyCloud:{0}\", device.SerialNumber);
-                using (ISession session = SessionFactory.GetSession(driveLetter, VelroTorUserConfiguration.ConfigPath))
+                string devicePath = string.Format(@"MyCloud:{0}\", device.SerialNumber);
+                using (ISession session = SessionFactory.GetSession(devicePath, VelroTorUserConfiguration.ConfigPath))
                 {
                     ((ISessionMyCloud)session).Login();
                     string location = GetLocation(device, path, type);
@@ -574,8 +574,8 @@ namespace VelroTor.SyncService
                 // the name filter when listing the history folder.
                 string versionName = filename + SyncController.VersionPattern + extension;
 
-                string driveLetter = string.Format(@"MyCloud:{0}\", device.SerialNumber);
-                using (ISession session = SessionFactory.GetSession(driveLetter, VelroTorUserConfiguration.ConfigPath))
+                string devicePath = string.Format(@"MyCloud:{0}\", device.SerialNumber);
+                using (ISession session = SessionFactory.GetSession(devicePath, VelroTorUserConfiguration.ConfigPath))
                 {
                     ((ISessionMyCloud)session).Login();
                     // The location is the history folder that holds the file's saved copies,
