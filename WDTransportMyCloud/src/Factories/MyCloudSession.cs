@@ -151,10 +151,10 @@ namespace WDTransportMyCloud.Factories
 						inStream.CopyTo(cacheInStream);
 
 						/* convert cache back to string */
-						var ansyncLog = System.Text.Encoding.UTF8.GetString(cacheInStream.GetBuffer(), 0, (int)cacheInStream.Length);
+						var streamText = System.Text.Encoding.UTF8.GetString(cacheInStream.GetBuffer(), 0, (int)cacheInStream.Length);
 
 						// interact with Orion's log manager
-						LogString(ansyncLog, location, false);
+						LogString(streamText, location, false);
 					}
 					catch (Exception)
 					{
