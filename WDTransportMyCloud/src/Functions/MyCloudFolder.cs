@@ -396,8 +396,7 @@ namespace WDTransportMyCloud.Functions
 		/// </summary>
 		public IFile File( string name )
 		{
-			var myCloudFile = new MyCloudFile( this, name );
-			return myCloudFile;
+			return new MyCloudFile( this, name );
         }
 
 		/// <summary>
@@ -405,8 +404,7 @@ namespace WDTransportMyCloud.Functions
 		/// </summary>
 		public IFolder Folder( string path )
 		{
-			var myCloudFolder = new MyCloudFolder( this, path );
-			return myCloudFolder;
+			return new MyCloudFolder( this, path );
 		}
 
 		/// <summary>
@@ -431,8 +429,7 @@ namespace WDTransportMyCloud.Functions
 		public IItems<IItem> Items(FilterBy by = FilterBy.Folders | FilterBy.Files, string find = "*")
 		{
 			var OrionDelegate = this.OrionDelegate.Items(by, find);
-			var myCloudItemInfos = new MyCloudItems(OrionDelegate, this, by, find);
-			return myCloudItemInfos;
+			return new MyCloudItems(OrionDelegate, this, by, find);
 		}
 	
 		/// <summary>
