@@ -428,8 +428,8 @@ namespace WDTransportMyCloud.Functions
 		/// </summary>
 		public IItems<IItem> Items(FilterBy by = FilterBy.Folders | FilterBy.Files, string find = "*")
 		{
-			var OrionDelegate = this.OrionDelegate.Items(by, find);
-			return new MyCloudItems(OrionDelegate, this, by, find);
+			var itemsDelegate = OrionDelegate.Items(by, find);
+			return new MyCloudItems(itemsDelegate, this, by, find);
 		}
 	
 		/// <summary>
