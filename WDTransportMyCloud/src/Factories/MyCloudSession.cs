@@ -955,7 +955,7 @@ namespace WDTransportMyCloud.Factories
 		private bool RequestCredentials(ISession session, Action<string> setDeviceUser, Action<SecureString> setDeviceUserAuthCode)
 		{
 			setDeviceUser(DeviceUser);
-			setDeviceUserAuthCode(DeviceUserAuthCode);;
+			setDeviceUserAuthCode(DeviceUserAuthCode);
 			return true;
 		}
 

@@ -117,7 +117,6 @@ namespace WDTransportMyCloud.Functions
 				throw new NullReferenceException("File name not specified.");
 			}
 
-			this.Session = this.Session;
 			FullName = PathHelper.Combine(session.BasePath, path, '\\');
 			TransportPath = FullName;
 			// Trailing separators are trimmed first so the name comes from the last real segment
