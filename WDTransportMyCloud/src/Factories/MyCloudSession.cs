@@ -370,7 +370,7 @@ namespace WDTransportMyCloud.Factories
 			get
 			{
 				// Both limits read 0 until Login has created the Orion session.
-				return OrionSession != null ? ((ISessionMyCloud)OrionSession).FileSizeLimit : 0;
+				return OrionSession != null ? OrionSession.FileSizeLimit : 0;
 			}
 		}
 
@@ -378,7 +378,7 @@ namespace WDTransportMyCloud.Factories
 		{
 			get
 			{
-				return OrionSession != null ? (OrionSession as ISessionMyCloud).DataRateLimit : 0;
+				return OrionSession != null ? OrionSession.DataRateLimit : 0;
 			}
 		}
 
@@ -1046,17 +1046,17 @@ namespace WDTransportMyCloud.Factories
 				ConnectionStateMachine = null;
 				if (OrionSession != null)
 				{
-					((IDisposable)OrionSession).Dispose();
+					OrionSession.Dispose();
 					OrionSession = null;
 				}
 				if (WebDAVSession != null)
 				{
-					((IDisposable)WebDAVSession).Dispose();
+					WebDAVSession.Dispose();
 					WebDAVSession = null;
 				}
 				if (SambaSession != null)
 				{
-					((IDisposable)SambaSession).Dispose();
+					SambaSession.Dispose();
 					SambaSession = null;
 				}
 				// Dropped so that Folder builds a new root on next use.
