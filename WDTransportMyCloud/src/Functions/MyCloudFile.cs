@@ -496,7 +496,7 @@ namespace WDTransportMyCloud.Functions
 		/// <summary>
 		/// This private method sets the variables and resources to null.
 		/// </summary>
-		/// <param name="isDisposing">Recieve the [dispose] call.</param>
+		/// <param name="isDisposing">Receive the [dispose] call.</param>
 		protected virtual void Dispose(bool isDisposing)
 		{
 			// The flag makes repeated Dispose calls no-ops. On the finalizer path the delegates

@@ -483,7 +483,7 @@ namespace WDTransportMyCloud.Functions
 		/// <summary>
 		/// This private method sets the variables and resources to null.
 		/// </summary>
-		/// <param name="isDisposing">Recieve the [dispose] call.</param>
+		/// <param name="isDisposing">Receive the [dispose] call.</param>
 		protected virtual void Dispose(bool isDisposing)
 		{
 			// Same rules as MyCloudFile: repeated calls are no-ops, and the finalizer path leaves

@@ -136,7 +136,7 @@ namespace WDTransportMyCloud.Functions
 		/// <summary>
 		/// This private method sets the variables and resources to null.
 		/// </summary>
-		/// <param name="isDisposing">Recieve the [dispose] call.</param>
+		/// <param name="isDisposing">Receive the [dispose] call.</param>
 		protected override void Dispose(bool isDisposing)
 		{
 			// Disposing releases the Orion listing once. The finalizer path leaves it alone.
