@@ -986,12 +986,12 @@ namespace WDTransportMyCloud.Factories
 			{
 				// The Orion session is created once and kept until Logout.
 				string orionPath = MyCloudPath.ToOrionPath(BasePath);
-				var factory = SessionFactory.GetSession(orionPath);
-				if (factory is ISessionMyCloud)
+				var orionSession = SessionFactory.GetSession(orionPath);
+				if (orionSession is ISessionMyCloud)
 				{
 					// The new session gets its credentials through RequestCredentials, which hands
 					// over the stored user and auth code.
-					var session = factory as ISessionMyCloud;
+					var session = orionSession as ISessionMyCloud;
 					session.DataPath = this.DataPath;
 					(session as ISessionAuthentication).Authorize(this.RequestCredentials);
 					if (Url != null)
@@ -1004,14 +1004,14 @@ namespace WDTransportMyCloud.Factories
 					throw new Exception("Unable to create an Orion Session.");
 				}
 
-				if (factory.Log != null && this.Log != null)
+				if (orionSession.Log != null && this.Log != null)
 				{
-					factory.Log.LogException = this.Log.LogException;
-					factory.Log.LogError = this.Log.LogError;
-					factory.Log.LogMessage = this.Log.LogMessage;
+					orionSession.Log.LogException = this.Log.LogException;
+					orionSession.Log.LogError = this.Log.LogError;
+					orionSession.Log.LogMessage = this.Log.LogMessage;
 				}
 
-				OrionSession = factory;
+				OrionSession = orionSession;
 				Log.LogMessage.Invoke(string.Format("Orion session created. {0} = {1} = {2}", Identifier, (Url != null ? Url.ToString() : string.Empty), FriendlyName));
 				if (OrionSession != null)
 				{
