@@ -993,7 +993,7 @@ namespace WDTransportMyCloud.Factories
 					// over the stored user and auth code.
 					var session = orionSession as ISessionMyCloud;
 					session.DataPath = this.DataPath;
-					(session as ISessionAuthentication).Authorize(this.RequestCredentials);
+					session.Authorize(this.RequestCredentials);
 					if (Url != null)
 					{
 						session.Url = Url;
