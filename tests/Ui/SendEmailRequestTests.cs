@@ -31,10 +31,12 @@ namespace VelroTor.Tests.Ui
         {
             string[] files = Synced("a.txt", "b.txt");
             client.WD2goSubscribe(fixture.Device(), "alice@example.com");
+            int before = Portal().Length;
 
             Driver().Send("bob@example.com; carol@example.com", "hello", files);
 
-            string[] log = Portal();
+            // Only this test's posts: the class's other test may have shared through the same portal first.
+            string[] log = Portal().Skip(before).ToArray();
             string shareEvent = log.Single(x => x.Contains("\tapi/1.0/rest/share_event\t"));
             Match share = Regex.Match(shareEvent, "\"path\":\"\\\\/(\\w+)\\\\/\\?hmac=(\\w+)\"");
             Assert.Equal("a.txt", Download(string.Format("{0}api/download?path=/{1}/a.txt&token={2}", fixture.Nas.Settings.BaseUrl, share.Groups[1].Value, share.Groups[2].Value)));
