@@ -1,3 +1,4 @@
+// Part of the stand-in for the NAS device and the remote-access portal (see NasServer.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
