@@ -102,7 +102,7 @@ namespace VelroTorConfiguration
         private bool _upgrade;
 
         /// <summary>
-        /// Stores the plan handle.
+        /// Stores the handle of the window that Apply is given.
         /// </summary>
         private IntPtr hwnd;
 
