@@ -715,7 +715,7 @@ namespace DorraTia
                            this.OnResolveConflicts();
                        });
                 }
-                return this.resolveConflictsCommand; ;
+                return this.resolveConflictsCommand;
             }
         }
 
@@ -734,7 +734,7 @@ namespace DorraTia
                            }));
                        });
                 }
-                return this.configureDeviceCommand; ;
+                return this.configureDeviceCommand;
             }
         }
 
@@ -750,7 +750,7 @@ namespace DorraTia
                            this.OnPauseSyncing();
                        });
                 }
-                return this.pauseCommand; ;
+                return this.pauseCommand;
             }
         }
 
@@ -766,7 +766,7 @@ namespace DorraTia
                            this.OnResumeSyncing();
                        });
                 }
-                return this.resumeCommand; ;
+                return this.resumeCommand;
             }
         }
 
@@ -782,7 +782,7 @@ namespace DorraTia
                            this.OnViewOnlineLearningCenter();
                        });
                 }
-                return this.viewHelpCommand; ;
+                return this.viewHelpCommand;
             }
         }
 
@@ -798,7 +798,7 @@ namespace DorraTia
                            this.OnUpdateSoftware();
                        });
                 }
-                return this.updatePluginCommand; ;
+                return this.updatePluginCommand;
             }
         }
 
@@ -814,7 +814,7 @@ namespace DorraTia
                            this.OnOpenFolder(param);
                        });
                 }
-                return this.openLocalFolderCommand; ;
+                return this.openLocalFolderCommand;
             }
         }
 
