@@ -110,7 +110,6 @@ namespace DorraTia
         {
             try
             {
-				var eventDescription = notifyEvent.EventDescription;
 				if (notifyEvent is SyncStatusNotificationEvent)
 				{
 					Console.WriteLine(notifyEvent.EventID);
@@ -155,9 +154,6 @@ namespace DorraTia
                             CommandShareParameter = notifyEvent.EventTitle,
                             IsShareVisible = true,
                         });
-
-                        // eventDescription is built up here but not read later in this method.
-                        eventDescription += " changed";
                     }
                 }
 				else if ( notifyEvent is FileDeleteNotificationEvent )
@@ -170,7 +166,6 @@ namespace DorraTia
                         if (recentlyChangedDeviceMenu != null)
                         {
                             recentlyChangedDeviceMenu.RemoveRecentlyDeleted();
-                            eventDescription += " deleted";
                         }
                     }
                 }
