@@ -174,12 +174,12 @@ namespace VelroTorConfiguration
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             Uri uri = null;
-            bool isSelected = false;
+            bool isMouseOver = false;
 
             // The parameter may be a bool or a string; anything that does not parse as a boolean
-            // leaves isSelected false.
+            // leaves isMouseOver false.
             if (parameter != null)
-                Boolean.TryParse(parameter.ToString(), out isSelected);
+                Boolean.TryParse(parameter.ToString(), out isMouseOver);
 
             // DesignerProperties.IsInDesignModeProperty.Metadata.DefaultValue has to be cast as a bool because it is boxed
             if ((bool)System.ComponentModel.DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue)
@@ -196,7 +196,7 @@ namespace VelroTorConfiguration
                     DataContracts.DeviceType type = dev.Type;
                     // The device's own IsSelected wins; the parameter can only raise Normal to
                     // Over. For example, IsSelected false with parameter "True" gives Over.
-                    DeviceImageState state = (dev.IsSelected) ? DeviceImageState.Selected : ((isSelected) ? DeviceImageState.Over : DeviceImageState.Normal);
+                    DeviceImageState state = (dev.IsSelected) ? DeviceImageState.Selected : ((isMouseOver) ? DeviceImageState.Over : DeviceImageState.Normal);
 
                     // LocalDiscoverType serves as the product ID key for the image lookup.
                     uri = DeviceToImageConverter.Convert(type.LocalDiscoverType, state);
