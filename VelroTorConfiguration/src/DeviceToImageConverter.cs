@@ -36,7 +36,7 @@ namespace VelroTorConfiguration
             /// </summary>
             Over
         }
-        #endregion DeviceState Enumeration
+        #endregion DeviceImageState Enumeration
 
         #region Public Static Functions
 

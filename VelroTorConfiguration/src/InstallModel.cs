@@ -80,7 +80,7 @@ namespace VelroTorConfiguration
         private Version version;
 
         /// <summary>
-        /// Variables & Constants to automatically launch VelroTor Service after reboot
+        /// Variables & Constants to automatically launch VelroTor Setup after reboot
         /// </summary>
         private string _runSubKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
         private string _velroTorLaunchKey = "LaunchVelroTorSetup";
@@ -945,7 +945,7 @@ namespace VelroTorConfiguration
         #region BootstrapperApplication Event Handlers
 
         /// <summary>
-        /// Called when apply and elevation complete.
+        /// Called when planning is complete.
         /// </summary>
         /// <param name="sender">Sender of the event.</param>
         /// <param name="e">Additional event arguments.</param>
