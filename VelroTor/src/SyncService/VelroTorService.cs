@@ -952,14 +952,14 @@ namespace VelroTor.SyncService
             var device = new VelroTorDevice { Url = new Uri(url), Type = new DeviceType { LocalDiscoverType = string.Empty } };
             // A DNS host name sends the given credentials as the device user. Any other host type,
             // such as an IP address, logs in as admin with them instead.
-            bool adminLogin = (device.Url.HostNameType == UriHostNameType.Dns);
-            if (adminLogin)
+            bool deviceUserLogin = (device.Url.HostNameType == UriHostNameType.Dns);
+            if (deviceUserLogin)
             {
                 device.VelroTorDeviceUser = new VelroTorDataContracts.DeviceInfo.DeviceUser { User = user, Password = password };
             }
             try
             {
-                using (var orionUser = OrionLogin(device, user, password, !adminLogin))
+                using (var orionUser = OrionLogin(device, user, password, !deviceUserLogin))
                 {
                     var file = path + ".automigrate";
                     // Up to 100 bytes are read, but only the first four are used, read as an Int32
@@ -982,14 +982,14 @@ namespace VelroTor.SyncService
         public void SetAutoMigrate(string url, string path, int flags, string user, string password)
         {
             var device = new VelroTorDevice { Url = new Uri(url), Type = new DeviceType { LocalDiscoverType = string.Empty } };
-            bool adminLogin = (device.Url.HostNameType == UriHostNameType.Dns);
-            if (adminLogin)
+            bool deviceUserLogin = (device.Url.HostNameType == UriHostNameType.Dns);
+            if (deviceUserLogin)
             {
                 device.VelroTorDeviceUser = new VelroTorDataContracts.DeviceInfo.DeviceUser { User = user, Password = password };
             }
             try
             {
-                using (var orionUser = OrionLogin(device, user, password, !adminLogin))
+                using (var orionUser = OrionLogin(device, user, password, !deviceUserLogin))
                 {
                     var file = path + ".automigrate";
                     // BitConverter writes the int as four bytes in machine byte order at offset 0

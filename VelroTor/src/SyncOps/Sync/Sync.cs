@@ -1695,16 +1695,16 @@ namespace VelroTor.SyncOps.Sync
 
                 // Picks Right when the base path matches Right's, otherwise Left. Right.Changes
                 // must be set, or the exception is caught and only logged.
-                ChangeInfo otherSide = changes.Session.BasePath == Right.Changes.Session.BasePath ? Right : Left;
-                if (otherSide == null || otherSide.Session == null || otherSide.Session.Folder == null || otherSide.Changes == null)
+                ChangeInfo side = changes.Session.BasePath == Right.Changes.Session.BasePath ? Right : Left;
+                if (side == null || side.Session == null || side.Session.Folder == null || side.Changes == null)
                 {
                     return;
                 }
                 if (string.IsNullOrEmpty(folderName))
                 {
-                    folderName = otherSide.Session.Folder.FullName;
+                    folderName = side.Session.Folder.FullName;
                 }
-                NotifyMissing(ref otherSide, folderName, true);
+                NotifyMissing(ref side, folderName, true);
             }
             catch (Exception e)
             {

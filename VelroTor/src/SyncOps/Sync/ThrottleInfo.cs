@@ -122,10 +122,10 @@ namespace VelroTor.SyncOps.Sync
             var sessionMyCloud = Session as ISessionMyCloud;
             if (sessionMyCloud != null)
             {
-                var isLAN = sessionMyCloud.Url.HostNameType == System.UriHostNameType.Dns;
+                var isDnsHost = sessionMyCloud.Url.HostNameType == System.UriHostNameType.Dns;
                 // A DNS host name maps to WAN when ConnectionType is 1, otherwise LAN. An IP or
                 // other host form maps to PublicInternet.
-                hostType = isLAN ? sessionMyCloud.ConnectionType == 1 ? WDManifest.HostTypes.WAN : WDManifest.HostTypes.LAN : WDManifest.HostTypes.PublicInternet;
+                hostType = isDnsHost ? sessionMyCloud.ConnectionType == 1 ? WDManifest.HostTypes.WAN : WDManifest.HostTypes.LAN : WDManifest.HostTypes.PublicInternet;
             }
             return hostType;
         }
