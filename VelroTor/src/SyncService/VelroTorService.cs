@@ -438,7 +438,7 @@ namespace VelroTor.SyncService
                     }
                 }
 
-                SyncDevice sd = GetSyncDevice(device);
+                GetSyncDevice(device);
                 switch (type)
                 {
                     case DirType.Changed:
