@@ -71,10 +71,10 @@ namespace VelroTor.DeviceInfo
         }
 
         /// <summary>
-        /// Converts a SyncPair to a velrotorSyncPair
+        /// Converts a SyncInfo.config sync pair element to a SyncPair
         /// </summary>
-        /// <param name="pair">Syncpair to convert</param>
-        /// <returns>SyncPair converted to velrotorSyncPair</returns>
+        /// <param name="pair">Sync pair element to convert</param>
+        /// <returns>Sync pair element converted to a SyncPair</returns>
         private static SyncPair CreateSyncPair(SyncPairElement pair)
         {
             return new SyncPair()
