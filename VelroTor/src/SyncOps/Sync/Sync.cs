@@ -443,7 +443,7 @@ namespace VelroTor.SyncOps.Sync
             using (ISession tempSession = SessionFactory.GetSession(path, ConfigPath))
             {
                 basePath = tempSession.PathHelper.GetAbstractPathRoot(path);
-            };
+            }
             
             ISession returnVal = null;
             try
