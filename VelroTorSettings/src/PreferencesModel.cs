@@ -1489,10 +1489,10 @@ namespace VelroTorSettings
             string path = string.Empty;
 
             var favorites = GetConfiguredFolders();
-            var bpi = new Uri(@"pack://application:,,,/WDSyncSettings;component/Images/Icon_SyncFolder_Table@2x.png", UriKind.Absolute);
+            var iconUri = new Uri(@"pack://application:,,,/WDSyncSettings;component/Images/Icon_SyncFolder_Table@2x.png", UriKind.Absolute);
             var sharedIcon = new BitmapImage();
             sharedIcon.BeginInit();
-            sharedIcon.UriSource = bpi;
+            sharedIcon.UriSource = iconUri;
             sharedIcon.EndInit();
 
             var browser = new FolderBrowser(string.Empty, favorites, sharedIcon);
@@ -1875,11 +1875,11 @@ namespace VelroTorSettings
                                     {
                                         isMatch = true;
                                         adjustedPath = path.ToLower();
-                                        var name = adjustedPath.IndexOf(syncDevice.Device.Name.ToLower());
+                                        var nameIndex = adjustedPath.IndexOf(syncDevice.Device.Name.ToLower());
                                         // The text after the device name is cut from the original
                                         // path to keep its case. For example,
                                         // \\nas\Public\Docs\a.txt gives \Public\Docs\a.txt.
-                                        adjustedPath = path.Substring(name + syncDevice.Device.Name.Length);
+                                        adjustedPath = path.Substring(nameIndex + syncDevice.Device.Name.Length);
                                     }
                                 }
 
