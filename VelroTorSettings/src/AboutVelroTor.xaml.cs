@@ -112,11 +112,10 @@ namespace VelroTorSettings
                 lock (Components)
                 {
                     //insert the new version info so the array is kept sorted
-                    var cmp = new ComponentInfoComparer();
                     // A miss returns the bitwise complement of the insertion point, e.g. -3 means
                     // insert at 2. A hit means that description is already listed, so the entry is
                     // skipped.
-                    int idx = Components.BinarySearch(info, cmp);
+                    int idx = Components.BinarySearch(info, new ComponentInfoComparer());
                     if (idx < 0)
                     {
                         Components.Insert(~idx, info);
@@ -134,8 +133,7 @@ namespace VelroTorSettings
             List<string> additionalFiles = new List<string>();
             additionalFiles.Add("DALMEVIA Update");
 
-            List<FileVersionInfo> components = WDUtilities.ComponentInfo.GetCommonFilesInfo(additionalFiles);
-            AddComponentInfo(components);
+            AddComponentInfo(WDUtilities.ComponentInfo.GetCommonFilesInfo(additionalFiles));
         }
 
         private static void GetComponentInfo()

@@ -27,8 +27,7 @@ namespace VelroTorSettings
         {
             if (PropertyChanged != null)
             {
-                System.ComponentModel.PropertyChangedEventArgs e = new System.ComponentModel.PropertyChangedEventArgs(propertyName);
-                PropertyChanged(this, e);
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -165,8 +164,7 @@ namespace VelroTorSettings
             // matches "/share/new". Only direct children are searched, and nothing is selected
             // when there is no match.
             string path = selectFolder.FullPath.TrimEnd('/');
-            IEnumerable<NasFolder> list = parentFolder.ItemSource;
-            foreach (var folder in list)
+            foreach (var folder in parentFolder.ItemSource)
             {
                 if (folder.FullPath == path)
                 {

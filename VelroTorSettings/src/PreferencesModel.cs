@@ -237,8 +237,7 @@ namespace VelroTorSettings
             PropertyChangedEventHandler handler = PropertyChanged;
             if (null != handler)
             {
-                PropertyChangedEventArgs args = new PropertyChangedEventArgs(propertyName);
-                handler(this, args);
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
         #endregion
@@ -2027,8 +2026,7 @@ namespace VelroTorSettings
                 PropertyChangedEventHandler handler = PropertyChanged;
                 if (null != handler)
                 {
-                    PropertyChangedEventArgs args = new PropertyChangedEventArgs(propertyName);
-                    handler(this, args);
+                    handler(this, new PropertyChangedEventArgs(propertyName));
                 }
             }
             #endregion
