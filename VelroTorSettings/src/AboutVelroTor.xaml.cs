@@ -164,7 +164,7 @@ namespace VelroTorSettings
 
             var path = System.IO.Path.GetDirectoryName(_assembly.Location);
             // Strips the plugin subfolder to reach the install folder, e.g.
-            // "C:\Apps\Tool\Plugins\DALMEVIA Sync" becomes "c:\apps\tool". The whole path is
+            // "C:\Apps\Tool\Plugins\WD Sync" becomes "c:\apps\tool". The whole path is
             // lowercased.
             var plugin = path.ToLower().Replace(@"\plugins\wd sync", string.Empty);
             components.AddRange(WDUtilities.ComponentInfo.GetComponentInfo(plugin, false));
