@@ -31,13 +31,13 @@ namespace WDSyncUI
                     log += ", " + ex.ToString();
                 }
 
-                var logPathBackup = $"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\\ObsaVio\\Logs\\DALMEVIA Sync\\{Environment.UserName}\\";
-                if (!Directory.Exists(logPathBackup))
+                var logFolder = $"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\\ObsaVio\\Logs\\DALMEVIA Sync\\{Environment.UserName}\\";
+                if (!Directory.Exists(logFolder))
                 {
-                    Directory.CreateDirectory(logPathBackup);
+                    Directory.CreateDirectory(logFolder);
                 }
 
-                var logFile = $"{logPathBackup}WDSyncUI.log";
+                var logFile = $"{logFolder}WDSyncUI.log";
 
                 using (var logStreamer = new StreamWriter(logFile, true))
                 {

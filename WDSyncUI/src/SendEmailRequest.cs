@@ -288,9 +288,9 @@ namespace WDSyncUI
 
                             Server = user.Device.ServerDomain;
 
-                            string discoverUrlPublic = String.Format(@"https://{0}:{1}", user.Device.LocalDnsName, user.Device.LocalHttpsPort);
+                            string discoverUrl = String.Format(@"https://{0}:{1}", user.Device.LocalDnsName, user.Device.LocalHttpsPort);
 
-                            var orion = WDOrionAPI.Orion.CreateInstanceById(Device.Type.LocalDiscoverType, discoverUrlPublic, 300000);
+                            var orion = WDOrionAPI.Orion.CreateInstanceById(Device.Type.LocalDiscoverType, discoverUrl, 300000);
 
                             // The local DNS name and port are tried first. Any exception from
                             // login retries once with the public DNS name and HTTPS port, and a
@@ -303,8 +303,8 @@ namespace WDSyncUI
                             }
                             catch (Exception)
                             {
-                                discoverUrlPublic = String.Format(@"https://{0}:{1}", user.Device.DnsName, user.Device.HttpsPort);
-                                orion = WDOrionAPI.Orion.CreateInstanceById(Device.Type.LocalDiscoverType, discoverUrlPublic, 300000);
+                                discoverUrl = String.Format(@"https://{0}:{1}", user.Device.DnsName, user.Device.HttpsPort);
+                                orion = WDOrionAPI.Orion.CreateInstanceById(Device.Type.LocalDiscoverType, discoverUrl, 300000);
                                 orion.DeviceUserID = Device.VelroTorDeviceUser.User;
                                 orion.DeviceUserAuthCode = Device.VelroTorDeviceUser.Password;
                                 orion.Login(null);
