@@ -354,8 +354,7 @@ namespace WDManifest
             public IEnumerable<IMetricsInfo> GetAllMetrics()
             {
                 var interimResults = new List<MetricsInfo>();
-                var command = InfoGetCommand;
-                using (var reader = command.ExecuteReader())
+                using (var reader = InfoGetCommand.ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -399,8 +398,7 @@ namespace WDManifest
 
             public void ClearAllMetrics()
             {
-                var command = InfoClearAllCommand;
-                command.ExecuteNonQuery();
+                InfoClearAllCommand.ExecuteNonQuery();
             }
 
             /// <summary>
@@ -423,8 +421,7 @@ namespace WDManifest
             public IMetricsInfo GetMetricsInfo()
             {
                 IMetricsInfo info = null;
-                var command = InfoGetCommand;
-                using (var reader = command.ExecuteReader())
+                using (var reader = InfoGetCommand.ExecuteReader())
                 {
                     // Only the first row is read. With no rows, the result is null.
                     info =
