@@ -89,7 +89,6 @@ namespace WDManifest
 					rule = new FileSystemAccessRule(user, rights, iFlags, PropagationFlags.InheritOnly, AccessControlType.Allow);
 
 					// All objects 
-					modified = false;
 					dSecurity.ModifyAccessRule(AccessControlModification.Add, rule, out modified);
 					if (!modified)
 					{
