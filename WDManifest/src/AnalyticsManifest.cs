@@ -352,7 +352,7 @@ namespace WDManifest
             {
                 string sKey = bucket + "-" + host;
 
-                // An unknown bucket or host name, or an hour outside the prepared list, changes
+                // An unknown bucket or host name changes
                 // nothing and raises no error. The SQL is only run when both the command and the
                 // cached key exist.
                 if (FileBucketsUpdateCountCommands.ContainsKey(host) && FileBucketsCounts.ContainsKey(sKey))

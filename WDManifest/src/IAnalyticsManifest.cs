@@ -6,7 +6,7 @@ namespace WDManifest
     public interface IAnalyticsManifest : IManifest
     {
         /// <summary>
-        /// Store IAnalyticsInfo to the database. If the requiredKeyName already exists it is overwritten.
+        /// Store IAnalyticsInfo to the database. An insert that hits a constraint is dropped, not overwritten.
         /// </summary>
         /// <param name="info"></param>
         void InsertAnalyticsInfo(IAnalyticsInfo info);

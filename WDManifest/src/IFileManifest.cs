@@ -51,7 +51,7 @@ namespace WDManifest
         /// <see cref="SQLiteCommandExtensions.GetInt32()"/>
         /// <see cref="SQLiteCommandExtensions.GetInt64()"/>
         /// <see cref="http://www.sqlite.org/limits.html"/> ...under "Maximum Number Of Rows In A Table"
-        /// <returns>Matching pairs, otherwise -1</returns>
+        /// <returns>Matching pairs, otherwise 0</returns>
         int GetTotalPairs();
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace WDManifest
         /// The tokens exclude any pair tokens.
         /// </summary>
         /// <param name="tokens">Enumerator of directory specific tokens</param>
-        /// <returns>JournalDirectory ID, if -1 the JournalDirectory with the tokens was not found</returns>
+        /// <returns>JournalDirectory ID; missing JournalDirectories are created, and no tokens give -1</returns>
         Int64 GetJournalDirectoryID(IEnumerable<string> tokens);
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace WDManifest
         /// Enumerate SyncError errors. In the case of a Unit Test, ToDos with errors will NOT be deleted just because they have the error.
         /// This comes in useful for counting tests and conflicts after a full sync.
         /// </summary>
-        /// <returns>List of ToDo errors, or null if no errors occurred. The ToDos with an error will not be dropped.</returns>
+        /// <returns>List of ToDo errors, empty if no errors occurred. The ToDos with an error will not be dropped.</returns>
         IEnumerable<Int64> GetToDoErrors();
 
         /// <summary>

@@ -27,7 +27,7 @@
       /// </summary>
       public string Name { get; set; }
       /// <summary>
-      /// When a file is moved or renamed, its name becomes nameNew here.
+      /// When a file is moved or renamed, its former name is kept here.
       /// </summary>
       public string OldName { get; set; }
       /// <summary>
