@@ -428,8 +428,7 @@ namespace WDTransportMyCloud.Functions
 		/// </summary>
 		public IItems<IItem> Items(FilterBy by = FilterBy.Folders | FilterBy.Files, string find = "*")
 		{
-			var itemsDelegate = OrionDelegate.Items(by, find);
-			return new MyCloudItems(itemsDelegate, this, by, find);
+			return new MyCloudItems(OrionDelegate.Items(by, find), this, by, find);
 		}
 	
 		/// <summary>
