@@ -494,7 +494,7 @@ namespace WDTransportMyCloud.Functions
 		}
 
 		/// <summary>
-		/// This private method sets the variables and resources to null.
+		/// This method sets the variables and resources to null.
 		/// </summary>
 		/// <param name="isDisposing">Receive the [dispose] call.</param>
 		protected virtual void Dispose(bool isDisposing)

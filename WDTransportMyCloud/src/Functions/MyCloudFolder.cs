@@ -11,7 +11,7 @@ namespace WDTransportMyCloud.Functions
 {
 	/// <summary>
 	/// A folder that routes operations like MyCloudFile does. Setters, Delete, Move and Create
-	/// prefer Samba, then Orion. Getters and listings use Orion only.
+	/// prefer Samba, then Orion. Getters other than AccessControl, and listings, use Orion only.
 	/// </summary>
 	public class MyCloudFolder : MyCloudItem , IFolder2
 	{
@@ -480,7 +480,7 @@ namespace WDTransportMyCloud.Functions
 		}
 
 		/// <summary>
-		/// This private method sets the variables and resources to null.
+		/// This method sets the variables and resources to null.
 		/// </summary>
 		/// <param name="isDisposing">Receive the [dispose] call.</param>
 		protected virtual void Dispose(bool isDisposing)

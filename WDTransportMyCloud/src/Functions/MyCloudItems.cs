@@ -134,7 +134,7 @@ namespace WDTransportMyCloud.Functions
 		}
 
 		/// <summary>
-		/// This private method sets the variables and resources to null.
+		/// This method sets the variables and resources to null.
 		/// </summary>
 		/// <param name="isDisposing">Receive the [dispose] call.</param>
 		protected override void Dispose(bool isDisposing)
