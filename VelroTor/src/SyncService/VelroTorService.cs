@@ -72,8 +72,8 @@ namespace VelroTor.SyncService
                 try
                 {
                     Assembly assm = Assembly.GetAssembly(typeof(VelroTorService));
-                    // CodeBase is a URI; its local path is the plain local path. If anything fails,
-                    // an empty string is returned.
+                    // CodeBase is a URI; its local path is the plain local path. A failure is
+                    // reported as a fault by HandleException.
                     return new Uri(assm.CodeBase).LocalPath;
                 }
                 catch (Exception ex)
@@ -359,7 +359,8 @@ namespace VelroTor.SyncService
                 using (Orion orion = OrionLogin(device))
                 {
                     StorageUsage storageUsage = orion.GetStorageUsage();
-                    // Only the total capacity is returned. Any failure returns 0.
+                    // Only the total capacity is returned. Failures other than a
+                    // DivideByZeroException are reported as a fault.
                     return storageUsage.Size;
                 }
             }
@@ -488,7 +489,7 @@ namespace VelroTor.SyncService
                 string source = this.GetType().Name + ": " + MethodBase.GetCurrentMethod();
                 Common.HandleException(source, ex, null);
             }
-            // The names are copied to an array, so the list is empty when the call fails.
+            // The names are copied to an array; a failed call is reported as a fault.
             return directories.ToArray();
         }
 
@@ -496,7 +497,7 @@ namespace VelroTor.SyncService
         public VelroTorDirListing GetDirListing(VelroTorDevice device, string path, DirType type = DirType.Main)
         {
             // Both lists are created up front, so callers receive empty lists rather than null
-            // when the session or folder lookup fails.
+            // when listing the folder fails; a failed session or login is reported as a fault.
             VelroTorDirListing dirListing = new VelroTorDirListing();
             dirListing.Directories = new List<VelroTorDirectory>();
             dirListing.Files = new List<VelroTorFile>();
@@ -707,8 +708,8 @@ namespace VelroTor.SyncService
                 string source = this.GetType().Name + ": " + MethodBase.GetCurrentMethod();
                 Common.HandleException(source, ex, null);
             }
-            // Conversion happens after the connection is disposed. Whatever was collected before
-            // an error is still returned.
+            // Conversion happens after the connection is disposed. A share whose check fails is
+            // only logged; other errors are reported as a fault.
             return shares.Select(x => CreateShare(x)).ToArray();
         }
 
@@ -755,8 +756,8 @@ namespace VelroTor.SyncService
                 using (Orion orion = OrionLogin(device))
                 {
                     MetaDirectoryInfo meta = orion.GetDirInfo(path);
-                    // A null result means the directory does not exist. Errors are also reported
-                    // as false.
+                    // A null result means the directory does not exist. Errors are reported as a
+                    // fault.
                     exists = null != meta;
                 }
             }
@@ -1246,7 +1247,8 @@ namespace VelroTor.SyncService
         [STAOperationBehavior]
         public string GetDeviceName(VelroTorDevice device)
         {
-            // The name already stored on the device is returned when the server lookup fails.
+            // The name already stored on the device is the starting value; a failed server
+            // lookup is reported as a fault.
             string name = null== device ? string.Empty : device.Name;
 
             try
