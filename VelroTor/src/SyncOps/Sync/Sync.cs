@@ -737,15 +737,15 @@ namespace VelroTor.SyncOps.Sync
         private bool BeginMonitoring(IFileSystemChanges changes, long pairID, IFolder from, IFolder to, bool compare = false)
         {
             string cursor = null;
-            string expiry = null;
-            string skipCursor = null;
-            // The saved cursor, expiry and skip cursor for the source path are loaded from the
+            string filesHash = null;
+            string foldersHash = null;
+            // The saved cursor, files hash and folders hash for the source path are loaded from the
             // manifest, so monitoring resumes from where it stopped.
-            Propagate.Manifest.GetCursor(from.TransportPath, ref cursor, ref expiry, ref skipCursor);
+            Propagate.Manifest.GetCursor(from.TransportPath, ref cursor, ref filesHash, ref foldersHash);
             changes.JournalCache = JournalCache;
             changes.Propagate = Propagate;
             changes.BeginMonitoring(pairID, from, to);
-            changes.PropagateChanges(pairID, from, to, compare, cursor, expiry, skipCursor, TokenSource.Token);
+            changes.PropagateChanges(pairID, from, to, compare, cursor, filesHash, foldersHash, TokenSource.Token);
             ClearMissing(changes, from.FullName);
             return true;
         }
