@@ -166,11 +166,11 @@ namespace VelroTorSettings
             // Strips the plugin subfolder to reach the install folder, e.g.
             // "C:\Apps\Tool\Plugins\WD Sync" becomes "c:\apps\tool". The whole path is
             // lowercased.
-            var plugin = path.ToLower().Replace(@"\plugins\wd sync", string.Empty);
-            components.AddRange(WDUtilities.ComponentInfo.GetComponentInfo(plugin, false));
+            var installFolder = path.ToLower().Replace(@"\plugins\wd sync", string.Empty);
+            components.AddRange(WDUtilities.ComponentInfo.GetComponentInfo(installFolder, false));
 
             //get the agent installed by VelroTor with DALMEVIA Update
-            var agent = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(plugin), "DALMEVIA Sync");
+            var agent = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(installFolder), "DALMEVIA Sync");
             components.AddRange(WDUtilities.ComponentInfo.GetComponentInfo(agent, false));
 
             var agentPlugins = System.IO.Path.Combine(agent, "Plugins");

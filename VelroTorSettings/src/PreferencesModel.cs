@@ -176,15 +176,15 @@ namespace VelroTorSettings
                     return;
                 }
 
-                var enableSelect = true;
+                var showAddDevice = true;
                 // If devices already exist, the first one is selected and the add-device prompt
                 // stays hidden. With none, only the prompt is shown.
                 if (0 < Devices.Count)
                 {
-                    enableSelect = false;
+                    showAddDevice = false;
                     SelectedDevice = Devices[0];
                 }
-                ShowAddDeviceOption(enableSelect);
+                ShowAddDeviceOption(showAddDevice);
 
                 // Order matters here. The null separator, the add entry and the remove entry are
                 // always the last three items. ConfiguredDevices subtracts exactly three, and
@@ -1059,7 +1059,7 @@ namespace VelroTorSettings
 
                         LogMessage("Removed " + removeDevice.Device.Name, null);
 
-                        bool select = true;
+                        bool showAddDevice = true;
                         // After removal, Count - 3 gives the devices left. For example, Count
                         // going from 5 to 4 leaves one device, which is at index 0 because devices
                         // are kept ahead of the menu entries.
@@ -1069,11 +1069,11 @@ namespace VelroTorSettings
                         }
                         else
                         {
-                            select = false;
+                            showAddDevice = false;
                             SelectedDevice = Devices[0];
                             OnPropertyChanged("CanExecuteRemoveDevice");
                         }
-                        ShowAddDeviceOption(select);
+                        ShowAddDeviceOption(showAddDevice);
                     }
                     catch (FaultException<VelroTorFault> ex)
                     {
