@@ -64,6 +64,10 @@ namespace VelroTor.Tests.Ui
         /// </summary>
         private string[] Synced(params string[] names)
         {
+            // Under Mono's WCF the service has been seen to leave a session that opens just after
+            // another one closed (the class's other test's send) waiting for good: a pause keeps
+            // them apart.
+            Thread.Sleep(3000);
             fixture.SyncDevice(client);
             Directory.CreateDirectory(fixture.LocalFolder);
             string share = Path.Combine(fixture.Nas.Settings.DataFolder, "shares", "Public", "sync");
